@@ -1,0 +1,13 @@
+namespace CalveTec
+{
+    /// <summary>
+    /// Result of FtFiscalizationStateInfo Command
+    /// </summary>
+    public class FtFisStateResult
+    {
+        public FtFisStateResult(string data)
+        {
+
+        }
+    }
+}

@@ -1,0 +1,20 @@
+using CalveTec;
+
+namespace CyroRex.CalveTecAdapter
+{
+    /// <summary>
+    /// Groups library item types by sign; only FirstPositiveType counts as positive, and any type
+    /// in neither list returns false from both.
+    /// </summary>
+    public static class FtItemTypeExtensions
+    {
+        public static bool IsPositiveItemType(this FtItemType self) => self == FtItemType.FirstPositiveType;
+
+        public static bool IsNegativeItemType(this FtItemType self) =>
+            self == FtItemType.FirstNegativeType ||
+            self == FtItemType.Return ||
+            self == FtItemType.Discount ||
+            self == FtItemType.PriceChange ||
+            self == FtItemType.Voidance;
+    }
+}

@@ -1,0 +1,12 @@
+using System.Windows.Controls;
+
+namespace CyroRex.Portos.POS.Infrastructure.Controls.Filters {
+	public partial class DsrRangeSelectView : UserControl {
+		/// <summary>
+		/// Only loads the XAML layout of this sales-report filter panel.
+		/// </summary>
+		public DsrRangeSelectView() {
+			InitializeComponent();
+		}
+	}
+}

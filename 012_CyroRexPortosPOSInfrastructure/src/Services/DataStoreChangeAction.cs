@@ -1,0 +1,13 @@
+namespace CyroRex.Portos.POS.Infrastructure.Services
+{
+    /// <summary>
+    /// Kinds of data store change; like NotifyCollectionChangedAction but without Move.
+    /// </summary>
+    public enum DataStoreChangeAction
+    {
+        Added,
+        Replaced,
+        Removed,
+        Reset
+    }
+}

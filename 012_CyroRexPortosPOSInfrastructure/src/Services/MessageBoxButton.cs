@@ -1,0 +1,13 @@
+namespace CyroRex.Portos.POS.Infrastructure.Services
+{
+    /// <summary>
+    /// The sets of buttons a message box can show.
+    /// </summary>
+    public enum MessageBoxButton
+    {
+        OK,
+        OKCancel,
+        YesNo,
+        YesNoCancel,
+    }
+}

@@ -1,0 +1,15 @@
+namespace CyroRex.Portos.POS.Modules.BusinessLogicModule.Services
+{
+    public abstract class DataStoreCacheOptions
+    {
+        /// <summary>
+        /// When false, the options do not turn caching off by themselves; switching happens in
+        /// EnablableDataStoreCaching.
+        /// </summary>
+        public bool Enabled { get; set; }
+        /// <summary>
+        /// Passed on unchanged as the LRU cache capacity.
+        /// </summary>
+        public int MaxSize { get; set; }
+    }
+}

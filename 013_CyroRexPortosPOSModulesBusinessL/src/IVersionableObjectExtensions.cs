@@ -1,0 +1,16 @@
+using CyroRex.mPOS.Core.Models;
+using CyroRex.Portos.POS.Modules.BusinessLogicModule.Properties;
+
+namespace CyroRex.Portos.POS.Modules.BusinessLogicModule.Services
+{
+    public static class IVersionableObjectExtensions
+    {
+        /// <summary>
+        /// Only a strictly higher version counts as newer; an equal version is not newer.
+        /// </summary>
+        public static bool IsNewerThan(this IVersionableObject self, IVersionableObject other)
+        {
+            return self.GetVersion() > other.GetVersion();
+        }
+    }
+}
