@@ -1,4 +1,3 @@
-using CalveTec.Results;
 using Microsoft.Extensions.Logging;
 using Microsoft.Extensions.Logging.Abstractions;
 using System;
