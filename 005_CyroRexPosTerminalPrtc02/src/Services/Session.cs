@@ -72,7 +72,7 @@ namespace CyroRex.PosTerminal.Prtc02.Services
                 // into an exception below, so callers only ever see successful results.
                 var commandResult = command.ProcessResponse(commandResponse);
 
-                if (commandResult.Result != ResultCode.Successful)
+                if (commandResult.Result != OperationResult.Success)
                 {
                     throw CommandFailedException.Create(commandResult);
                 }

@@ -2,6 +2,7 @@ using Microsoft.Extensions.Logging;
 using CyroRex.PosTerminal.Prtc02.Models;
 using CyroRex.PosTerminal.Prtc02.Models.Packets;
 using System;
+using System.IO;
 using System.Linq;
 using System.Net;
 using System.Net.Sockets;
