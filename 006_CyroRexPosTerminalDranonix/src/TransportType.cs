@@ -1,0 +1,11 @@
+namespace CyroRex.PosTerminal.Dranonix
+{
+    /// <summary>
+    /// Specifies the transport used for communication with the payment terminal.
+    /// </summary>
+    public enum TransportType
+    {
+        SerialPort,
+        TcpIp,
+    }
+}
