@@ -21,8 +21,8 @@ namespace CyroRex.BrariVo.Models
         {
         }
 
-        public TransactionType TransactionType => Response.GetTransactionType(index: 0);
+        public TransactionType TransactionType => Response.GetTransactionType(position: 0);
 
-        public TransactionId TransactionId => Response.GetTransactionId(index: 2);
+        public TransactionId TransactionId => Response.GetTransactionId(position: 2);
     }
 }
