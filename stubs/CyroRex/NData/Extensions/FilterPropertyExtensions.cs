@@ -1,0 +1,19 @@
+// Stand-in for the maker's CyroRex.NData.Extensions: setting the value a filter property compares with.
+namespace CyroRex.NData.Extensions
+{
+    public static class FilterPropertyExtensions
+    {
+        /// <summary>
+        /// Keeps only the models whose property equals the value.
+        /// </summary>
+        public static void Equal<TValue>(this FilterProperty<TValue> self, TValue value)
+        {
+            self.Value = value;
+        }
+
+        public static void SetValue<TValue>(this FilterProperty<TValue> self, TValue value)
+        {
+            self.Value = value;
+        }
+    }
+}

@@ -1,0 +1,31 @@
+// Stand-in for the maker's CyroRex.NData filter property: one value a query filters on.
+namespace CyroRex.NData
+{
+    public interface IFilterProperty
+    {
+        bool HasValue { get; }
+        object Value { get; }
+    }
+
+    public class FilterProperty<TValue> : IFilterProperty
+    {
+        private TValue value;
+
+        /// <summary>
+        /// False until a value is set; a filter property without a value filters nothing.
+        /// </summary>
+        public bool HasValue { get; private set; }
+
+        public TValue Value
+        {
+            get => value;
+            set
+            {
+                this.value = value;
+                HasValue = true;
+            }
+        }
+
+        object IFilterProperty.Value => Value;
+    }
+}
