@@ -206,17 +206,16 @@ namespace CyroRex.CalveTecAdapter
                 throw new CommandFailedException(calveTecException);
             }
 
-            // Socket errors are told apart by the start of their message text, so this only
-            // matches when that exact message text is produced; other texts fall through and are
+            // Socket errors are told apart by their error code; other errors fall through and are
             // rethrown unchanged.
-            if (ex is SocketException socketException && socketException.Message.StartsWith("No connection could be made because the target machine actively refused it."))
+            if (ex is SocketException socketException && socketException.SocketErrorCode == SocketError.ConnectionRefused)
             {
                 throw new CommunicationException(Messages.ExceptionMessage_DeviceNotReachable, ex);
             }
 
             // A connect timeout maps to "not responding", unlike the refused connection above,
             // which maps to "not reachable".
-            if (ex is SocketException socketException2 && socketException2.Message.StartsWith("A connection attempt failed because the connected party did not properly respond after a period of time, or established connection failed because connected host has failed to respond."))
+            if (ex is SocketException socketException2 && socketException2.SocketErrorCode == SocketError.TimedOut)
             {
                 throw new CommunicationException(Messages.ExceptionMessage_DeviceNotResponding, ex);
             }

@@ -8,13 +8,13 @@ namespace CyroRex.CalveTecAdapter
     /// </summary>
     public static class FtItemTypeExtensions
     {
-        public static bool IsPositiveItemType(this FtItemType self) => self == FtItemType.FirstPositiveType;
+        public static bool IsPositiveItemType(this FtItemType self) => self == FtItemType.Positive;
 
         public static bool IsNegativeItemType(this FtItemType self) =>
-            self == FtItemType.FirstNegativeType ||
-            self == FtItemType.Return ||
+            self == FtItemType.ReturnedContainer ||
+            self == FtItemType.Returned ||
             self == FtItemType.Discount ||
-            self == FtItemType.PriceChange ||
-            self == FtItemType.Voidance;
+            self == FtItemType.Advance ||
+            self == FtItemType.Correction;
     }
 }

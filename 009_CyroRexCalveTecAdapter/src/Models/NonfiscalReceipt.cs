@@ -9,7 +9,7 @@ namespace CyroRex.CalveTecAdapter.Models
         /// Always registers as a non-fiscal import document type. The text is required, and null
         /// throws.
         /// </summary>
-        public NonfiscalReceipt(Guid externalId, ReceiptText text) : base(externalId, TransactionType.FT_ImportDokl_NeFisk)
+        public NonfiscalReceipt(Guid externalId, ReceiptText text) : base(externalId, TransactionType.NonFiscalDocument)
         {
             Text = text ?? throw new ArgumentNullException(nameof(text));
         }
