@@ -2,6 +2,7 @@
 using System;
 using System.Diagnostics;
 using System.IO;
+using System.IO.Ports;
 using System.Threading;
 
 namespace FakeDevices
@@ -67,6 +68,83 @@ namespace FakeDevices
             catch (IOException)
             {
             }
+        }
+    }
+}
+
+namespace FakeDevices
+{
+    /// <summary>
+    /// A fake device on the device end of its own <see cref="VirtualSerialPorts"/>: <see cref="Serve"/> runs in a loop on a
+    /// thread of its own until the device is disposed. The library under test opens <see cref="PortName"/>.
+    /// </summary>
+    public abstract class SerialDevice : IDisposable
+    {
+        private readonly VirtualSerialPorts ports = new VirtualSerialPorts();
+        private readonly Thread thread;
+        private volatile bool running = true;
+
+        protected SerialDevice()
+        {
+            Port = new SerialPort(ports.DevicePort) { ReadTimeout = 100 };
+            Port.Open();
+            thread = new Thread(Run) { IsBackground = true, Name = GetType().Name };
+            thread.Start();
+        }
+
+        public string PortName => ports.AppPort;
+
+        protected SerialPort Port { get; }
+
+        /// <summary>Reads one request and answers it.</summary>
+        protected abstract void Serve();
+
+        /// <summary>Waits for the next byte; ends the loop once the device is disposed.</summary>
+        protected byte ReadByte()
+        {
+            while (running)
+            {
+                try
+                {
+                    return (byte)Port.ReadByte();
+                }
+                catch (TimeoutException)
+                {
+                }
+            }
+
+            throw new OperationCanceledException();
+        }
+
+        protected void Write(params byte[] data) => Port.Write(data, 0, data.Length);
+
+        private void Run()
+        {
+            try
+            {
+                while (running)
+                {
+                    Serve();
+                }
+            }
+            catch (OperationCanceledException)
+            {
+            }
+            catch (Exception ex)
+            {
+                if (running)
+                {
+                    Console.Error.WriteLine($"{GetType().Name} stopped: {ex}");
+                }
+            }
+        }
+
+        public void Dispose()
+        {
+            running = false;
+            thread.Join();
+            Port.Dispose();
+            ports.Dispose();
         }
     }
 }
