@@ -1,4 +1,4 @@
-// Stand-in for a serial cable: two linked virtual serial ports (ptys) made by socat, one for the library under test, one for the fake device.
+// Stand-in for a serial cable: two linked virtual serial ports (ptys) made by socat, one for the library under test, one for the fake device; SerialDevice is the base of the fake serial devices.
 using System;
 using System.Diagnostics;
 using System.IO;
