@@ -59,6 +59,9 @@ namespace FakeDevices.Dranonix
         /// <summary>The card is refused: payments, returns and withdrawals are declined.</summary>
         public bool Decline { get; set; }
 
+        /// <summary>Line noise: the next reply goes out once with a bad LRC.</summary>
+        public bool CorruptNextReply { get; set; }
+
         private async Task AcceptAsync()
         {
             while (running)
@@ -107,7 +110,14 @@ namespace FakeDevices.Dranonix
 
                     for (int attempt = 0; attempt < 3; attempt++)
                     {
-                        stream.Write(reply, 0, reply.Length);
+                        byte[] sent = (byte[])reply.Clone();
+                        if (CorruptNextReply)
+                        {
+                            CorruptNextReply = false;
+                            sent[sent.Length - 1] ^= 0xFF;
+                        }
+
+                        stream.Write(sent, 0, sent.Length);
                         if (ReadByte(stream) == Ack)
                         {
                             stream.WriteByte(Eot);

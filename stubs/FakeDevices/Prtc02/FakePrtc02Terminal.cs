@@ -49,6 +49,9 @@ namespace FakeDevices.Prtc02
 
         public string Message { get; set; }
 
+        /// <summary>Line noise: the next reply goes out once with a bad LRC.</summary>
+        public bool CorruptNextReply { get; set; }
+
         /// <summary>The information shown on the terminal during a payment.</summary>
         public string Display { get; set; } = "Insert card";
 
@@ -104,7 +107,14 @@ namespace FakeDevices.Prtc02
                     byte[] frame = Frame(request, reply.Key, ++packetId, reply.Value);
                     for (int attempt = 0; attempt < 3; attempt++)
                     {
-                        stream.Write(frame, 0, frame.Length);
+                        byte[] sent = (byte[])frame.Clone();
+                        if (CorruptNextReply)
+                        {
+                            CorruptNextReply = false;
+                            sent[sent.Length - 1] ^= 0xFF;
+                        }
+
+                        stream.Write(sent, 0, sent.Length);
                         if (ReadByte(stream) == Ack)
                         {
                             break;

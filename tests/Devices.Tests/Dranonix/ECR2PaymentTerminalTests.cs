@@ -55,6 +55,14 @@ namespace Devices.Tests.Dranonix
         }
 
         [Fact]
+        public async Task ReplyWithABadChecksumIsRefusedAndReadAgain()
+        {
+            device.CorruptNextReply = true;
+
+            Assert.True((await terminal.CardPaymentAsync(1m, none)).AcceptedByResponseTerminal);
+        }
+
+        [Fact]
         public async Task MerchantReturnIsAccepted()
         {
             var result = await terminal.MerchantReturnAsync(3m, none, "55");

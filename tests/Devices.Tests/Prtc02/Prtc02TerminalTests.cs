@@ -45,6 +45,14 @@ namespace Devices.Tests.Prtc02
         }
 
         [Fact]
+        public async Task ReplyWithABadChecksumIsRefusedAndReadAgain()
+        {
+            device.CorruptNextReply = true;
+
+            Assert.Equal(ResponseErrorCode.Success, (await terminal.LineCheckAsync(progress, none)).Code);
+        }
+
+        [Fact]
         public async Task LastPaymentIsCancelledByItsTransactionId()
         {
             var payment = await terminal.PaymentAsync(progress, 990, none);
