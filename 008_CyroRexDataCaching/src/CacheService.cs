@@ -64,8 +64,8 @@ namespace CyroRex.Data.Caching
                 CacheEntryUpdateCallback updateCallback = policy.UpdateCallback;
 
 
-                // Callbacks are hooked by changing the caller's policy object itself, so reusing
-                // one policy for many items wraps its callbacks again on each call.
+                // The hooked callbacks go into a copy of the caller's policy, so reusing one policy
+                // for many items hooks each item once.
                 if (updateCallback == null && removedCallback == null)
                 {
                     // Just set one to delegate all work.
@@ -90,8 +90,17 @@ namespace CyroRex.Data.Caching
                             policy.RemovedCallback).Run);
                 }
 
-                policy.UpdateCallback = updateCallback;
-                policy.RemovedCallback = removedCallback;
+                var ownPolicy = new CacheItemPolicy
+                {
+                    AbsoluteExpiration = policy.AbsoluteExpiration,
+                    SlidingExpiration = policy.SlidingExpiration,
+                    Priority = policy.Priority,
+                    UpdateCallback = updateCallback,
+                    RemovedCallback = removedCallback,
+                };
+                foreach (var changeMonitor in policy.ChangeMonitors)
+                    ownPolicy.ChangeMonitors.Add(changeMonitor);
+                policy = ownPolicy;
             }
 
 
@@ -304,15 +313,8 @@ namespace CyroRex.Data.Caching
 
 
             // If the key is still present after the removal notice, the entry was replaced by a
-            // new Set, so this counts as an update and not a removal.
-            if (arguments.Source.Get(key) != null)
-            {
-                var updatedArgs = new CacheItemUpdatedEventArgs<T>(key, value);
-
-
-                RaiseItemUpdated(updatedArgs);
-            }
-            else
+            // new Set, which raises ItemUpdated itself; this is not a removal.
+            if (arguments.Source.Get(key) == null)
             {
                 var removedArgs = new CacheItemRemovedEventArgs<T>(key, value, removeReason);
 

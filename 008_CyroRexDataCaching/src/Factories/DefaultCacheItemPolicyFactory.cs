@@ -20,8 +20,8 @@ namespace CyroRex.Data.Caching.Factories
         }
 
         /// <summary>
-        /// A new policy is made on each call, because callers and CacheService change the policy
-        /// they receive.
+        /// A new policy is made on each call, because callers may change the policy they
+        /// receive.
         /// </summary>
         public CacheItemPolicy Create()
         {
