@@ -1,0 +1,31 @@
+// Stand-in for the product's CyroRex.mPOS.Core.Models.TicketItems and TicketPayments: the observable lists of a ticket's lines and payments.
+using System.Collections.Generic;
+using System.Collections.ObjectModel;
+using System.Linq;
+
+namespace CyroRex.mPOS.Core.Models
+{
+    public class TicketItems : ObservableCollection<TicketItem>
+    {
+        public TicketItems()
+        {
+        }
+
+        public TicketItems(IEnumerable<TicketItem> items)
+            : base(items ?? Enumerable.Empty<TicketItem>())
+        {
+        }
+    }
+
+    public class TicketPayments : ObservableCollection<TicketPayment>
+    {
+        public TicketPayments()
+        {
+        }
+
+        public TicketPayments(IEnumerable<TicketPayment> payments)
+            : base(payments ?? Enumerable.Empty<TicketPayment>())
+        {
+        }
+    }
+}
