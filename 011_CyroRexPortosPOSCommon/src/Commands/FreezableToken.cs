@@ -16,8 +16,8 @@ namespace CyroRex.Portos.POS.Common.Commands
 
         public event EventHandler IsFrozenChanged
         {
-            add           { CyroRex.Common.Events.WeakEventHandlerManager.AddWeakReferenceHandler(ref isFrozenChangedHandlers, value, 0); }
-            remove        { CyroRex.Common.Events.WeakEventHandlerManager.RemoveWeakReferenceHandler(isFrozenChangedHandlers, value); }
+            add           { CyroRex.Common.Events.WeakEventHandlerManager<EventArgs>.AddWeakReferenceHandler(ref isFrozenChangedHandlers, value, 0); }
+            remove        { CyroRex.Common.Events.WeakEventHandlerManager<EventArgs>.RemoveWeakReferenceHandler(isFrozenChangedHandlers, value); }
         }
 
         public FreezableToken() : base()
@@ -27,7 +27,7 @@ namespace CyroRex.Portos.POS.Common.Commands
 
         protected void OnIsFrozenChanged(bool isFrozen)
         {
-            CyroRex.Common.Events.WeakEventHandlerManager.CallWeakReferenceHandlers(this, isFrozenChangedHandlers);
+            CyroRex.Common.Events.WeakEventHandlerManager<EventArgs>.CallWeakReferenceHandlers(isFrozenChangedHandlers, this, EventArgs.Empty);
         }
 
         public bool IsFrozen
@@ -49,7 +49,7 @@ namespace CyroRex.Portos.POS.Common.Commands
 
         private void RaiseIsFrozenChanged()
         {
-            CyroRex.Common.Events.WeakEventHandlerManager.CallWeakReferenceHandlers(this, isFrozenChangedHandlers);
+            CyroRex.Common.Events.WeakEventHandlerManager<EventArgs>.CallWeakReferenceHandlers(isFrozenChangedHandlers, this, EventArgs.Empty);
         }
 
         public void Freeze()

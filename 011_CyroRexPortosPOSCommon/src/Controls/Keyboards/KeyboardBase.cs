@@ -73,7 +73,7 @@ namespace CyroRex.Portos.POS.Common.Controls.Keyboards
 			caretIndex = oldText.Length;
 
 			textBox.Text = oldText;
-			textBox.CaretIndex = Math.Max(caretIndex, 0);
+			textBox.CaretIndex = System.Math.Max(caretIndex, 0);
 		}
 	}
 }

@@ -69,7 +69,7 @@ namespace CyroRex.Portos.POS.Common.Controls.Keyboards
 
 			// A nonzero fraction stepping toward zero flips its sign instead of crossing zero: 0.5
 			// decremented gives -0.5, while 1.5 decremented gives 0.5.
-			if (Math.Abs(valueParsed) < 1 && valueParsed != 0 && (valueParsed > 0 && delta < 0 || valueParsed < 0 && delta > 0))
+			if (System.Math.Abs(valueParsed) < 1 && valueParsed != 0 && (valueParsed > 0 && delta < 0 || valueParsed < 0 && delta > 0))
 			{
 				valueParsed *= -1;
 			}

@@ -6,6 +6,11 @@ namespace System.ComponentModel.Composition
     public enum RegistrationPolicy
     {
         Type,
-        Instance
+        Instance,
+        ExportThisType,
+        SubstituteSingleType,
+        Manual,
+        Register,
+        Singleton
     }
 }
