@@ -26,6 +26,14 @@ namespace CyroRex.NData
             }
         }
 
+        /// <summary>
+        /// Keeps only the models whose property equals the value.
+        /// </summary>
+        public void Equal(TValue value)
+        {
+            Value = value;
+        }
+
         object IFilterProperty.Value => Value;
     }
 }

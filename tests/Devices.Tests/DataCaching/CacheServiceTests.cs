@@ -7,7 +7,6 @@ using CyroRex.Data.Caching;
 using CyroRex.Data.Caching.Extensions;
 using CyroRex.Data.Caching.Factories;
 using CyroRex.NData;
-using CyroRex.NData.Extensions;
 using Xunit;
 
 namespace Devices.Tests.DataCaching

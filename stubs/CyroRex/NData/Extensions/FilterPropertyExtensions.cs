@@ -3,14 +3,6 @@ namespace CyroRex.NData.Extensions
 {
     public static class FilterPropertyExtensions
     {
-        /// <summary>
-        /// Keeps only the models whose property equals the value.
-        /// </summary>
-        public static void Equal<TValue>(this FilterProperty<TValue> self, TValue value)
-        {
-            self.Value = value;
-        }
-
         public static void SetValue<TValue>(this FilterProperty<TValue> self, TValue value)
         {
             self.Value = value;
