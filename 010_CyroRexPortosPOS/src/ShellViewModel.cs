@@ -1,5 +1,5 @@
 using Microsoft.Extensions.Logging;
-using Microsoft.Practices.Unity;
+using Unity;
 using CyroRex.Portos.POS.Infrastructure.Events;
 using CyroRex.Portos.POS.Infrastructure.Services;
 using CyroRex.Portos.POS.Infrastructure.ViewModels;

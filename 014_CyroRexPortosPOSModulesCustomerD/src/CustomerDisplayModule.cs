@@ -1,4 +1,5 @@
-using Microsoft.Practices.Unity;
+using Unity;
+using Unity.Resolution;
 using CyroRex.Portos.POS.Infrastructure.Events;
 using CyroRex.Portos.POS.Infrastructure.Models;
 using CyroRex.Portos.POS.Infrastructure.Services;

@@ -3,7 +3,8 @@ using CyroRex.Portos.POS.Modules.InteractionModule.Services;
 using CyroRex.Portos.POS.Modules.InteractionModule.ViewModels;
 using CyroRex.Portos.POS.Modules.InteractionModule.Views;
 using Prism.Modularity;
-using Microsoft.Practices.Unity;
+using Unity;
+using Unity.Lifetime;
 
 namespace CyroRex.Portos.POS.Modules.InteractionModule
 {

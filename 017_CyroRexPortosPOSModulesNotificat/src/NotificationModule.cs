@@ -2,7 +2,9 @@ using CyroRex.Portos.POS.Infrastructure.Models;
 using CyroRex.Portos.POS.Infrastructure.Services;
 using Prism.Modularity;
 using System;
-using Microsoft.Practices.Unity;
+using Unity;
+using Unity.Lifetime;
+using Unity.Resolution;
 using CyroRex.mPOS.ApiClient;
 
 namespace CyroRex.Portos.POS.Modules.NotificationModule

@@ -2,7 +2,8 @@ namespace CyroRex.Portos.POS.Modules.OrderEndpointRedirectionModule
 {
 	using System;
 	using Infrastructure.Models;
-	using Microsoft.Practices.Unity;
+	using Unity;
+	using Unity.Resolution;
 	using Prism.Modularity;
 
 	/// <summary>

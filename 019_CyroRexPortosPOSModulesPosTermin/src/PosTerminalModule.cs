@@ -13,7 +13,8 @@ namespace CyroRex.Portos.POS.Modules.PosTerminalModule
     using CyroRex.Portos.POS.Modules.PosTerminalModule.PosTerminals.Printec;
     using CyroRex.Portos.POS.Modules.PosTerminalModule.PosTerminals.DranonixEcr2;
     using CyroRex.Portos.POS.Modules.PosTerminalModule.Services;
-    using Microsoft.Practices.Unity;
+    using Unity;
+    using Unity.Resolution;
     using Prism.Modularity;
 
     [Module(ModuleName = "PosTerminal")]

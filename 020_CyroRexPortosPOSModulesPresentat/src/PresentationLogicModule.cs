@@ -1,4 +1,5 @@
-using Microsoft.Practices.Unity;
+using Unity;
+using Unity.Lifetime;
 using CyroRex.Portos.POS.Infrastructure.Controllers;
 using CyroRex.Portos.POS.Modules.PresentationLogicModule.Controllers;
 using CyroRex.Portos.POS.Modules.PresentationLogicModule.Factories;

@@ -1,4 +1,4 @@
-using Microsoft.Practices.Unity;
+using Unity;
 using CyroRex.Portos.POS.Infrastructure.Events;
 using CyroRex.Portos.POS.Infrastructure.Models;
 using CyroRex.Portos.POS.Modules.ScaleModule.Configuration;

@@ -1,5 +1,6 @@
 using System;
-using Microsoft.Practices.Unity;
+using Unity;
+using Unity.Lifetime;
 using Prism.Modularity;
 using CyroRex.Portos.POS.Infrastructure.Models;
 using CyroRex.Portos.POS.Modules.StatisticsModule.Configuration;

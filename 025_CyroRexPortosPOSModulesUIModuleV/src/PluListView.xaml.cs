@@ -27,7 +27,7 @@ namespace CyroRex.Portos.POS.Modules.UIModule.Views
 		{
 			InitializeComponent();
 
-            var appSettings = Microsoft.Practices.ServiceLocation.ServiceLocator.Current.GetInstance<IAppSettings>();
+            var appSettings = CommonServiceLocator.ServiceLocator.Current.GetInstance<IAppSettings>();
             var uiModuleSettings = appSettings.GetSettingsForModule("TouchUI");
             // Parsing ignores case, so "large" or "LARGE" in settings both give 120; a missing or
             // unrecognised value falls back to Medium (100).

@@ -1,5 +1,5 @@
 using System.ComponentModel.Composition.Hosting;
-using Microsoft.Practices.Unity;
+using Unity;
 
 namespace CyroRex.Portos.POS.Resolvers
 {

@@ -3,7 +3,8 @@ using System.ComponentModel.Composition;
 using System.ComponentModel.Composition.Hosting;
 using System.ComponentModel.Composition.Primitives;
 using System.Linq;
-using Microsoft.Practices.Unity;
+using Unity;
+using Unity.Lifetime;
 using CyroRex.Common.Extensions;
 
 namespace CyroRex.Portos.POS.Resolvers
@@ -124,13 +125,13 @@ namespace CyroRex.Portos.POS.Resolvers
         switch (registrationPolicy)
         {
           case RegistrationPolicy.ExportThisType:
-            unityViewModelContainer.RegisterType(viewModelType, contractName, lifeTimeManager);
+            unityViewModelContainer.RegisterType(viewModelType, contractName, (ITypeLifetimeManager)lifeTimeManager);
             break;
           case RegistrationPolicy.SubstituteSingleType:
             // An instance is created now by an unnamed resolve and then returned for the contract
             // name.
             var viewModelInstance = Resolve(viewModelType);
-            unityViewModelContainer.RegisterInstance(viewModelType, contractName, viewModelInstance, lifeTimeManager);
+            unityViewModelContainer.RegisterInstance(viewModelType, contractName, viewModelInstance, lifeTimeManager as IInstanceLifetimeManager);
             break;
           default:
             var registrationPolicyMessage = Enum.GetName(typeof(RegistrationPolicy), registrationPolicy);

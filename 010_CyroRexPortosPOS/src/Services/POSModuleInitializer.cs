@@ -15,7 +15,7 @@ namespace CyroRex.Portos.POS.Services
     /// </summary>
     public POSModuleInitializer(
       IAppSettings appSettings,
-      Microsoft.Practices.ServiceLocation.IServiceLocator serviceLocator,
+      CommonServiceLocator.IServiceLocator serviceLocator,
       ILoggerFactory loggerFactory)
       : this(serviceLocator, loggerFactory.CreateLogger<POSModuleInitializer>())
     {
@@ -26,7 +26,7 @@ namespace CyroRex.Portos.POS.Services
     /// Chained so the base LoggerFacade and the logger field wrap the same logger instance.
     /// </summary>
     private POSModuleInitializer(
-      Microsoft.Practices.ServiceLocation.IServiceLocator serviceLocator,
+      CommonServiceLocator.IServiceLocator serviceLocator,
       ILogger logger)
       : base(serviceLocator, new LoggerFacade(logger))
     {

@@ -4,7 +4,7 @@ using System.Windows;
 using System.Windows.Controls;
 using System.Windows.Markup;
 
-using Microsoft.Practices.Unity;
+using Unity;
 using Prism.Modularity;
 
 using CyroRex.Portos.POS.Common.Extensions;

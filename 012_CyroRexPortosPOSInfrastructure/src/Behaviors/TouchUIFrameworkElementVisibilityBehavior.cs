@@ -1,4 +1,4 @@
-using Microsoft.Practices.ServiceLocation;
+using CommonServiceLocator;
 using CyroRex.Portos.POS.Infrastructure.Configuration.Models;
 using CyroRex.Portos.POS.Infrastructure.Models;
 using System.Windows;

@@ -1,5 +1,6 @@
 using System;
-using Microsoft.Practices.Unity;
+using Unity;
+using Unity.Resolution;
 using CyroRex.Portos.POS.Modules.PresentationLogicModule.ViewModels;
 using CyroRex.mPOS.Core.Models;
 

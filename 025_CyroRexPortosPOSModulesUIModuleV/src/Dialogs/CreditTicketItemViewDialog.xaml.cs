@@ -1,6 +1,6 @@
 using System.ComponentModel;
 using System.Windows;
-using Microsoft.Practices.ServiceLocation;
+using CommonServiceLocator;
 
 namespace CyroRex.Portos.POS.Modules.UIModule.Views.Dialogs
 {

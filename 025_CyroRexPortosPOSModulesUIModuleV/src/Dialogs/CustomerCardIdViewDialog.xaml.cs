@@ -2,7 +2,7 @@ using System.ComponentModel;
 using System.Linq;
 using System.Windows;
 using System.Windows.Input;
-using Microsoft.Practices.ServiceLocation;
+using CommonServiceLocator;
 using CyroRex.Common.Wpf.Extensions;
 
 namespace CyroRex.Portos.POS.Modules.UIModule.Views.Dialogs

@@ -38,7 +38,7 @@ namespace CyroRex.Portos.POS.Modules.UIModule.Views.Dialogs
 
             // Done only outside design mode, where the service locator has no container and would
             // throw.
-            DataContext = Microsoft.Practices.ServiceLocation.ServiceLocator.Current.GetInstance<object>("TicketItemDialogViewModel");
+            DataContext = CommonServiceLocator.ServiceLocator.Current.GetInstance<object>("TicketItemDialogViewModel");
             SetBinding(ActionHintProperty,
                 new Binding($"{nameof(ActionHint)}") {Mode = BindingMode.OneWay});
 

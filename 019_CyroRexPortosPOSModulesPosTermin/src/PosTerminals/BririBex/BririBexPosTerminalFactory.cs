@@ -1,6 +1,7 @@
 using System;
 using Microsoft.Extensions.Logging;
-using Microsoft.Practices.Unity;
+using Unity;
+using Unity.Resolution;
 using CyroRex.BrariVo;
 using CyroRex.BrariVo.Configuration;
 using CyroRex.Portos.POS.Modules.PosTerminalModule.Configuration;

@@ -1,7 +1,7 @@
 using System.ComponentModel;
 using System.Windows;
 using System.Windows.Controls;
-using Microsoft.Practices.ServiceLocation;
+using CommonServiceLocator;
 using CyroRex.Portos.POS.Infrastructure.Extensions;
 
 namespace CyroRex.Portos.POS.Modules.PosTerminalModule.PosTerminals.BririBex.UI

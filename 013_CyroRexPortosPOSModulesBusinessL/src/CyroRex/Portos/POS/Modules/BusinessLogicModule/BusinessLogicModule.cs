@@ -1,4 +1,5 @@
-using Microsoft.Practices.Unity;
+using Unity;
+using Unity.Lifetime;
 using CyroRex.mPOS.ApiClient;
 using CyroRex.Portos.POS.Infrastructure.Services;
 using CyroRex.Portos.POS.Modules.BusinessLogicModule.Factories;
@@ -272,7 +273,7 @@ namespace CyroRex.Portos.POS.Modules.BusinessLogicModule
         {
             // The lambda's parameter is the container performing the resolve. It may differ from
             // the field, so the factory's dependencies come from whichever container asked.
-            container.RegisterType<TFrom, TTo>(lifeTimeManager, new InjectionFactory(container => factory(container)));
+            container.RegisterFactory<TFrom>(container => factory(container), lifeTimeManager);
         }
 
         private void RegisterFactories()

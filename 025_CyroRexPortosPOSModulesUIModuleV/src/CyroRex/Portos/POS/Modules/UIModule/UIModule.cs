@@ -1,4 +1,5 @@
-using Microsoft.Practices.Unity;
+using Unity;
+using Unity.Lifetime;
 using CyroRex.Portos.POS.Modules.UIModule.Views.ClosedTickets;
 using CyroRex.Portos.POS.Modules.UIModule.Views.Login;
 using Prism.Modularity;
