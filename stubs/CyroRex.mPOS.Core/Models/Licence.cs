@@ -22,14 +22,4 @@ namespace CyroRex.mPOS.Core.Models
         /// <summary>Whole days from today to the expiration day; 0 once it has passed.</summary>
         public int RemainingDays => System.Math.Max(0, (ExpirationDate.Date - DateTime.Today).Days);
     }
-
-    public class LicenceChangedEventArgs : EventArgs
-    {
-        public LicenceChangedEventArgs(ProductLicence licence)
-        {
-            Licence = licence;
-        }
-
-        public ProductLicence Licence { get; }
-    }
 }

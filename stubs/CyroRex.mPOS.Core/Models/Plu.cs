@@ -3,6 +3,7 @@ using System;
 using System.Collections.Generic;
 using System.Linq;
 using CyroRex.Math;
+using Newtonsoft.Json;
 
 namespace CyroRex.mPOS.Core.Models
 {
@@ -62,6 +63,7 @@ namespace CyroRex.mPOS.Core.Models
     /// <summary>A product as its code in a stock; the same code in two stocks is two products.</summary>
     public struct PluId : IEquatable<PluId>
     {
+        [JsonConstructor]
         public PluId(int code, string stockName)
         {
             Code = code;

@@ -59,26 +59,6 @@ namespace CyroRex.mPOS.Core.Models
         }
     }
 
-    public class DailySalesReportCreatedEventArgs : EventArgs
-    {
-        public DailySalesReportCreatedEventArgs(DailySalesReport dailySalesReport)
-        {
-            DailySalesReport = dailySalesReport;
-        }
-
-        public DailySalesReport DailySalesReport { get; }
-    }
-
-    public class DailySalesReportUpdatedEventArgs : EventArgs
-    {
-        public DailySalesReportUpdatedEventArgs(DailySalesReport dailySalesReport)
-        {
-            DailySalesReport = dailySalesReport;
-        }
-
-        public DailySalesReport DailySalesReport { get; }
-    }
-
     /// <summary>Which daily sales report to print a copy of: by number, or by the day it was made.</summary>
     public class DailySalesReportCopyContext
     {

@@ -126,8 +126,6 @@ namespace CyroRex.mPOS.Core.Models
             Quantity = new Quantity(Quantity.Amount - amount, Quantity.Unit);
         }
 
-        public bool HasZeroQuantity() => Quantity.Amount == decimal.Zero;
-
         /// <summary>
         /// Takes the quantity off this line into a new line of the same product, price, discount and
         /// comment; the new line has no Id yet.

@@ -27,13 +27,18 @@ namespace CyroRex.mPOS.Core.Models
 
         public bool IsSplittable { get; set; }
 
-        public byte VatCategory { get; set; }
+        public VatInfo VatInfo { get; set; } = new VatInfo();
+
+        [Newtonsoft.Json.JsonIgnore]
+        public byte VatCategory => VatInfo?.Category ?? 0;
 
         /// <summary>The VAT rate in percent.</summary>
-        public decimal VatRate { get; set; }
+        [Newtonsoft.Json.JsonIgnore]
+        public decimal VatRate => VatInfo?.Rate ?? decimal.Zero;
 
         public OrderEndpointNames OrderEndpointNames { get; set; } = new OrderEndpointNames();
 
+        [Newtonsoft.Json.JsonIgnore]
         public bool IsAnonymous => Code == 0;
 
         public static TicketItemPlu Create(Plu plu, Vat vat)
@@ -54,8 +59,7 @@ namespace CyroRex.mPOS.Core.Models
                 IsDiscountAllowed = plu.IsDiscountAllowed,
                 IsPriceFixed = plu.IsPriceFixed,
                 IsSplittable = plu.IsSplittable,
-                VatCategory = vat.Category,
-                VatRate = vat.Rate,
+                VatInfo = new VatInfo { Category = vat.Category, Rate = vat.Rate },
                 OrderEndpointNames = new OrderEndpointNames(plu.OrderEndpointNames ?? Enumerable.Empty<string>()),
             };
         }
@@ -78,6 +82,14 @@ namespace CyroRex.mPOS.Core.Models
         public override bool Equals(object obj) => Equals(obj as TicketItemPlu);
 
         public override int GetHashCode() => Code.GetHashCode() ^ (Name ?? string.Empty).GetHashCode();
+    }
+
+    /// <summary>The VAT category and rate (in percent) a ticket line is sold at.</summary>
+    public class VatInfo
+    {
+        public byte Category { get; set; }
+
+        public decimal Rate { get; set; }
     }
 
     /// <summary>The names of the order endpoints (kitchen, bar printers) a product is sent to.</summary>

@@ -1,11 +1,13 @@
 // Stand-in for the product's CyroRex.mPOS.Core.Models ticket records: where a ticket stands and how it was closed.
 using System;
+using Newtonsoft.Json;
 
 namespace CyroRex.mPOS.Core.Models
 {
     /// <summary>The table of a zone a ticket belongs to.</summary>
     public struct TicketLocation : IEquatable<TicketLocation>
     {
+        [JsonConstructor]
         public TicketLocation(string tableName, string zoneName)
         {
             TableName = tableName;

@@ -1,11 +1,13 @@
 // Stand-in for the product's CyroRex.mPOS.Core.Models.TicketPayment: one payment of a ticket, by a payment type, as a value.
 using System;
 using CyroRex.Math;
+using Newtonsoft.Json;
 
 namespace CyroRex.mPOS.Core.Models
 {
     public struct TicketPayment : IEquatable<TicketPayment>
     {
+        [JsonConstructor]
         public TicketPayment(TicketPaymentTypeInfo paymentType, MoneyInfo amount)
         {
             PaymentType = paymentType ?? throw new ArgumentNullException(nameof(paymentType));

@@ -5,12 +5,14 @@ using System.Collections.Generic;
 using System.Globalization;
 using System.Linq;
 using CyroRex.Math;
+using Newtonsoft.Json;
 
 namespace CyroRex.mPOS.Core.Models
 {
     /// <summary>A VAT rate in percent.</summary>
     public struct VatRate : IEquatable<VatRate>, IComparable<VatRate>, IFormattable
     {
+        [JsonConstructor]
         public VatRate(decimal value)
         {
             Value = value;

@@ -1,5 +1,6 @@
 // Stand-in for the product's CyroRex.mPOS.Core.Models zones: the rooms of the place and the tables drawn in them.
 using System.Collections.Generic;
+using Newtonsoft.Json;
 
 namespace CyroRex.mPOS.Core.Models
 {
@@ -41,6 +42,7 @@ namespace CyroRex.mPOS.Core.Models
 
     public struct Coordinates
     {
+        [JsonConstructor]
         public Coordinates(decimal x, decimal y)
         {
             X = x;

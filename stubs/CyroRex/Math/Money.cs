@@ -1,10 +1,12 @@
 // Stand-in for the maker's CyroRex.Math.Money: an amount of money in one currency, with the arithmetic, comparison, rounding and formatting the parts use.
 using System;
 using System.Globalization;
+using System.Runtime.Serialization;
 using CyroRex.Math.Internal;
 
 namespace CyroRex.Math
 {
+    [DataContract]
     public struct Money : IEquatable<Money>, IComparable<Money>, IComparable, IFormattable
     {
         public Money(decimal amount, string currencyLabel)
@@ -19,9 +21,11 @@ namespace CyroRex.Math
         {
         }
 
-        public decimal Amount { get; }
+        [DataMember]
+        public decimal Amount { get; private set; }
 
-        public string CurrencyLabel { get; }
+        [DataMember]
+        public string CurrencyLabel { get; private set; }
 
         public static Money Create(string currencyLabel) => new Money(currencyLabel);
 

@@ -1,8 +1,10 @@
 // Stand-in for the maker's CyroRex.Math.MoneyInfo: an amount as it was paid, in its own currency, and its value in the domestic currency.
 using System;
+using System.Runtime.Serialization;
 
 namespace CyroRex.Math
 {
+    [DataContract]
     public struct MoneyInfo : IEquatable<MoneyInfo>
     {
         /// <summary>
@@ -20,9 +22,11 @@ namespace CyroRex.Math
         {
         }
 
-        public decimal Amount { get; }
+        [DataMember]
+        public decimal Amount { get; private set; }
 
-        public string CurrencyLabel { get; }
+        [DataMember]
+        public string CurrencyLabel { get; private set; }
 
         public static MoneyInfo Create(Money money) => new MoneyInfo(money);
 

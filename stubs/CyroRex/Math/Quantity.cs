@@ -1,10 +1,12 @@
 // Stand-in for the maker's CyroRex.Math.Quantity: an amount in one unit (pieces, kilograms...), with the arithmetic and comparison the parts use.
 using System;
 using System.Globalization;
+using System.Runtime.Serialization;
 using CyroRex.Math.Internal;
 
 namespace CyroRex.Math
 {
+    [DataContract]
     public struct Quantity : IEquatable<Quantity>, IComparable<Quantity>
     {
         public Quantity(decimal amount, string unit)
@@ -13,9 +15,11 @@ namespace CyroRex.Math
             Unit = unit;
         }
 
-        public decimal Amount { get; }
+        [DataMember]
+        public decimal Amount { get; private set; }
 
-        public string Unit { get; }
+        [DataMember]
+        public string Unit { get; private set; }
 
         /// <summary>A zero quantity in the given unit.</summary>
         public static Quantity Create(string unit) => new Quantity(decimal.Zero, unit);

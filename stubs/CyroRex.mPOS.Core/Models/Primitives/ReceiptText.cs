@@ -1,10 +1,12 @@
 // Stand-in for the product's CyroRex.mPOS.Core.Models.Primitives.ReceiptText: a text printed on a receipt.
 using System;
+using Newtonsoft.Json;
 
 namespace CyroRex.mPOS.Core.Models.Primitives
 {
     public struct ReceiptText : IEquatable<ReceiptText>
     {
+        [JsonConstructor]
         public ReceiptText(string value)
         {
             Value = value;

@@ -42,5 +42,12 @@ namespace CyroRex.Math.Extensions
             var zero = Money.Create(domesticCurrencyLabel);
             return Sum(source, i => selector(i).ToDomesticMoney()) is Money sum ? zero + sum : zero;
         }
+
+        /// <summary>The sum of the selected amounts; zero in the given currency for an empty sequence.</summary>
+        public static Money SumOrDefault<T>(this IEnumerable<T> source, Func<T, Money> selector, string currencyLabel)
+        {
+            var zero = Money.Create(currencyLabel);
+            return Sum(source, selector) is Money sum ? zero + sum : zero;
+        }
     }
 }

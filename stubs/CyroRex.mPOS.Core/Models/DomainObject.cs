@@ -1,0 +1,19 @@
+// Stand-in for the product's CyroRex.mPOS.Core.Models.DomainObject and DomainObjectList<T>: the observable objects and lists the model and its views are built of.
+using System.Collections.ObjectModel;
+using System.ComponentModel;
+using CyroRex.Data.DomainModel;
+
+namespace CyroRex.mPOS.Core.Models
+{
+    public abstract class DomainObject : NotificationObject
+    {
+    }
+
+    public class DomainObjectList<T> : ObservableCollection<T>
+    {
+        protected void RaisePropertyChanged(string propertyName)
+        {
+            OnPropertyChanged(new PropertyChangedEventArgs(propertyName));
+        }
+    }
+}
