@@ -33,7 +33,10 @@ namespace Prism.Regions
 
     public class RegionNavigationJournal : IRegionNavigationJournal
     {
-        private bool isNavigatingInternal;
+        /// <summary>
+        /// The steps back of the navigation the journal itself started, until it is recorded.
+        /// </summary>
+        private int pendingStepsBack;
 
         /// <summary>
         /// The entries before the current one, the latest on top.
@@ -58,8 +61,9 @@ namespace Prism.Regions
         }
 
         /// <summary>
-        /// Navigates to the entry that many steps back; once there, the current entry and those
-        /// passed over move to the forward stack. A failed or refused navigation changes nothing.
+        /// Navigates to the entry that many steps back. When the navigation gets there, the
+        /// current entry and those passed over move to the forward stack; a failed or refused
+        /// navigation changes nothing.
         /// </summary>
         protected void GoBack(int steps)
         {
@@ -67,28 +71,27 @@ namespace Prism.Regions
                 throw new ArgumentOutOfRangeException(nameof(steps));
 
             var target = BackStack.ToArray()[steps - 1];
-            isNavigatingInternal = true;
-            NavigationTarget.RequestNavigate(target.Uri, result =>
-            {
-                isNavigatingInternal = false;
-                if (result.Result != true)
-                    return;
+            pendingStepsBack = steps;
+            NavigationTarget.RequestNavigate(target.Uri, result => pendingStepsBack = 0, target.Parameters);
+        }
 
-                for (var i = 0; i < steps; i++)
+        /// <summary>
+        /// The navigation the journal itself started moves along the journal instead of adding
+        /// an entry.
+        /// </summary>
+        public virtual void RecordNavigation(IRegionNavigationJournalEntry entry)
+        {
+            if (pendingStepsBack > 0)
+            {
+                for (var i = 0; i < pendingStepsBack; i++)
                 {
                     ForwardStack.Push(CurrentEntry);
                     CurrentEntry = BackStack.Pop();
                 }
-            }, target.Parameters);
-        }
 
-        /// <summary>
-        /// A navigation that the journal itself started is not recorded again.
-        /// </summary>
-        public virtual void RecordNavigation(IRegionNavigationJournalEntry entry)
-        {
-            if (isNavigatingInternal)
+                pendingStepsBack = 0;
                 return;
+            }
 
             if (CurrentEntry != null)
                 BackStack.Push(CurrentEntry);
