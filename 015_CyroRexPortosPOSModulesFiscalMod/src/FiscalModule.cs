@@ -1,4 +1,5 @@
-using Microsoft.Practices.Unity;
+using Unity;
+using Unity.Lifetime;
 using CyroRex.Portos.POS.Infrastructure.Models;
 using CyroRex.Portos.POS.Infrastructure.Services;
 using CyroRex.Portos.POS.Modules.FiscalModule.Resources;

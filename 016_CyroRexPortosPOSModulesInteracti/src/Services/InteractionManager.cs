@@ -10,7 +10,7 @@ using System.Threading.Tasks;
 using System.Windows;
 using CommonHelpers = CyroRex.Portos.POS.Common.Helpers;
 using MessageBoxResult = CyroRex.Portos.POS.Infrastructure.Services.MessageBoxResult;
-using ServiceLocator = Microsoft.Practices.ServiceLocation.ServiceLocator;
+using ServiceLocator = CommonServiceLocator.ServiceLocator;
 
 namespace CyroRex.Portos.POS.Modules.InteractionModule.Services
 {
