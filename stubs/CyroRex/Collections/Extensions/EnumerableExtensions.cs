@@ -1,5 +1,6 @@
 // Stand-in for the maker's CyroRex.Collections.Extensions sequence helpers.
 using System;
+using System.Collections;
 using System.Collections.Generic;
 using System.Collections.ObjectModel;
 using System.Linq;
@@ -26,6 +27,17 @@ namespace CyroRex.Collections.Extensions
         public static void ForEach<T>(this IEnumerable<T> self, Action<T> action)
         {
             foreach (var item in self)
+            {
+                action(item);
+            }
+        }
+
+        /// <summary>
+        /// Runs the action for each item of an untyped sequence, each cast to T.
+        /// </summary>
+        public static void ForEach<T>(this IEnumerable self, Action<T> action)
+        {
+            foreach (T item in self)
             {
                 action(item);
             }
