@@ -174,6 +174,10 @@ namespace Prism.Regions
             var adapter = ServiceLocator.Current.GetInstance<RegionAdapterMappings>().GetMapping(target.GetType());
             var region = adapter.Initialize(target, RegionManager.GetRegionName(target));
             target.SetValue(RegionProperty, region);
+
+            // A view made anew (a transient view) brings its region again; the newer one replaces
+            // the region of the view it follows.
+            regionManager.Regions.Remove(region.Name);
             regionManager.Regions.Add(region);
             return true;
         }
