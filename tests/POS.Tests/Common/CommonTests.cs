@@ -100,6 +100,19 @@ namespace POS.Tests.Common
         }
     }
 
+    public class PluralizeTests
+    {
+        [Theory]
+        [InlineData(1, "1 deň")]
+        [InlineData(4, "4 dni")]
+        [InlineData(5, "5 dní")]
+        [InlineData(0, "0 dní")]
+        public void Picks_the_Slovak_form_for_the_count(int count, string expected)
+        {
+            Assert.Equal(expected, count.Pluralize("{0} deň", "{0} dni", "{0} dní"));
+        }
+    }
+
     public class RegionNavigationJournalExTests
     {
         private sealed class NavigationTarget : INavigateAsync
