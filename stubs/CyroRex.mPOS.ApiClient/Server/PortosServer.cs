@@ -175,7 +175,7 @@ namespace CyroRex.mPOS.ApiClient.Server
         private JObject FindRow(string resourceName, string key)
         {
             var naturalKey = Resources[resourceName].NaturalKey;
-            return tables[resourceName].FirstOrDefault(r => (string)r["Id"] == key || r[naturalKey]?.ToString() == key);
+            return key == null ? null : tables[resourceName].FirstOrDefault(r => (string)r["Id"] == key || r[naturalKey]?.ToString() == key);
         }
 
         private Session RequireSession(string accessToken)
