@@ -48,7 +48,13 @@ namespace CyroRex.mPOS.ApiClient.Server
         {
             foreach (var name in Resources.Keys)
             {
-                var rows = ((JArray)seed[name] ?? new JArray()).Cast<JObject>().ToList();
+                // Each row takes the shape of its DTO, keeping what only the server reads (a user's PIN).
+                var rows = ((JArray)seed[name] ?? new JArray()).Cast<JObject>().Select(r =>
+                {
+                    var row = JObject.FromObject(r.ToObject(Resources[name].DtoType));
+                    row.Merge(r, new JsonMergeSettings { MergeArrayHandling = MergeArrayHandling.Replace });
+                    return row;
+                }).ToList();
                 foreach (var row in rows.Where(r => IsEmpty(r["Id"])))
                     row["Id"] = IsEmpty(row[Resources[name].NaturalKey]) ? NewId() : row[Resources[name].NaturalKey].ToString();
                 tables[name] = rows;
