@@ -37,6 +37,7 @@ namespace CyroRex.mPOS.Core.DTOs
         public Money UnitPriceBrutto { get; set; }
         public decimal DiscountRate { get; set; }
         public string Comment { get; set; }
+        public TicketItemIncomeType IncomeType { get; set; }
     }
 
     public class TicketPaymentDto
@@ -96,6 +97,7 @@ namespace CyroRex.mPOS.Core.DTOs
         public bool IsPriceFixed { get; set; }
         public bool IsSplittable { get; set; }
         public List<string> OrderEndpointNames { get; set; } = new List<string>();
+        public PluPackaging Packaging { get; set; }
     }
 
     public class ArticleCategoryDto : Dto<ArticleCategoryDto, ArticleCategory>
@@ -206,7 +208,7 @@ namespace CyroRex.mPOS.Core.DTOs
     {
         public string Id { get; set; }
         public long Version { get; set; }
-        public int Number { get; set; }
+        public uint Number { get; set; }
         public string FiscalName { get; set; }
         public DateTime OpenDate { get; set; }
         public bool IsClosed { get; set; }

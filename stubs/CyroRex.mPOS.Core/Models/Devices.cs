@@ -55,6 +55,15 @@ namespace CyroRex.mPOS.Core.Models
         bool SecretCustomersCardId { get; }
 
         bool NoticeOnNegativeSale { get; }
+
+        bool CustomerMode { get; }
+
+        bool VisibleQuantities { get; }
+
+        bool PreferCodes { get; }
+
+        /// <summary>How the product list is sorted: "Name", or by code.</summary>
+        string SortPlusBy { get; }
     }
 
     public class CashRegisterReadOnlyDeviceSettings : ICashRegisterDeviceSettings
@@ -78,6 +87,14 @@ namespace CyroRex.mPOS.Core.Models
         public bool SecretCustomersCardId { get; set; }
 
         public bool NoticeOnNegativeSale { get; set; }
+
+        public bool CustomerMode { get; set; }
+
+        public bool VisibleQuantities { get; set; }
+
+        public bool PreferCodes { get; set; }
+
+        public string SortPlusBy { get; set; }
     }
 
     /// <summary>A device's preferences by name, as the server keeps them; read only.</summary>

@@ -30,15 +30,6 @@ namespace CyroRex.mPOS.Core.Models
         Refund,
     }
 
-    public enum TicketItemActionHint
-    {
-        None,
-        Quantity,
-        Price,
-        DiscountRate,
-        Comment,
-    }
-
     public enum TicketsUpdateAction
     {
         Update,

@@ -46,6 +46,17 @@ namespace CyroRex.mPOS.Core.Models
         public bool IsSplittable { get; set; }
 
         public OrderEndpointNames OrderEndpointNames { get; set; } = new OrderEndpointNames();
+
+        /// <summary>The package sold with the product (a box, a bottle deposit); null when none.</summary>
+        public PluPackaging Packaging { get; set; }
+    }
+
+    public class PluPackaging
+    {
+        /// <summary>Whether selling the product adds a line of the package product too.</summary>
+        public bool UsePackagePluOnSale { get; set; }
+
+        public PluId? PackagePluId { get; set; }
     }
 
     public class PluPurchaseType

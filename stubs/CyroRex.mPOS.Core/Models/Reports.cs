@@ -8,7 +8,8 @@ namespace CyroRex.mPOS.Core.Models
 {
     public class DailySalesReport : ModelBase<DailySalesReport>
     {
-        public int Number { get; set; }
+        /// <summary>The report's number at its fiscal printer, given when the day is closed.</summary>
+        public uint Number { get; set; }
 
         public string FiscalName { get; set; }
 

@@ -115,7 +115,7 @@ namespace CyroRex.mPOS.Core.Models
         public Money DiscountAmount => TotalAmountBrutto - TotalAmountNetto;
 
         [JsonIgnore]
-        public int DiscountedItemsCount => Items.Count(i => i.GetDiscountRate(DiscountRate) != decimal.Zero);
+        public uint DiscountedItemsCount => (uint)Items.Count(i => i.GetDiscountRate(DiscountRate) != decimal.Zero);
 
         /// <summary>All payments in the ticket's currency; change given back is a negative payment.</summary>
         [JsonIgnore]

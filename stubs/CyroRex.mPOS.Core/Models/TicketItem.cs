@@ -76,9 +76,8 @@ namespace CyroRex.mPOS.Core.Models
         [JsonIgnore]
         public bool HasDiscount => DiscountRate != decimal.Zero;
 
-        /// <summary>A line with a negative quantity gives money back.</summary>
-        [JsonIgnore]
-        public TicketItemIncomeType IncomeType => Quantity.Amount < decimal.Zero ? TicketItemIncomeType.Refund : TicketItemIncomeType.Sale;
+        /// <summary>What kind of income the line is, as the server records it.</summary>
+        public TicketItemIncomeType IncomeType { get; set; }
 
         /// <summary>A line needs a product, a unit and a price.</summary>
         [JsonIgnore]

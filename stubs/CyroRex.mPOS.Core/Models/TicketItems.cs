@@ -1,11 +1,10 @@
 // Stand-in for the product's CyroRex.mPOS.Core.Models.TicketItems and TicketPayments: the observable lists of a ticket's lines and payments.
 using System.Collections.Generic;
-using System.Collections.ObjectModel;
 using System.Linq;
 
 namespace CyroRex.mPOS.Core.Models
 {
-    public class TicketItems : ObservableCollection<TicketItem>
+    public class TicketItems : DomainObjectList<TicketItem>
     {
         public TicketItems()
         {
@@ -17,7 +16,7 @@ namespace CyroRex.mPOS.Core.Models
         }
     }
 
-    public class TicketPayments : ObservableCollection<TicketPayment>
+    public class TicketPayments : DomainObjectList<TicketPayment>
     {
         public TicketPayments()
         {

@@ -30,6 +30,10 @@ namespace CyroRex.Math
 
         public static Quantity operator -(Quantity a) => new Quantity(-a.Amount, a.Unit);
 
+        public static Quantity operator +(Quantity a, decimal amount) => new Quantity(a.Amount + amount, a.Unit);
+
+        public static Quantity operator -(Quantity a, decimal amount) => new Quantity(a.Amount - amount, a.Unit);
+
         public static Quantity operator *(Quantity a, decimal factor) => new Quantity(a.Amount * factor, a.Unit);
 
         public static bool operator ==(Quantity a, Quantity b) => a.Equals(b);
