@@ -1,6 +1,5 @@
 // Stand-in for the Portos API client's sign-in and licence calls, answered by the in-memory server.
 using System;
-using System.Net.Http;
 using System.Threading;
 using System.Threading.Tasks;
 using CyroRex.mPOS.Core.DTOs;
@@ -24,7 +23,7 @@ namespace CyroRex.mPOS.ApiClient
                 throw new ArgumentNullException(nameof(credentials));
 
             var payload = credentials.ToDto();
-            var result = await api.Send(HttpMethod.Post, "auth/signin", payload, s => s.SignIn(payload), cancellationToken).ConfigureAwait(false);
+            var result = await api.Send("POST", "auth/signin", payload, s => s.SignIn(payload), cancellationToken).ConfigureAwait(false);
             if (result != null)
                 api.AccessToken = result.TokenId;
             return result;
@@ -35,7 +34,7 @@ namespace CyroRex.mPOS.ApiClient
         {
             if (api.AccessToken == accessToken)
                 api.AccessToken = null;
-            await api.Send(HttpMethod.Post, "auth/signout", null, s => s.SignOut(accessToken), cancellationToken).ConfigureAwait(false);
+            await api.Send("POST", "auth/signout", null, s => s.SignOut(accessToken), cancellationToken).ConfigureAwait(false);
         }
     }
 
@@ -48,7 +47,7 @@ namespace CyroRex.mPOS.ApiClient
         /// <summary>The product licence. The server issues none: the call is always refused as expired.</summary>
         public Task<ProductLicenceDto> Get(CancellationToken cancellationToken)
         {
-            return api.Send<ProductLicenceDto>(HttpMethod.Get, "licence", null, s => throw s.LicenceExpired(), cancellationToken);
+            return api.Send<ProductLicenceDto>("GET", "licence", null, s => throw s.LicenceExpired(), cancellationToken);
         }
     }
 }

@@ -1,5 +1,4 @@
 // Stand-in for the Portos API client's fiscal printer calls: the in-memory server keeps the daily sales reports and records the print jobs and drawer openings it sends to the printers.
-using System.Net.Http;
 using System.Threading;
 using System.Threading.Tasks;
 using CyroRex.mPOS.Core.DTOs;
@@ -26,13 +25,13 @@ namespace CyroRex.mPOS.ApiClient
         /// <summary>Adds the transfer to the printer's open daily sales report and gives the report back.</summary>
         public Task<DailySalesReportDto> CreateCashTransfer(string fiscalName, CashTransfer cashTransfer, CancellationToken cancellationToken)
         {
-            return Api.Send(HttpMethod.Post, endpoint.Path(fiscalName) + "/cashTransfers", cashTransfer, s => s.TransferCash<DailySalesReportDto>(Api.AccessToken, fiscalName, cashTransfer), cancellationToken);
+            return Api.Send("POST", endpoint.Path(fiscalName) + "/cashTransfers", cashTransfer, s => s.TransferCash<DailySalesReportDto>(Api.AccessToken, fiscalName, cashTransfer), cancellationToken);
         }
 
         /// <summary>The daily closing: ends and numbers the printer's open daily sales report and gives it back.</summary>
         public Task<DailySalesReportDto> DoDailySalesReport(string fiscalName, CancellationToken cancellationToken)
         {
-            return Api.Send(HttpMethod.Post, endpoint.Path(fiscalName) + "/dailySalesReport", null, s => s.CloseDay<DailySalesReportDto>(Api.AccessToken, fiscalName), cancellationToken);
+            return Api.Send("POST", endpoint.Path(fiscalName) + "/dailySalesReport", null, s => s.CloseDay<DailySalesReportDto>(Api.AccessToken, fiscalName), cancellationToken);
         }
 
         public Task PrintRecordCopy(string fiscalName, RecordCopyContext context, CancellationToken cancellationToken) => Command(fiscalName, "PrintRecordCopy", context, cancellationToken);
@@ -54,7 +53,7 @@ namespace CyroRex.mPOS.ApiClient
         /// <summary>Sends the command to the printer behind the server; it is recorded there and succeeds, nothing is printed.</summary>
         private Task Command(string fiscalName, string command, object context, CancellationToken cancellationToken)
         {
-            return Api.Send(HttpMethod.Post, endpoint.Path(fiscalName) + "/" + command, context, s => s.CommandFiscal(Api.AccessToken, fiscalName, command, context), cancellationToken);
+            return Api.Send("POST", endpoint.Path(fiscalName) + "/" + command, context, s => s.CommandFiscal(Api.AccessToken, fiscalName, command, context), cancellationToken);
         }
     }
 }

@@ -1,6 +1,5 @@
 // Stand-in for the Portos API client's order calls: the in-memory server keeps the orders of the tickets and records what it sends to the order endpoints.
 using System.Collections.Generic;
-using System.Net.Http;
 using System.Threading;
 using System.Threading.Tasks;
 using CyroRex.mPOS.Core.DTOs;
@@ -23,12 +22,12 @@ namespace CyroRex.mPOS.ApiClient
         /// <summary>Sends the waiting orders the context names to their endpoints and gives them back processed.</summary>
         public async Task<IEnumerable<OrderDto>> Process(ProcessOrdersContext context, CancellationToken cancellationToken)
         {
-            return await Api.Send(HttpMethod.Post, "orders/process", context, s => s.ProcessOrders<OrderDto>(Api.AccessToken, context), cancellationToken).ConfigureAwait(false);
+            return await Api.Send("POST", "orders/process", context, s => s.ProcessOrders<OrderDto>(Api.AccessToken, context), cancellationToken).ConfigureAwait(false);
         }
 
         public Task<OrderDto> SetStatus(string orderId, OrderStatusContext context, CancellationToken cancellationToken)
         {
-            return Api.Send(HttpMethod.Put, endpoint.Path(orderId) + "/status", context, s => s.SetOrderStatus<OrderDto>(Api.AccessToken, orderId, context), cancellationToken);
+            return Api.Send("PUT", endpoint.Path(orderId) + "/status", context, s => s.SetOrderStatus<OrderDto>(Api.AccessToken, orderId, context), cancellationToken);
         }
     }
 }

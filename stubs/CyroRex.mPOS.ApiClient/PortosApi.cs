@@ -3,7 +3,6 @@ using System;
 using System.Collections.Generic;
 using System.Linq;
 using System.Net;
-using System.Net.Http;
 using System.Threading;
 using System.Threading.Tasks;
 using CyroRex.mPOS.ApiClient.Exceptions;
@@ -42,12 +41,12 @@ namespace CyroRex.mPOS.ApiClient
         /// <summary>The access token of the session this client signed in; null when signed out.</summary>
         internal string AccessToken { get; set; }
 
-        internal Task Send(HttpMethod method, string path, object payload, Action<PortosServer> serve, CancellationToken cancellationToken)
+        internal Task Send(string method, string path, object payload, Action<PortosServer> serve, CancellationToken cancellationToken)
         {
             return Send<object>(method, path, payload, s => { serve(s); return null; }, cancellationToken);
         }
 
-        internal Task<T> Send<T>(HttpMethod method, string path, object payload, Func<PortosServer, T> serve, CancellationToken cancellationToken)
+        internal Task<T> Send<T>(string method, string path, object payload, Func<PortosServer, T> serve, CancellationToken cancellationToken)
         {
             cancellationToken.ThrowIfCancellationRequested();
 
@@ -60,11 +59,11 @@ namespace CyroRex.mPOS.ApiClient
             try
             {
                 result = serve(Server);
-                response = ApiResponse.Create(request, HttpStatusCode.OK, null);
+                response = new ApiResponse(new ApiResponseMessage(HttpStatusCode.OK, "OK"), null);
             }
             catch (ServerError e)
             {
-                response = ApiResponse.Create(request, e.StatusCode, new ApiError(e.Code, e.Message));
+                response = new ApiResponse(new ApiResponseMessage(e.StatusCode, e.Message), new ApiError(e.Code, e.Message));
             }
 
             var context = new ResponseInterceptorContext(this, request, response,

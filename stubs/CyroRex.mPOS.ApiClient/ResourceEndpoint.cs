@@ -1,7 +1,6 @@
 // Stand-in for the Portos API client's resource calls: list, get, create, update and delete one kind of resource on the in-memory server.
 using System;
 using System.Linq;
-using System.Net.Http;
 using System.Threading;
 using System.Threading.Tasks;
 using CyroRex.mPOS.Core.DTOs;
@@ -37,7 +36,7 @@ namespace CyroRex.mPOS.ApiClient
         {
             var parameters = query == null ? string.Empty : QueryHelper.ToQueryString(query, new QueryOptionsStringSerializationOptions());
             var path = parameters.Length == 0 ? ResourceName : ResourceName + "?" + parameters;
-            return Api.Send(HttpMethod.Get, path, null, s =>
+            return Api.Send("GET", path, null, s =>
             {
                 var items = s.Query<TDto>(ResourceName, d => filter == null || filter(d.ToModel()));
                 return new QueryResultDto<TDto> { Items = items.ToList(), TotalCount = items.Length };
@@ -47,14 +46,14 @@ namespace CyroRex.mPOS.ApiClient
         /// <summary>The resource found by its Id or natural key; null when there is none.</summary>
         public Task<TDto> Get(string key, CancellationToken cancellationToken)
         {
-            return Api.Send(HttpMethod.Get, Path(key), null, s => s.Find<TDto>(ResourceName, key), cancellationToken);
+            return Api.Send("GET", Path(key), null, s => s.Find<TDto>(ResourceName, key), cancellationToken);
         }
 
         public Task<TDto> Create(TDto dto, CancellationToken cancellationToken)
         {
             if (dto == null)
                 throw new ArgumentNullException(nameof(dto));
-            return Api.Send(HttpMethod.Post, ResourceName, dto, s => s.Save<TDto>(Api.AccessToken, ResourceName, null, dto), cancellationToken);
+            return Api.Send("POST", ResourceName, dto, s => s.Save<TDto>(Api.AccessToken, ResourceName, null, dto), cancellationToken);
         }
 
         /// <summary>Stores the resource under the key, creating it when the server has none; a null key takes the resource's own.</summary>
@@ -62,13 +61,13 @@ namespace CyroRex.mPOS.ApiClient
         {
             if (dto == null)
                 throw new ArgumentNullException(nameof(dto));
-            return Api.Send(HttpMethod.Put, Path(key), dto, s => s.Save<TDto>(Api.AccessToken, ResourceName, key, dto), cancellationToken);
+            return Api.Send("PUT", Path(key), dto, s => s.Save<TDto>(Api.AccessToken, ResourceName, key, dto), cancellationToken);
         }
 
         /// <summary>Removes the resource and gives it back; null when there is none.</summary>
         public Task<TDto> Delete(string key, CancellationToken cancellationToken)
         {
-            return Api.Send(HttpMethod.Delete, Path(key), null, s => s.Remove<TDto>(Api.AccessToken, ResourceName, key), cancellationToken);
+            return Api.Send("DELETE", Path(key), null, s => s.Remove<TDto>(Api.AccessToken, ResourceName, key), cancellationToken);
         }
 
         public string Path(string key) => ResourceName + "/" + Uri.EscapeDataString(key ?? string.Empty);

@@ -1,19 +1,19 @@
 // Stand-in for the Portos API client's request model: what one call asks of the server.
 using System;
-using System.Net.Http;
 
 namespace CyroRex.mPOS.ApiClient.Models
 {
     public class ApiRequest
     {
-        public ApiRequest(HttpMethod method, Uri requestUri, object payload)
+        public ApiRequest(string method, Uri requestUri, object payload)
         {
             Method = method;
             RequestUri = requestUri;
             Payload = payload;
         }
 
-        public HttpMethod Method { get; }
+        /// <summary>The HTTP method: GET, POST, PUT or DELETE.</summary>
+        public string Method { get; }
 
         public Uri RequestUri { get; }
 
