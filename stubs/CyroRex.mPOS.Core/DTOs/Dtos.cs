@@ -10,7 +10,6 @@ namespace CyroRex.mPOS.Core.DTOs
     {
         public string Id { get; set; }
         public long Version { get; set; }
-        public int? Number { get; set; }
         public string Name { get; set; }
         public DateTime OpenDate { get; set; }
         public string OriginDeviceName { get; set; }
@@ -25,8 +24,6 @@ namespace CyroRex.mPOS.Core.DTOs
         public Money RoundingAmount { get; set; }
         public bool IsClosed { get; set; }
         public TicketCloseInfo CloseInfo { get; set; }
-        public string DailySalesReportId { get; set; }
-        public string FiscalName { get; set; }
     }
 
     public class TicketItemDto : Dto<TicketItemDto, TicketItem>

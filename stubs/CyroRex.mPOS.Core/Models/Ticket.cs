@@ -24,9 +24,6 @@ namespace CyroRex.mPOS.Core.Models
 
         public long Version { get; set; }
 
-        /// <summary>The number the server gives a closed ticket within its daily sales report.</summary>
-        public int? Number { get; set; }
-
         public string Name
         {
             get => name;
@@ -95,10 +92,6 @@ namespace CyroRex.mPOS.Core.Models
 
         /// <summary>Who, where and when closed the ticket; null while it is open.</summary>
         public TicketCloseInfo CloseInfo { get; set; }
-
-        public string DailySalesReportId { get; set; }
-
-        public string FiscalName { get; set; }
 
         /// <summary>The items' prices before any discount.</summary>
         [JsonIgnore]

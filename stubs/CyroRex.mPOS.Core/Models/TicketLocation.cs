@@ -29,6 +29,7 @@ namespace CyroRex.mPOS.Core.Models
         public static bool operator !=(TicketLocation a, TicketLocation b) => !a.Equals(b);
     }
 
+    /// <summary>How a ticket was closed: when, where, by whom, on which fiscal printer and under which numbers.</summary>
     public class TicketCloseInfo
     {
         public DateTime CloseDate { get; set; }
@@ -38,5 +39,12 @@ namespace CyroRex.mPOS.Core.Models
         public string UserName { get; set; }
 
         public string FiscalName { get; set; }
+
+        /// <summary>The receipt's number within its daily sales report.</summary>
+        public uint Number { get; set; }
+
+        public uint DailySalesReportNumber { get; set; }
+
+        public string DailySalesReportId { get; set; }
     }
 }
