@@ -46,14 +46,18 @@ namespace CyroRex.Portos.Notifications.Client
             if (!TryChangeState(ConnectionState.Disconnected, ConnectionState.Connecting))
                 return;
 
-            var provider = options.Transport.Default.AccessTokenProvider;
-            var accessToken = provider == null ? null : await provider().ConfigureAwait(false);
-            if (!server.Connect(this, accessToken))
+            try
+            {
+                var provider = options.Transport.Default.AccessTokenProvider;
+                var accessToken = provider == null ? null : await provider().ConfigureAwait(false);
+                if (!server.Connect(this, accessToken))
+                    throw new UnauthorizedAccessException("The notification server refused the access token.");
+            }
+            catch (Exception e)
             {
                 TryChangeState(ConnectionState.Connecting, ConnectionState.Disconnected);
-                var error = new UnauthorizedAccessException("The notification server refused the access token.");
-                Error?.Invoke(error);
-                throw error;
+                Error?.Invoke(e);
+                throw;
             }
             TryChangeState(ConnectionState.Connecting, ConnectionState.Connected);
         }
