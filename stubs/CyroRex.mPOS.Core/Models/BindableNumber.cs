@@ -25,7 +25,6 @@ namespace CyroRex.mPOS.Core.Models
                     return;
                 if (TryParse(value, out var number))
                     SetNumericValue(number, updateText: false);
-                RaisePropertyChanged(nameof(IsValid));
             }
         }
 

@@ -1,12 +1,10 @@
 // Stand-in for the product's CyroRex.mPOS.Core.Models.Primitives.ReceiptText: a text printed on a receipt.
 using System;
-using Newtonsoft.Json;
 
 namespace CyroRex.mPOS.Core.Models.Primitives
 {
-    public struct ReceiptText : IEquatable<ReceiptText>
+    public sealed class ReceiptText : IEquatable<ReceiptText>
     {
-        [JsonConstructor]
         public ReceiptText(string value)
         {
             Value = value;
@@ -14,13 +12,14 @@ namespace CyroRex.mPOS.Core.Models.Primitives
 
         public string Value { get; }
 
-        public static explicit operator ReceiptText(string value) => new ReceiptText(value);
+        /// <summary>No text gives no receipt text.</summary>
+        public static explicit operator ReceiptText(string value) => value == null ? null : new ReceiptText(value);
 
-        public static explicit operator string(ReceiptText text) => text.Value;
+        public static explicit operator string(ReceiptText text) => text?.Value;
 
-        public bool Equals(ReceiptText other) => Value == other.Value;
+        public bool Equals(ReceiptText other) => other != null && Value == other.Value;
 
-        public override bool Equals(object obj) => obj is ReceiptText other && Equals(other);
+        public override bool Equals(object obj) => Equals(obj as ReceiptText);
 
         public override int GetHashCode() => (Value ?? string.Empty).GetHashCode();
 
