@@ -39,6 +39,10 @@ namespace CyroRex.Math
 
         public static Money operator -(Money a) => new Money(-a.Amount, a.CurrencyLabel);
 
+        public static Money operator +(Money a, decimal amount) => new Money(a.Amount + amount, a.CurrencyLabel);
+
+        public static Money operator -(Money a, decimal amount) => new Money(a.Amount - amount, a.CurrencyLabel);
+
         public static Money operator *(Money a, decimal factor) => new Money(a.Amount * factor, a.CurrencyLabel);
 
         public static Money operator *(decimal factor, Money a) => new Money(a.Amount * factor, a.CurrencyLabel);
