@@ -11,12 +11,12 @@ namespace CyroRex.mPOS.ApiClient.Server
     internal sealed partial class PortosServer
     {
         /// <summary>What only the server sets on a ticket: its closing.</summary>
-        private static readonly string[] TicketCloseFields = { "IsClosed", "CloseInfo", "Number", "DailySalesReportId", "FiscalName" };
+        private static readonly string[] TicketCloseFields = { "IsClosed", "CloseInfo" };
 
         /// <summary>
-        /// Stores the tickets, all or none: a ticket with a key must exist and be open. The
-        /// closing fields stay as the server has them. Each order endpoint the items name gets an
-        /// order of the ticket, once.
+        /// Stores the tickets, all or none: one without a key as a new ticket, one with a key over
+        /// the ticket the server has, which must be open. The closing fields stay as the server
+        /// has them. Each order endpoint the items name gets an order of the ticket, once.
         /// </summary>
         public T[] SaveTickets<T>(string accessToken, IReadOnlyList<KeyValuePair<string, object>> tickets)
         {
@@ -25,8 +25,9 @@ namespace CyroRex.mPOS.ApiClient.Server
                 var rows = tickets.Select(t =>
                 {
                     var row = JObject.FromObject(t.Value);
-                    var key = t.Key ?? (string)row["Id"];
+                    var key = t.Key;
                     var old = key == null ? null : FindRow("tickets", key) ?? throw ServerError.NotFound("ticket", key);
+                    row["Id"] = key;
                     if (old != null && (bool)old["IsClosed"])
                         throw ServerError.Conflict($"The ticket '{key}' is closed.");
                     foreach (var field in TicketCloseFields)
@@ -55,7 +56,7 @@ namespace CyroRex.mPOS.ApiClient.Server
 
         /// <summary>
         /// Closes a paid open ticket on an active fiscal printer: it goes into the printer's open
-        /// daily sales report (opened if there is none) under the next number, and its receipt is
+        /// daily sales report (opened if there is none) under the next receipt number, and its receipt is
         /// sent to the printer.
         /// </summary>
         public T CloseTicket<T>(string accessToken, string ticketId, TicketCloseContext context)
@@ -73,16 +74,23 @@ namespace CyroRex.mPOS.ApiClient.Server
 
                 var report = OpenReport(session, changes, fiscalName);
                 var reportId = (string)report["Id"];
+                var closeInfo = new TicketCloseInfo
+                {
+                    CloseDate = DateTime.UtcNow,
+                    DeviceName = session.DeviceName,
+                    UserName = session.UserName,
+                    FiscalName = fiscalName,
+                    Number = (uint)tables["tickets"].Count(t => t["CloseInfo"] is JObject info && (string)info["DailySalesReportId"] == reportId) + 1,
+                    DailySalesReportNumber = NextReportNumber(fiscalName),
+                    DailySalesReportId = reportId,
+                };
                 row = (JObject)row.DeepClone();
                 row["IsClosed"] = true;
-                row["Number"] = tables["tickets"].Count(t => (string)t["DailySalesReportId"] == reportId) + 1;
-                row["DailySalesReportId"] = reportId;
-                row["FiscalName"] = fiscalName;
-                row["CloseInfo"] = JObject.FromObject(new TicketCloseInfo { CloseDate = DateTime.UtcNow, DeviceName = session.DeviceName, UserName = session.UserName, FiscalName = fiscalName });
+                row["CloseInfo"] = JObject.FromObject(closeInfo);
                 if (context.Employee != null)
                     row["Employee"] = JObject.FromObject(context.Employee);
 
-                Record(fiscalName, "PrintTicket", new { TicketId = ticketId, Number = (int)row["Number"], FormOptions = context.Fiscal.Ticket?.FormOptions });
+                Record(fiscalName, "PrintTicket", new { TicketId = ticketId, closeInfo.Number, FormOptions = context.Fiscal.Ticket?.FormOptions });
                 return Store(session, changes, "tickets", ticketId, row).ToObject<T>();
             });
         }
@@ -94,7 +102,7 @@ namespace CyroRex.mPOS.ApiClient.Server
             {
                 RequireFiscal(fiscalName);
                 var report = (JObject)OpenReport(session, changes, fiscalName).DeepClone();
-                var number = tables["dailySalesReports"].Where(r => (string)r["FiscalName"] == fiscalName && (bool)r["IsClosed"]).Select(r => (int)r["Number"]).DefaultIfEmpty().Max() + 1;
+                var number = NextReportNumber(fiscalName);
                 report["IsClosed"] = true;
                 report["Number"] = number;
                 report["FiscalInfo"] = JObject.FromObject(new DailySalesReportFiscalInfo { CloseDate = DateTime.UtcNow });
@@ -197,6 +205,12 @@ namespace CyroRex.mPOS.ApiClient.Server
                 return report;
             var opened = new DailySalesReport { FiscalName = fiscalName, OpenDate = DateTime.UtcNow };
             return Store(session, changes, "dailySalesReports", null, JObject.FromObject(opened));
+        }
+
+        /// <summary>The number the printer's open daily sales report gets when the day is closed: the one after its last.</summary>
+        private uint NextReportNumber(string fiscalName)
+        {
+            return tables["dailySalesReports"].Where(r => (string)r["FiscalName"] == fiscalName && (bool)r["IsClosed"]).Select(r => (uint)r["Number"]).DefaultIfEmpty().Max() + 1;
         }
 
         private void RequireFiscal(string fiscalName)

@@ -193,7 +193,7 @@ namespace CyroRex.mPOS.ApiClient.Server
 
         private string NewId() => (++lastId).ToString("x8");
 
-        private static bool IsEmpty(JToken token) => token == null || token.Type == JTokenType.Null || token.Type == JTokenType.String && (string)token == string.Empty;
+        private static bool IsEmpty(JToken token) => token == null || token.Type == JTokenType.Null || token.Type == JTokenType.String && string.IsNullOrEmpty((string)token);
 
         private sealed class Session
         {
