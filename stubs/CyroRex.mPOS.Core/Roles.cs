@@ -1,5 +1,5 @@
-// Stand-in for the product's CyroRex.mPOS.Core.Models.Security.Roles: the roles (permissions) a user may hold, by the names the parts check.
-namespace CyroRex.mPOS.Core.Models.Security
+// Stand-in for the product's CyroRex.mPOS.Core.Roles: the roles (permissions) a user may hold, by the names the parts check.
+namespace CyroRex.mPOS.Core
 {
     public enum Roles
     {
