@@ -41,11 +41,10 @@ namespace CyroRex.mPOS.ApiClient
         /// <summary>The access token of the session this client signed in; null when signed out.</summary>
         internal string AccessToken { get; set; }
 
-        internal Task Send(string method, string path, object payload, Action<PortosServer> serve, CancellationToken cancellationToken)
-        {
-            return Send<object>(method, path, payload, s => { serve(s); return null; }, cancellationToken);
-        }
-
+        /// <summary>
+        /// Runs the request interceptors, lets the server answer, then runs the response
+        /// interceptors; the call fails with the server's refusal unless an interceptor resolved it.
+        /// </summary>
         internal Task<T> Send<T>(string method, string path, object payload, Func<PortosServer, T> serve, CancellationToken cancellationToken)
         {
             cancellationToken.ThrowIfCancellationRequested();

@@ -1,6 +1,7 @@
 // Stand-in for the Portos notifications' resource-change payload: which resources of a kind changed, how, and by whom.
 using System.Collections;
 using System.Collections.Generic;
+using System.Linq;
 using CyroRex.mPOS.Core.Events;
 using CyroRex.mPOS.Core.Interfaces;
 using CyroRex.mPOS.Core.Models.Security;
@@ -15,6 +16,7 @@ namespace CyroRex.Portos.Notifications.Core
             User = user;
             ResourceAction = resourceAction;
             Resources = resources;
+            ResourceInfo = resources?.Cast<object>().Select(r => CyroRex.mPOS.Core.Interfaces.ResourceInfo.Create(resourceName, r)).ToList();
         }
 
         public string ResourceName { get; }
@@ -24,8 +26,8 @@ namespace CyroRex.Portos.Notifications.Core
 
         public ResourceChangeAction ResourceAction { get; }
 
-        /// <summary>The keys of the changed resources. The server sends none: the receiver reads them off the resources.</summary>
-        public IReadOnlyList<ResourceInfo> ResourceInfo => null;
+        /// <summary>The name, ID and version of each changed resource.</summary>
+        public IReadOnlyList<ResourceInfo> ResourceInfo { get; }
 
         /// <summary>The changed resources as they stand after the change, read as the subscriber's model type.</summary>
         public IList Resources { get; }
