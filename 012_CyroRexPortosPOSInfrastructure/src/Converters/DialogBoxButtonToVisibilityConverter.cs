@@ -27,6 +27,7 @@ namespace CyroRex.Portos.POS.Infrastructure.Converters
                     retval = (messageBoxResult == MessageBoxResult.Yes) || (messageBoxResult == MessageBoxResult.No);
                     break;
                 case MessageBoxButton.YesNoCancel:
+                case MessageBoxButton.YesNoAbort:
                     retval = (messageBoxResult == MessageBoxResult.Yes) || (messageBoxResult == MessageBoxResult.No) || (messageBoxResult == MessageBoxResult.Cancel);
                     break;
             }
@@ -35,7 +36,7 @@ namespace CyroRex.Portos.POS.Infrastructure.Converters
         }
     }
 
-    public sealed class DialogBoxButtonToVisibilityConverter : IValueConverter
+    public sealed class DialogBoxButtonToVisibilityConverter : System.Windows.Data.IValueConverter
     {
         /// <summary>
         /// Value must be a MessageBoxButton and the converter parameter a MessageBoxResult;

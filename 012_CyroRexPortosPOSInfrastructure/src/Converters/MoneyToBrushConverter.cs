@@ -10,7 +10,7 @@ namespace CyroRex.Portos.POS.Infrastructure.Converters
     /// Picks a themed brush by the sign of a Money value, looked up by key from application
     /// resources.
     /// </summary>
-    public class MoneyToBrushConverter : IValueConverter
+    public class MoneyToBrushConverter : System.Windows.Data.IValueConverter
     {
         private const string positiveBrush = "ColorPositive";
         private const string negativeBrush = "ColorNegative";

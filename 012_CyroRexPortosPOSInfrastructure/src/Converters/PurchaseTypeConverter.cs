@@ -8,7 +8,7 @@ namespace CyroRex.Portos.POS.Infrastructure.Converters
     /// <summary>
     /// Shows a PurchaseType as a fixed Slovak label for display; the conversion is one-way.
     /// </summary>
-    public class PurchaseTypeConverter : IValueConverter
+    public class PurchaseTypeConverter : System.Windows.Data.IValueConverter
     {
         public static PurchaseTypeConverter Instance { get; } = new PurchaseTypeConverter();
 

@@ -8,6 +8,8 @@ namespace CyroRex.Portos.POS.Infrastructure.Events
         Unknown,
         Determining,
         NotAvailable,
-        Available
+        Available,
+        Unavailable = NotAvailable,
+        Online = Available
     }
 }

@@ -9,6 +9,7 @@ namespace CyroRex.Portos.POS.Infrastructure.Services
         Connected,
         Reconnecting,
         Disconnecting,
-        Disconnected
+        Disconnected,
+        Suspended
     }
 }

@@ -8,6 +8,14 @@ namespace CyroRex.Portos.POS.Infrastructure.Services
         Added,
         Replaced,
         Removed,
-        Reset
+        Reset,
+
+        Create = Added,
+        Created = Added,
+        Update = Replaced,
+        Updated = Replaced,
+        Modified = Replaced,
+        Delete = Removed,
+        Deleted = Removed
     }
 }

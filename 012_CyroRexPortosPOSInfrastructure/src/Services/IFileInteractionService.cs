@@ -3,9 +3,9 @@ namespace CyroRex.Portos.POS.Infrastructure.Services
     public interface IFileInteractionService
     {
         /// <summary>
-        /// Each dialog returns a bool and hands the chosen path back through the out parameter.
+        /// Each dialog returns a bool and hands the chosen path back through its out (save: ref) parameter.
         /// </summary>
-        bool RaiseSaveFileDialog(out string filePath, string title, params IFileExtensionFilter[] filters);
+        bool RaiseSaveFileDialog(ref string filePath, string title, params IFileExtensionFilter[] filters);
         bool RaiseOpenFileDialog(out string filePath, string title, params IFileExtensionFilter[] filters);
         bool RaiseSelectDirectory(out string directoryPath, string title);
     }

@@ -9,5 +9,9 @@ namespace CyroRex.Portos.POS.Infrastructure.Services
         OKCancel,
         YesNo,
         YesNoCancel,
+        /// <summary>
+        /// Yes, No and an abort button, which answers Cancel.
+        /// </summary>
+        YesNoAbort,
     }
 }

@@ -10,5 +10,6 @@ namespace CyroRex.Portos.POS.Infrastructure.Services
         Notice = 3,
         Warning = 4,
         Error = 5,
+        Alert = 6,
     }
 }

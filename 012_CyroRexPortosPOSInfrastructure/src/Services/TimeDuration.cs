@@ -5,7 +5,10 @@ namespace CyroRex.Portos.POS.Infrastructure.Services
     /// </summary>
     public enum TimeDuration
     {
+        VeryShort = 1000,
         Short = 2000,
+        ThreeSeconds = 3000,
+        FourSeconds = 4000,
         Medium = 4000,
         Long = 6000,
     }
