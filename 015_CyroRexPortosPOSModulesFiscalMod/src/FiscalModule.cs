@@ -9,7 +9,7 @@ using Prism.Commands;
 using Prism.Modularity;
 using Prism.Regions;
 using System.Windows.Input;
-using KeyBinding = CyroRex.Portos.POS.Infrastructure.Models.KeyBinding;
+using KeyBinding = CyroRex.Portos.POS.Infrastructure.Controls.KeyBinding;
 
 namespace CyroRex.Portos.POS.Modules.FiscalModule
 {

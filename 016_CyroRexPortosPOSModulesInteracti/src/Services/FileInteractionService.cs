@@ -46,7 +46,7 @@ namespace CyroRex.Portos.POS.Modules.InteractionModule.Services
             return result;
         }
 
-        public bool RaiseSaveFileDialog(out string filePath, string title, params IFileExtensionFilter[] filters)
+        public bool RaiseSaveFileDialog(ref string filePath, string title, params IFileExtensionFilter[] filters)
         {
             var dialog = new SaveFileDialog
             {

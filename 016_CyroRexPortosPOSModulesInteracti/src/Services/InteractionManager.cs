@@ -65,7 +65,7 @@ namespace CyroRex.Portos.POS.Modules.InteractionModule.Services
 
         public Task ToastAsync(string message, uint duration)
         {
-            TaskCompletionSource tcs  =  new();
+            TaskCompletionSource<bool> tcs  =  new();
             Timer timer  =  null;
 
             Notification notification  =  new(NotificationType.Toast, ToastNotificationPriority, () =>
@@ -100,7 +100,7 @@ namespace CyroRex.Portos.POS.Modules.InteractionModule.Services
                         // The task finishes only after the toast has hidden, not when the timer
                         // fires.
                         notification.StatusChanged -= Notification_StatusChanged;
-                        tcs.SetResult();
+                        tcs.SetResult(true);
                         break;
 
                     /*
@@ -211,7 +211,7 @@ namespace CyroRex.Portos.POS.Modules.InteractionModule.Services
         /// </summary>
         public Task ActivityAsync(string message, Action<ActivityContext> activityHandler)
         {
-            TaskCompletionSource tcs  =  new();
+            TaskCompletionSource<bool> tcs  =  new();
 
             Notification notification  =  null;
 
@@ -252,7 +252,7 @@ namespace CyroRex.Portos.POS.Modules.InteractionModule.Services
                     */
                     case NotificationStatus.Disposed:
                         notification.StatusChanged -= Notification_StatusChanged;
-                        tcs.SetResult();
+                        tcs.SetResult(true);
                         break;
 
                     /*
@@ -334,7 +334,7 @@ namespace CyroRex.Portos.POS.Modules.InteractionModule.Services
                 throw new ArgumentNullException(nameof(activityHandler));
             }
 
-            TaskCompletionSource tcs  =  new();
+            TaskCompletionSource<bool> tcs  =  new();
 
             Notification notification  =  null;
 
@@ -373,7 +373,7 @@ namespace CyroRex.Portos.POS.Modules.InteractionModule.Services
                     */
                     case NotificationStatus.Disposed:
                         notification.StatusChanged -= Notification_StatusChanged;
-                        tcs.SetResult();
+                        tcs.SetResult(true);
                         break;
 
                     /*

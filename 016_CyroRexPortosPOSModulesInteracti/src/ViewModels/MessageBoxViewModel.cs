@@ -71,7 +71,7 @@ namespace CyroRex.Portos.POS.Modules.InteractionModule.ViewModels
         /// </summary>
         private void OnOk()
         {
-            this.Context.Confirm(MessageBoxResult.Ok);
+            this.Context.Confirm(MessageBoxResult.OK);
         }
 
         private void OnYes()

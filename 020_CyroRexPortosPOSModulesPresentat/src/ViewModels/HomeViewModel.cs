@@ -11,7 +11,7 @@ using CyroRex.Portos.POS.Common.Helpers;
 using CyroRex.Portos.POS.Infrastructure.Services;
 using System.Windows.Input;
 using CyroRex.Common.Extensions;
-using KeyBinding = CyroRex.Portos.POS.Infrastructure.Models.KeyBinding;
+using KeyBinding = CyroRex.Portos.POS.Infrastructure.Controls.KeyBinding;
 
 namespace CyroRex.Portos.POS.Modules.PresentationLogicModule.ViewModels
 {

@@ -16,7 +16,7 @@ using System.Windows.Input;
 using Microsoft.Extensions.Logging;
 using System.Threading;
 using System.Threading.Tasks;
-using KeyBinding = CyroRex.Portos.POS.Infrastructure.Models.KeyBinding;
+using KeyBinding = CyroRex.Portos.POS.Infrastructure.Controls.KeyBinding;
 
 namespace CyroRex.Portos.POS.Modules.PresentationLogicModule.ViewModels
 {

@@ -7,7 +7,7 @@ using Prism.Regions;
 using System;
 using System.Collections.Generic;
 using System.Windows.Input;
-using KeyBinding = CyroRex.Portos.POS.Infrastructure.Models.KeyBinding;
+using KeyBinding = CyroRex.Portos.POS.Infrastructure.Controls.KeyBinding;
 
 namespace CyroRex.Portos.POS.Modules.PresentationLogicModule.Widgets
 {

@@ -31,7 +31,7 @@ namespace CyroRex.Portos.POS.Modules.PresentationLogicModule.ViewModels.Tickets
 	using CyroRex.Threading.Tasks.Extensions;
 	using Prism.Commands;
 	using Prism.Regions;
-	using KeyBinding = CyroRex.Portos.POS.Infrastructure.Models.KeyBinding;
+	using KeyBinding = CyroRex.Portos.POS.Infrastructure.Controls.KeyBinding;
 
 	[ExportViewModel("OpenedTicketsViewModel")]
 	[PartCreationPolicy(CreationPolicy.Shared)]

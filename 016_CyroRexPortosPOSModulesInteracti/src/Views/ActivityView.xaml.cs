@@ -1,0 +1,13 @@
+using System.Windows.Controls;
+using CyroRex.Portos.POS.Modules.InteractionModule.ViewModels;
+
+namespace CyroRex.Portos.POS.Modules.InteractionModule.Views
+{
+    internal partial class ActivityView : UserControl
+    {
+        public ActivityView()
+        {
+            InitializeComponent();
+        }
+    }
+}

@@ -1,0 +1,14 @@
+using System.Windows.Controls;
+using CyroRex.Portos.POS.Modules.InteractionModule.ViewModels;
+
+namespace CyroRex.Portos.POS.Modules.InteractionModule.Views
+{
+    internal partial class SelectionView : UserControl
+    {
+        public SelectionView(ISelectionViewModel viewModel)
+        {
+            InitializeComponent();
+            DataContext = viewModel;
+        }
+    }
+}
