@@ -3,7 +3,7 @@ namespace CyroRex.Portos.POS.Infrastructure.Services
     using System;
     using System.Linq;
     using System.Security.Principal;
-    using CyroRex.mPOS.Core.Models.Security;
+    using CyroRex.mPOS.Core;
 
     /// <summary>
     /// The user the application runs for, with the roles of the signed-in profile.
