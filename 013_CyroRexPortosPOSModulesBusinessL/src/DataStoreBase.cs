@@ -4,7 +4,6 @@ using CyroRex.Data.Querying;
 using CyroRex.mPOS.Core.Events;
 using CyroRex.NData;
 using CyroRex.Portos.POS.Infrastructure.Services;
-using CyroRex.Portos.POS.Modules.BusinessLogicModule.Properties;
 using Prism.Events;
 using System;
 using System.Linq;
@@ -132,9 +131,9 @@ namespace CyroRex.Portos.POS.Modules.BusinessLogicModule.Services
 
             var newValue = model.DeepClone();
 
-            // Unlike create, the clone itself is cached, and the same instance is also returned
-            // and sent to listeners.
-            SetModel(newValue);
+            // As in create, the delegate's own instance is cached, and the clone is returned and
+            // sent to listeners.
+            SetModel(model);
 
             // This is always announced as an update, even when the backend created the resource.
             RaiseResourceChangedNotificationEvent(ResourceChangeAction.Update, newValue);

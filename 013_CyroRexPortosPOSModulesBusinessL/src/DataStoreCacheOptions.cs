@@ -8,8 +8,9 @@ namespace CyroRex.Portos.POS.Modules.BusinessLogicModule.Services
         /// </summary>
         public bool Enabled { get; set; }
         /// <summary>
-        /// Passed on unchanged as the LRU cache capacity.
+        /// Passed on unchanged as the LRU cache capacity; nothing sets it per store, so each cache
+        /// holds up to 1000 entries.
         /// </summary>
-        public int MaxSize { get; set; }
+        public int MaxSize { get; set; } = 1000;
     }
 }

@@ -49,4 +49,8 @@ namespace CyroRex.Portos.POS.Modules.BusinessLogicModule.Services
         /// </summary>
         int RemoveResultsWithModelId(TKey modelId);
     }
+
+    public interface IDataStoreQueryCountResultCacheService : ICacheService<string, QueryCountResult>
+    {
+    }
 }

@@ -1,5 +1,4 @@
 using CyroRex.mPOS.Core.Models;
-using CyroRex.Portos.POS.Modules.BusinessLogicModule.Properties;
 
 namespace CyroRex.Portos.POS.Modules.BusinessLogicModule.Services
 {

@@ -69,7 +69,7 @@ namespace CyroRex.Portos.POS.Modules.BusinessLogicModule.Services
             Caching.QueryResult.Clear();
             Caching.QueryCountResult.Clear();
 
-            return items;
+            return items.Select(i => i.DeepClone()).ToList();
         }
 
         /// <summary>
@@ -88,7 +88,7 @@ namespace CyroRex.Portos.POS.Modules.BusinessLogicModule.Services
             Caching.QueryResult.Clear();
             Caching.QueryCountResult.Clear();
 
-            return item;
+            return item.DeepClone();
         }
     }
 }

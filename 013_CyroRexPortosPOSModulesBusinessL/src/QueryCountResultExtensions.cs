@@ -1,6 +1,5 @@
 using CyroRex.Data;
 using CyroRex.Data.Querying;
-using CyroRex.Portos.POS.Modules.BusinessLogicModule.Properties;
 using System;
 using System.Linq;
 

@@ -1,4 +1,5 @@
 using CyroRex.Data.Querying;
+using CyroRex.NData;
 using CyroRex.Portos.API.Core.DTOs.Queries;
 using System;
 using System.Linq;

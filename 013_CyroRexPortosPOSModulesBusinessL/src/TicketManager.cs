@@ -63,6 +63,26 @@ namespace CyroRex.Portos.POS.Modules.BusinessLogicModule.Services
             return base.GetByIdAsync(ticketId, GetAsyncDelegate, cancellationToken);
         }
 
+        /// <summary>
+        /// The closed tickets of the given daily sales reports, sold by the given users; no user
+        /// names means every user.
+        /// </summary>
+        public async Task<IReadOnlyList<Ticket>> GetByDailySalesReportsAndUserNamesAsync(ICollection<DailySalesReport> dailySalesReports, ICollection<string> userNames, CancellationToken cancellationToken)
+        {
+            if (dailySalesReports is null) throw new ArgumentNullException(nameof(dailySalesReports));
+
+            var query = new TicketQuery();
+            query.Filter.IsClosed.Value = true;
+
+            var tickets = await GetAllAsync(query, cancellationToken).ConfigureAwait(false);
+            var reportIds = dailySalesReports.Select(i => i.Id).ToList();
+
+            return tickets
+                .Where(i => reportIds.Contains(i.CloseInfo?.DailySalesReportId))
+                .Where(i => userNames is null || userNames.Count == 0 || userNames.Contains(i.Employee?.UserName))
+                .ToList();
+        }
+
         public Task<Ticket> UpdateOrCreateAsync(Ticket ticket, CancellationToken cancellationToken)
         {
             return UpdateOrCreateAsync(ticket, UpdateOrCreateAsyncDelegate, cancellationToken);
@@ -191,7 +211,7 @@ namespace CyroRex.Portos.POS.Modules.BusinessLogicModule.Services
             Caching.QueryResult.Clear();
             Caching.QueryCountResult.Clear();
 
-            return result;
+            return result.DeepClone();
         }
 
         /// <summary>
@@ -269,7 +289,7 @@ namespace CyroRex.Portos.POS.Modules.BusinessLogicModule.Services
         private DeviceSettings GetDeviceSettings()
         {
             // Settings come from the device attached to the signed-in identity.
-            var device = IdentityExtensions.GetDevice(dh.User.Identity);
+            var device = IdentityExtensions.GetDevice(authManager.User.Identity);
             var settings = device.Settings;
 
             return settings;

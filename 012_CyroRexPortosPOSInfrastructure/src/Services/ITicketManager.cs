@@ -15,6 +15,11 @@ namespace CyroRex.Portos.POS.Infrastructure.Services
 
         Task<IReadOnlyList<Ticket>> GetAllAsync(TicketQuery query, CancellationToken cancellationToken);
 
+        /// <summary>
+        /// The closed tickets of the daily sales reports, sold by the users named; no names means every user.
+        /// </summary>
+        Task<IReadOnlyList<Ticket>> GetByDailySalesReportsAndUserNamesAsync(ICollection<DailySalesReport> dailySalesReports, ICollection<string> userNames, CancellationToken cancellationToken);
+
         Task<Ticket> UpdateOrCreateAsync(Ticket ticket, CancellationToken token);
 
         /// <summary>
