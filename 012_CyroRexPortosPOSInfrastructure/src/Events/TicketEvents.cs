@@ -15,7 +15,7 @@ namespace CyroRex.Portos.POS.Infrastructure.Events
 
     public sealed class PluSelectedEventArgs : EventArgs
     {
-        public PluSelectedEventArgs(Plu plu, Quantity quantity)
+        public PluSelectedEventArgs(Plu plu, decimal? quantity)
         {
             Plu = plu;
             Quantity = quantity;
@@ -23,7 +23,10 @@ namespace CyroRex.Portos.POS.Infrastructure.Events
 
         public Plu Plu { get; set; }
 
-        public Quantity Quantity { get; set; }
+        /// <summary>
+        /// The amount in the PLU's unit; null when none was given.
+        /// </summary>
+        public decimal? Quantity { get; set; }
     }
 
     public sealed class SaleEnteredEvent : PubSubEvent<Ticket>

@@ -1,4 +1,3 @@
-using CyroRex.Math;
 using CyroRex.mPOS.Core.Models;
 using CyroRex.Portos.POS.Infrastructure.Events;
 using CyroRex.Portos.POS.Modules.OrderEndpointRedirectionModule;
@@ -24,7 +23,7 @@ namespace POS.Tests.OrderEndpointRedirection
         private static Plu SelectPlu(PosModuleHost host, params string[] orderEndpointNames)
         {
             var plu = new Plu { Name = "Cola", OrderEndpointNames = new OrderEndpointNames(orderEndpointNames) };
-            host.EventAggregator.GetEvent<PluSelectedEvent>().Publish(new PluSelectedEventArgs(plu, new Quantity(1, "ks")));
+            host.EventAggregator.GetEvent<PluSelectedEvent>().Publish(new PluSelectedEventArgs(plu, null));
             return plu;
         }
 
