@@ -288,7 +288,18 @@ namespace CyroRex.Portos.POS.Infrastructure.Extensions
 					}
 					break;
 				case NotifyCollectionChangedAction.Reset:
-					throw new NotImplementedException();
+					// The menu refreshes (re-sorts) its items after each add or remove; their
+					// bindings are set again.
+					foreach (MenuItem item in (IEnumerable) sender)
+					{
+						UnregisterInputBindings(self, item);
+
+						if (item.Command != null)
+						{
+							RegisterInputBindings(self, item);
+						}
+					}
+					break;
 				default:
 					throw new NotImplementedException();
 			}

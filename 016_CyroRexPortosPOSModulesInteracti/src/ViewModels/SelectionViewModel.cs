@@ -40,7 +40,7 @@ namespace CyroRex.Portos.POS.Modules.InteractionModule.ViewModels
         /// </summary>
         public ISelectionOption SelectedOption
         {
-            get => this.context.SelectedOption;
+            get => this.context?.SelectedOption;
             set
             {
                 this.context.SelectedOption = value;
