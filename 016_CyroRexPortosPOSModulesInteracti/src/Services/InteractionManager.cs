@@ -790,6 +790,12 @@ namespace CyroRex.Portos.POS.Modules.InteractionModule.Services
             // callers on different threads.
             lock(notificationQueue)
             {
+                // An item closed while it still waited is dropped, not shown.
+                while(!notificationQueue.IsEmpty && notificationQueue.Peek().Status == NotificationStatus.Disposed)
+                {
+                    notificationQueue.Dequeue();
+                }
+
                 if(notificationQueue.IsEmpty)
                 {
                     return;
