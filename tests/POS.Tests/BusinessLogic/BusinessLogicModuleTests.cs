@@ -15,6 +15,7 @@ using CyroRex.Portos.POS.Infrastructure.Services;
 using CyroRex.Portos.POS.Modules.BusinessLogicModule;
 using CyroRex.Portos.POS.Modules.NotificationModule;
 using CyroRex.Portos.POS.Services;
+using CyroRex.Validation;
 using Microsoft.Extensions.Logging;
 using Microsoft.Extensions.Logging.Abstractions;
 using Prism.Events;
@@ -95,6 +96,25 @@ namespace POS.Tests.BusinessLogic
             var found = await tickets.GetByDailySalesReportsAndUserNamesAsync(new[] { report }, new[] { "admin" }, None);
             Assert.Equal(closed.Id, Assert.Single(found).Id);
             Assert.Empty(await tickets.GetByDailySalesReportsAndUserNamesAsync(new[] { report }, new[] { "nobody" }, None));
+        }
+
+        [Fact]
+        public async Task Saves_tickets_in_one_batch_and_sends_none_when_one_is_invalid()
+        {
+            var container = await StartAsync();
+            var tickets = container.Resolve<ITicketManager>();
+            var factory = container.Resolve<ITicketFactory>();
+            var batch = new[] { await factory.ComposeLocalTicketAsync("A", PurchaseType.Default, None), await factory.ComposeLocalTicketAsync("B", PurchaseType.TakeAway, None) };
+
+            var saved = await tickets.UpdateOrCreateAsync(batch, TicketsUpdateAction.Update, None);
+            Assert.Equal(new[] { "A", "B" }, saved.Select(t => t.Name));
+            Assert.All(saved, t => Assert.NotNull(t.Id));
+
+            var requests = 0;
+            container.Resolve<PortosClient>().Api.RequestInterceptors.Add(c => requests++);
+            saved[1].CurrencyLabel = null;
+            await Assert.ThrowsAsync<ValidationException>(() => tickets.UpdateOrCreateAsync(saved, TicketsUpdateAction.Split, None));
+            Assert.Equal(0, requests);
         }
 
         [Fact]
