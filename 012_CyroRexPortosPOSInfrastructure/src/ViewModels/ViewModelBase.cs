@@ -210,8 +210,14 @@ namespace CyroRex.Portos.POS.Infrastructure.ViewModels
         protected string GetValue<TModel>(ref string field, TModel model, Expression<Func<TModel, decimal>> property, [CallerMemberName] string propertyName = null)
             => GetAmountText(ref field, model, property, d => d.ToString("0.##########", CultureInfo.CurrentCulture));
 
+        protected string GetValue<TModel>(ref string field, TModel model, Expression<Func<TModel, decimal>> property, ValueConverter<string, decimal> converter)
+            => GetValue(ref field, model, property);
+
         protected void SetValue<TModel>(ref string field, TModel model, Expression<Func<TModel, decimal>> property, string value, [CallerMemberName] string propertyName = null)
-            => SetAmountText(ref field, model, property, value, ValueConverters.StringToDecimalValueConverter, (d, amount) => amount, propertyName);
+            => SetValue(ref field, model, property, value, ValueConverters.StringToDecimalValueConverter, propertyName);
+
+        protected void SetValue<TModel>(ref string field, TModel model, Expression<Func<TModel, decimal>> property, string value, ValueConverter<string, decimal> converter, [CallerMemberName] string propertyName = null)
+            => SetAmountText(ref field, model, property, value, converter, (d, amount) => amount, propertyName);
 
         protected string GetMoneyInfoAmount<TModel>(ref string field, TModel model, Expression<Func<TModel, MoneyInfo>> property, [CallerMemberName] string propertyName = null)
             => GetAmountText(ref field, model, property, m => m.Amount.ToString("0.00", CultureInfo.CurrentCulture));
