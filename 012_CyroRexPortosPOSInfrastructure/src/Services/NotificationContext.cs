@@ -14,9 +14,9 @@ namespace CyroRex.Portos.POS.Infrastructure.Services
 
         public string OkActionText { get; set; }
 
-        public static NotificationContext CreateError(string title, string content)
+        public static NotificationContext CreateError(string title, string content, Action<INotificationContext> callback = null)
         {
-            return new NotificationContext { Title = title, Content = content, Level = NotificationLevel.Error };
+            return new NotificationContext { Title = title, Content = content, Level = NotificationLevel.Error, Callback = callback };
         }
 
         public static NotificationContext CreateError(string title, Exception exception)
