@@ -1,7 +1,6 @@
 namespace CyroRex.Portos.POS.Modules.StatisticsModule.Models
 {
     using CyroRex.Math;
-    using CyroRex.PrismWpfExtensions;
 
     public interface IPluStatsItem
     {

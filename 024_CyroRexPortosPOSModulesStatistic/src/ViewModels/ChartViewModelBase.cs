@@ -34,7 +34,6 @@ namespace CyroRex.Portos.POS.Modules.StatisticsModule.ViewModels
                 LegendPlacement = LegendPlacement.Outside,
                 LegendPadding = 0,
                 LegendMargin = 0,
-                IsLegendVisible = false,
                 PlotMargins = new OxyThickness(0),
                 TitlePadding = 0
             };
