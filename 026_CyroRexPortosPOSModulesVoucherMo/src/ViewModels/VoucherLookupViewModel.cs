@@ -337,7 +337,7 @@ namespace CyroRex.Portos.POS.Modules.VoucherModule.ViewModels
                 activity = await Interactivity.ActivityAsync("Aktivujem poukaz.");
                 var vat = await Task.Run(() => GetVoucherVatAsync(cancellationToken));
                 voucher.Activate(ticket, vat);
-                await ticketManager.UpdateOrCreateAsync(ticket);
+                await ticketManager.UpdateOrCreateAsync(ticket, cancellationToken);
                 activity.EndActivity();
             }
             catch (Exception ex)
@@ -377,7 +377,7 @@ namespace CyroRex.Portos.POS.Modules.VoucherModule.ViewModels
                 activity = await Interactivity.ActivityAsync("Uplatňujem poukaz.");
                 var vat = await Task.Run(() => GetVoucherVatAsync(cancellationToken));
                 voucher.ApplyDiscount(ticket, vat);
-                await ticketManager.UpdateOrCreateAsync(ticket);
+                await ticketManager.UpdateOrCreateAsync(ticket, cancellationToken);
                 activity.EndActivity();
             }
             catch (Exception ex)
