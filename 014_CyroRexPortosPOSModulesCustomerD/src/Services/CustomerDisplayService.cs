@@ -65,11 +65,11 @@ namespace CyroRex.Portos.POS.Modules.CustomerDisplayModule.Services
 
             // Strong subscriptions keep the handlers alive; the service is not unsubscribed on
             // Dispose.
-            this.eventAggregator.GetEvent<TicketItemAddedEvent>().Subscribe(OnTicketItemAdded, true);
+            this.eventAggregator.GetEvent<TicketItemAddedEvent>().Subscribe((Action<Prism.Events.EventContext<TicketItemAddedEventArgs>>)OnTicketItemAdded, true);
             this.eventAggregator.GetEvent<TicketItemDeletedEvent>().Subscribe(OnTicketItemDeleted, true);
             this.eventAggregator.GetEvent<TicketItemQuantityUpdatedEvent>().Subscribe(OnTicketItemQuantityUpdated, true);
-            this.eventAggregator.GetEvent<TicketCloseEnteredEvent>().Subscribe(OnTicketCloseEntered, true);
-            this.eventAggregator.GetEvent<TicketClosingEvent>().Subscribe(OnTicketPaymentsSummaryEntered, true);
+            this.eventAggregator.GetEvent<TicketCloseEnteredEvent>().Subscribe((Action<Prism.Events.EventContext<TicketCloseEnteredEventArgs>>)OnTicketCloseEntered, true);
+            this.eventAggregator.GetEvent<TicketClosingEvent>().Subscribe((Action<Prism.Events.EventContext<TicketClosingEventArgs>>)OnTicketPaymentsSummaryEntered, true);
 
             // The display shows the idle messages from the moment the service is created.
             this.WriteIdleMessages();

@@ -12,6 +12,8 @@ namespace CyroRex.Portos.POS.Modules.PosTerminalModule.Configuration
         public ProtocolSettings(IConfigurationSection configurationSection)
         {
             this.ConfigurationSection = configurationSection ?? throw new ArgumentNullException(nameof(configurationSection));
+            this.Name = configurationSection[nameof(this.Name)];
+            this.Version = configurationSection[nameof(this.Version)];
         }
 
         public IConfigurationSection ConfigurationSection { get; }

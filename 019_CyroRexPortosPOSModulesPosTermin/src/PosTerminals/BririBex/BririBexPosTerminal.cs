@@ -9,6 +9,7 @@ using CyroRex.BrariVo.Configuration;
 using CyroRex.BrariVo.Extensions;
 using CyroRex.BrariVo.Models;
 using CyroRex.Math;
+using CyroRex.Portos.POS.Infrastructure.Controls;
 using CyroRex.Portos.POS.Infrastructure.Events;
 using CyroRex.Portos.POS.Infrastructure.Extensions;
 using CyroRex.Portos.POS.Infrastructure.Models;
@@ -118,23 +119,23 @@ namespace CyroRex.Portos.POS.Modules.PosTerminalModule.PosTerminals.BririBex
                     // The amount is converted with AsInt before taking the absolute value, so the
                     // terminal gets an integer, e.g. -12.50 becomes 1250 if AsInt scales to minor
                     // units.
-                    var absolutePaymentAmount = System.Math.Abs(amount.Amount.AsInt());
+                    var absolutePaymentAmount = System.Math.Abs(amount.Amount.AsInt(2));
 
-                    var response = isRefund
-                        ? await terminal.RefundAsync(
+                    var printData = isRefund
+                        ? (await terminal.RefundAsync(
                             absolutePaymentAmount,
                             observer,
                             cancellationToken)
-                            .ConfigureAwait(true)
-                        : await terminal.PaymentAsync(
+                            .ConfigureAwait(true)).PrintData
+                        : (await terminal.PaymentAsync(
                             absolutePaymentAmount,
                             observer,
                             cancellationToken)
-                            .ConfigureAwait(true);
+                            .ConfigureAwait(true)).PrintData;
 
                     // Receipt text comes from two places: what the observer buffered for the
                     // customer during the interaction, then the response's print data.
-                    var terminalResponse = response.PrintData?.ToString();
+                    var terminalResponse = printData?.ToString();
 
                     var terminalMessages = string.Empty;
 
@@ -217,14 +218,14 @@ namespace CyroRex.Portos.POS.Modules.PosTerminalModule.PosTerminals.BririBex
                 {
                     await observer.StartInteractionAsync(cancellationToken);
 
-                    var absoluteRevertAmount = System.Math.Abs(amount.Amount.AsInt());
+                    var absoluteRevertAmount = System.Math.Abs(amount.Amount.AsInt(2));
 
-                    // A null slip number targets the last transaction rather than a specific slip.
+                    // A null approval code targets the last transaction rather than a specific one.
                     await terminal.StornoAsync(
                         absoluteRevertAmount,
                         observer,
                         cancellationToken,
-                        slipNumber: null)
+                        authorizationApprovalCode: null)
                         .ConfigureAwait(true);
 
                     await observer
@@ -270,8 +271,7 @@ namespace CyroRex.Portos.POS.Modules.PosTerminalModule.PosTerminals.BririBex
         }
 
         /// <summary>
-        /// Null arguments fall back to the configured merchant-receipt setting and no prefix; the
-        /// paper is never cut for sale receipts.
+        /// Null arguments fall back to the configured merchant-receipt setting and no prefix.
         /// </summary>
         private ProgressMessageObserver CreateProgressMessageObserver(
             bool? printMerchantOutput = default,
@@ -287,8 +287,7 @@ namespace CyroRex.Portos.POS.Modules.PosTerminalModule.PosTerminals.BririBex
                 fiscalManager,
                 fiscalName,
                 printMerchantOutputSetting,
-                printCutPaper: false,
-                messagePrefix);
+                messagePrefix: messagePrefix);
         }
 
         /// <summary>

@@ -133,9 +133,11 @@ namespace CyroRex.Portos.POS.Modules.PosTerminalModule.PosTerminals.BririBex.Mod
                 {
                     await HandleValueRequestedAsync(valueRequestMessage, CancellationToken.None);
                 }
-                else if (message is DataRequestProgressMessage)
+                else if (message is DataRequestProgressMessage dataRequestMessage)
                 {
-                    throw new NotImplementedException("Data request handling is not implemented.");
+                    // No external device is read for the terminal, so the request is answered as
+                    // cancelled rather than left to time out.
+                    dataRequestMessage.Cancel();
                 }
                 else
                 {

@@ -269,8 +269,7 @@ namespace CyroRex.Portos.POS.Modules.PosTerminalModule.PosTerminals.BririBex.UI
                 loggerFactory,
                 fiscalManager,
                 fiscalName,
-                printSettings.PrintClosures,
-                printCutPaper: true);
+                printSettings.PrintClosures);
         }
 
         private void OnGoBack()

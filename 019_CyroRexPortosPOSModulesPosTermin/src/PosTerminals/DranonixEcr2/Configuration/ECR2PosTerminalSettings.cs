@@ -26,9 +26,9 @@ namespace CyroRex.Portos.POS.Modules.PosTerminalModule.PosTerminals.DranonixEcr2
         {
             var communicationType = this.CommunicationType;
 
-            if (communicationType == ECR2CommunicationType.Rs232)
+            if (communicationType == ECR2CommunicationType.SerialPort)
             {
-                configuration.TransportType = TransportType.Serial;
+                configuration.TransportType = TransportType.SerialPort;
                 configuration.SerialTransport.PortName = this.SerialPort.PortName;
                 configuration.SerialTransport.BaudRate = this.SerialPort.BaudRate;
                 configuration.SerialTransport.Parity = this.SerialPort.Parity;
@@ -38,7 +38,7 @@ namespace CyroRex.Portos.POS.Modules.PosTerminalModule.PosTerminals.DranonixEcr2
             }
             else if (communicationType == ECR2CommunicationType.TcpIp)
             {
-                configuration.TransportType = TransportType.Ethernet;
+                configuration.TransportType = TransportType.TcpIp;
                 // Parse takes only a literal IP address; a host name here throws FormatException.
                 configuration.TcpIp.IPAddress = System.Net.IPAddress.Parse(this.TcpIp.HostName);
                 configuration.TcpIp.Port = this.TcpIp.Port;
