@@ -56,9 +56,11 @@ namespace CyroRex.Portos.POS.Modules.PresentationLogicModule.Services
                         merged.Items.Add(itemDelta.Instance);
                     }
                 }
+
+                return merged;
             }
 
-            // Returns the remote model in every case.
+            // A local ticket that is not older is left to the remote model.
             return remoteModel;
         }
     }

@@ -20,6 +20,7 @@ using System.ComponentModel.Composition;
 using System.Linq;
 using System.Threading;
 using System.Threading.Tasks;
+using KeyBinding = CyroRex.Portos.POS.Infrastructure.Controls.KeyBinding;
 
 namespace CyroRex.Portos.POS.Modules.PresentationLogicModule.ViewModels
 {
@@ -503,12 +504,12 @@ namespace CyroRex.Portos.POS.Modules.PresentationLogicModule.ViewModels
                 // Validation runs before the request, and invalid data is listed as "member:
                 // message" lines instead of being sent.
                 var validationResult = this.Customer.Validate();
-                if (!validationResult.IsValid)
+                if (validationResult.HasErrors)
                 {
                     var context = new NotificationContext
                     {
                         Title = "Zákaznícky účet obsahuje nesprávne vyplnené polia.",
-                        Content = string.Join(Environment.NewLine, validationResult.Errors.Select(e => e.MemberName + ": " + e.Message))
+                        Content = string.Join(Environment.NewLine, validationResult.Errors.Select(e => e.PropertyName + ": " + e.ErrorMessage))
                     };
                     _ = this.Interactivity.NotificationAsync(context);
                 }

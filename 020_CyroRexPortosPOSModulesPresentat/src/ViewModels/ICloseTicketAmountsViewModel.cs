@@ -1,3 +1,4 @@
+using System.ComponentModel;
 using System.Threading.Tasks;
 using System.Windows.Input;
 using CyroRex.Math;
@@ -11,7 +12,7 @@ namespace CyroRex.Portos.POS.Modules.PresentationLogicModule.ViewModels
     /// Amount state and payment binding for closing a ticket; SetTicket must be called before the
     /// amounts and Bind methods are used.
     /// </summary>
-    internal interface ICloseTicketAmountsViewModel
+    internal interface ICloseTicketAmountsViewModel : INotifyPropertyChanged
     {
         Money AmountToPay { get; }
         Money AmountToPayByCash { get; }

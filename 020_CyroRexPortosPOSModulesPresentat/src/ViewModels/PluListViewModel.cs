@@ -12,7 +12,6 @@ namespace CyroRex.Portos.POS.Modules.PresentationLogicModule.ViewModels {
 	using CyroRex.Collections;
 	using CyroRex.Collections.Extensions;
 	using CyroRex.Collections.ObjectModel;
-	using CyroRex.Data.DomainModel.Extensions;
 	using CyroRex.mPOS.Core.Events;
 	using CyroRex.mPOS.Core.Models;
 	using CyroRex.mPOS.Core.Models.Queries;
@@ -274,7 +273,7 @@ namespace CyroRex.Portos.POS.Modules.PresentationLogicModule.ViewModels {
 
 			var cancellationToken = CancellationToken.None;
 
-			var tcs = new TaskCompletionSource();
+			var tcs = new TaskCompletionSource<object>();
 			// The task is published before the work starts, so the running check above is true for
 			// the rest of the load.
 			LoadPlusTask.Task = tcs.Task;
@@ -290,7 +289,7 @@ namespace CyroRex.Portos.POS.Modules.PresentationLogicModule.ViewModels {
 				plusInternal.AddRange(plusTask.Result);
 				articleCategoriesInternal.AddRange(articleCategoriesTask.Result);
 
-				tcs.SetResult();
+				tcs.SetResult(null);
 			} catch (Exception ex) {
 				logger.LogError(ex, "Loading data failed.");
 				tcs.SetException(ex);

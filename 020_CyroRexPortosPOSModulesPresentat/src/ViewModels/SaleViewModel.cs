@@ -7,13 +7,12 @@ using CyroRex.Portos.POS.Common.Composition;
 using CyroRex.Portos.POS.Common.Extensions;
 using CyroRex.Portos.POS.Common.Helpers;
 using CyroRex.Portos.POS.Common.Interactions;
-using CyroRex.Portos.POS.Infrastructure.Constants;
+using CyroRex.Portos.POS.Modules.PresentationLogicModule.Constants;
 using CyroRex.Portos.POS.Infrastructure.Events;
 using CyroRex.Portos.POS.Infrastructure.Extensions;
 using CyroRex.Portos.POS.Infrastructure.Models;
 using CyroRex.Portos.POS.Infrastructure.Services;
 using CyroRex.Portos.POS.Infrastructure.ViewModels;
-using CyroRex.Portos.POS.Modules.PresentationLogicModule.Commands.Parameters;
 using CyroRex.Portos.POS.Modules.PresentationLogicModule.Extensions;
 using CyroRex.Portos.POS.Modules.PresentationLogicModule.Factories;
 using CyroRex.Portos.POS.Modules.PresentationLogicModule.Models;
@@ -35,9 +34,6 @@ using CyroRex.Reflection.Extensions;
 using CyroRex.mPOS.Core;
 using CyroRex.mPOS.Core.Models;
 using CyroRex.mPOS.Core.Models.Security;
-using CyroRex.Portos.POS.Infrastructure.Services.Strategies.Menus;
-using CyroRex.Portos.POS.Modules.PresentationLogicModule.Commands;
-using CyroRex.Portos.POS.Modules.PresentationLogicModule.Common;
 using Sale = CyroRex.Portos.POS.Modules.PresentationLogicModule.Models.Menus.Sale.Sale;
 using System.ComponentModel.Composition;
 using System.Security.Principal;
@@ -52,7 +48,7 @@ namespace CyroRex.Portos.POS.Modules.PresentationLogicModule.ViewModels
     /// settings, event handlers) carries over from one visit to the next and is reset on each
     /// navigation.
     /// </summary>
-    [ExportViewModel(Name)]
+    [ExportViewModel(Names.SaleViewModel)]
     [PartCreationPolicy(CreationPolicy.Shared)]
     internal class SaleViewModel : Page, IAsyncNavigationAware, IConfirmAsyncNavigationRequest
     {
@@ -929,7 +925,7 @@ namespace CyroRex.Portos.POS.Modules.PresentationLogicModule.ViewModels
         /// The event can come from any thread, so handling is moved to the UI thread before the
         /// ticket is touched.
         /// </summary>
-        private void InvokeOnPluSelectedOnUI(PluSelectedEventArgs args) => _ = DispatcherHelper.InvokeOnUI(
+        private void InvokeOnPluSelectedOnUI(PluSelectedEventArgs args) => DispatcherHelper.InvokeOnUI(
             () => OnPluSelected(args));
 
         /// <summary>
@@ -1137,7 +1133,7 @@ namespace CyroRex.Portos.POS.Modules.PresentationLogicModule.ViewModels
         {
             // The user change can be raised off the UI thread, so it is queued onto the
             // dispatcher.
-            _ = DispatcherHelper.BeginInvokeOnUI(
+            DispatcherHelper.BeginInvokeOnUI(
                 () => OnUserContextChanged(user));
         }
 

@@ -10,7 +10,6 @@ using CyroRex.Portos.POS.Common.Helpers;
 using CyroRex.Portos.POS.Infrastructure.Events;
 using CyroRex.Portos.POS.Infrastructure.Models;
 using CyroRex.Portos.POS.Infrastructure.Services;
-using CyroRex.Portos.POS.Infrastructure.Validation;
 using CyroRex.Portos.POS.Modules.PresentationLogicModule.Constants;
 using CyroRex.Portos.POS.Modules.PresentationLogicModule.Extensions;
 using CyroRex.Portos.POS.Modules.PresentationLogicModule.Models;

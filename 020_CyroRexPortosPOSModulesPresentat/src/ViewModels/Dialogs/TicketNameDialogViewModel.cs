@@ -1,6 +1,9 @@
+using CyroRex.Common.Extensions;
 using CyroRex.mPOS.Core;
 using CyroRex.mPOS.Core.Models;
+using CyroRex.Portos.POS.Infrastructure.Configuration.Models;
 using CyroRex.Portos.POS.Infrastructure.Converters;
+using CyroRex.Portos.POS.Infrastructure.Models;
 using CyroRex.Portos.POS.Infrastructure.Services;
 using CyroRex.Portos.POS.Infrastructure.ViewModels;
 using CyroRex.Portos.POS.Modules.PresentationLogicModule.Models;
@@ -25,6 +28,20 @@ namespace CyroRex.Portos.POS.Modules.PresentationLogicModule.ViewModels.Dialogs
 		private readonly IAuthManager authManager;
 		private readonly PurchaseType defaultPurchaseType;
 
+		public TicketNameDialogViewModel(IAuthManager authManager, IAppSettings appSettings)
+		{
+			this.authManager = authManager ?? throw new ArgumentNullException(nameof(authManager));
+
+			var settings = appSettings.GetTouchUIModuleSettings();
+			defaultPurchaseType = settings.DefaultPurchaseType;
+			purchaseType = defaultPurchaseType;
+			IsPurchaseTypeSelectorVisible = settings.ShowTicketPurchaseTypePickerInCreateTicketDialog;
+			PurchaseTypeOptions = new List<SelectionOption<PurchaseType>>();
+			foreach (PurchaseType option in Enum.GetValues(typeof(PurchaseType)))
+			{
+				PurchaseTypeOptions.Add(new SelectionOption<PurchaseType>(option, PurchaseTypeConverter.Convert(option, null)));
+			}
+		}
 
 		private ITicketViewModel Ticket
 		{

@@ -30,6 +30,7 @@ namespace CyroRex.Portos.POS.Modules.PresentationLogicModule.ViewModels.Tickets
 	using CyroRex.Portos.POS.Resources.Messages;
 	using CyroRex.Threading.Tasks.Extensions;
 	using Prism.Commands;
+	using Prism.Interactivity.InteractionRequest;
 	using Prism.Regions;
 	using KeyBinding = CyroRex.Portos.POS.Infrastructure.Controls.KeyBinding;
 
@@ -91,15 +92,15 @@ namespace CyroRex.Portos.POS.Modules.PresentationLogicModule.ViewModels.Tickets
 			this.Filter.PropertyChanged += this.OnFilterPropertyChanged;
 			this.DisplayModeOptions = new List<TicketDisplayMode>
 			{
-				TicketDisplayMode.HorizontalStrip,
+				TicketDisplayMode.Grid,
 				TicketDisplayMode.List,
-				TicketDisplayMode.Grid
+				TicketDisplayMode.Map
 			};
 			// Touch UI settings decide the start-up layout: with touch UI active the view opens in
 			// Grid mode on the first zone group, otherwise in the horizontal strip on the
 			// all-tickets group.
 			this.touchUIModuleSettings = appSettings.GetTouchUIModuleSettings();
-			this.SelectedDisplayMode = this.touchUIModuleSettings.Active ? TicketDisplayMode.Grid : TicketDisplayMode.HorizontalStrip;
+			this.SelectedDisplayMode = this.touchUIModuleSettings.Active ? TicketDisplayMode.Map : TicketDisplayMode.Grid;
 			this.initSelectedTicketGroupType = this.touchUIModuleSettings.Active ? typeof(ZoneTicketsGroup) : typeof(AllTicketsGroup);
 			this.automaticTicketNameFormat = this.touchUIModuleSettings.AutomaticTicketNameFormat;
 			this.CreateTicketCommand = DelegateCommand.FromAsyncHandler(this.OnCreateTicket, this.CanCreateTicket);
@@ -272,7 +273,7 @@ namespace CyroRex.Portos.POS.Modules.PresentationLogicModule.ViewModels.Tickets
 			// The ticket starts with an empty name and is only composed locally; nothing is stored
 			// until Submit below, so cancelling the name dialog leaves no ticket behind.
 			Ticket ticket = await Task.Run(() => this.ticketFactory.ComposeLocalTicketAsync(
-																					name: string.Empty,
+																					ticketName: string.Empty,
 																					purchaseType: this.touchUIModuleSettings.DefaultPurchaseType,
 																					cancellationToken: cancellationToken))
 																					.ConfigureAwait(true);
@@ -354,10 +355,10 @@ namespace CyroRex.Portos.POS.Modules.PresentationLogicModule.ViewModels.Tickets
 			string currentUserName = this.authManager.User.Identity.UserName;
 
 			var selectionContext = EmployeeSelectionContextFactory.CreateSelectionContext(
-				employees: getEmployeesTask.Result,
-				defaultEmployeeUserName: currentUserName,
-				selectedEmployeeUserName: ticketEmployeeUserName,
-				recentSelectedEmployeeUserName: ticketEmployeeUserName);
+				users: getEmployeesTask.Result,
+				authorizedUserName: currentUserName,
+				currentTicketOwnerUserName: ticketEmployeeUserName,
+				defaultSelectedUserName: ticketEmployeeUserName);
 
 			ISelectionContext selection = await this.interactionService.OpenSelectDialogAsync(selectionContext).ConfigureAwait(true);
 			cancellationToken.ThrowIfCancellationRequested();
@@ -501,6 +502,11 @@ namespace CyroRex.Portos.POS.Modules.PresentationLogicModule.ViewModels.Tickets
 			region.RequestNavigate("TicketsView", parameters);
 		}
 
+		private bool CanAutomaticTicket()
+		{
+			return this.authManager.User.IsInRole(Roles.CreateTicket);
+		}
+
 		private void OnFilterPropertyChanged(object sender, System.ComponentModel.PropertyChangedEventArgs e)
 		{
 			// refresh the data
@@ -510,7 +516,7 @@ namespace CyroRex.Portos.POS.Modules.PresentationLogicModule.ViewModels.Tickets
 			{
 				// A search switches to the strip over all tickets so matches from every zone are
 				// visible.
-				this.SelectedDisplayMode = TicketDisplayMode.HorizontalStrip;
+				this.SelectedDisplayMode = TicketDisplayMode.Grid;
 				this.SelectedTicketGroup = this.TicketGroups.FirstOrDefault(i => i is AllTicketsGroup);
 			}
 		}
@@ -682,8 +688,8 @@ namespace CyroRex.Portos.POS.Modules.PresentationLogicModule.ViewModels.Tickets
 			}
 
 			menuManager.RegisterMenuItem(
-				shellMenuId: "HomeMenu",
-				itemContext: new MenuItemContext(
+				menuName: "HomeMenu",
+				menuItemContext: new MenuItemContext(
 					title: "Priamy predaj",
 					command: this.AutomaticTicketCommand,
 					keyBindings: new List<KeyBinding>

@@ -58,7 +58,7 @@ namespace CyroRex.Portos.POS.Modules.PresentationLogicModule.ViewModels.Close.Mo
 		public decimal TotalAmount
 		{
 			get => totalAmount;
-			private set => SetValueAndReturnIfChanged(ref totalAmount, value, RaiseTotalAmountChangedIfNotSupressed);
+			private set => SetValueAndReturnIfChanged(ref totalAmount, value, (decimal oldValue, decimal newValue) => RaiseTotalAmountChangedIfNotSupressed());
 		}
 
 

@@ -100,7 +100,7 @@ namespace CyroRex.Portos.POS.Modules.PresentationLogicModule.ViewModels.Close.Mo
         /// </summary>
         public Task EnsureDataLoaded()
         {
-            return LoadDataTask.RefreshAsync(force: false);
+            return LoadDataTask.RefreshAsync(runOnCompleted: false);
         }
 
         /// <summary>

@@ -10,7 +10,7 @@ namespace CyroRex.Portos.POS.Modules.PresentationLogicModule.ViewModels.Tickets.
     public class AllTicketsGroup : TicketsGroup
     {
         public AllTicketsGroup(TicketFilter filter)
-            : base("Všetky doklady", MaterialDesignThemes.Wpf.PackIconKind.SortCalendarDescending, filter, displayMode: TicketDisplayMode.ForNewAndExistingTickets)
+            : base("Všetky doklady", MaterialDesignThemes.Wpf.PackIconKind.SortCalendarDescending, filter, forcedDisplayMode: TicketDisplayMode.Grid)
         {
         }
 

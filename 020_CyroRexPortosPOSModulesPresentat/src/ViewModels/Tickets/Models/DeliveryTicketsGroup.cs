@@ -11,7 +11,7 @@ namespace CyroRex.Portos.POS.Modules.PresentationLogicModule.ViewModels.Tickets.
     public class DeliveryTicketsGroup : TicketsGroup
     {
         public DeliveryTicketsGroup(TicketFilter filter)
-            : base("Rozvoz", MaterialDesignThemes.Wpf.PackIconKind.MotorbikeScooter, filter, displayMode: TicketDisplayMode.ForNewAndExistingTickets)
+            : base("Rozvoz", MaterialDesignThemes.Wpf.PackIconKind.MotorbikeScooter, filter, forcedDisplayMode: TicketDisplayMode.Grid)
         {
         }
 

@@ -11,7 +11,7 @@ namespace CyroRex.Portos.POS.Modules.PresentationLogicModule.ViewModels.Tickets.
     public class TakeAwayTicketsGroup : TicketsGroup
     {
         public TakeAwayTicketsGroup(TicketFilter filter)
-            : base("So sebou", MaterialDesignThemes.Wpf.PackIconKind.Wallet, filter, displayMode: TicketDisplayMode.ForNewAndExistingTickets)
+            : base("So sebou", MaterialDesignThemes.Wpf.PackIconKind.Wallet, filter, forcedDisplayMode: TicketDisplayMode.Grid)
         {
         }
 

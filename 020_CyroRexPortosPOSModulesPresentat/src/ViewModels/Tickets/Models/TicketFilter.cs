@@ -69,7 +69,7 @@ namespace CyroRex.Portos.POS.Modules.PresentationLogicModule.ViewModels.Tickets.
             {
                 // The match is case-insensitive in the current culture. A ticket with a null Name
                 // always passes the search criterion.
-                if (ticket.Name?.Contains(search, System.StringComparison.CurrentCultureIgnoreCase) is false)
+                if (ticket.Name?.IndexOf(search, System.StringComparison.CurrentCultureIgnoreCase) < 0)
                 {
                     return false;
                 }

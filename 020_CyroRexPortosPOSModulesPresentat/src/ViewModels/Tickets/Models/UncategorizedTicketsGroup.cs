@@ -10,7 +10,7 @@ namespace CyroRex.Portos.POS.Modules.PresentationLogicModule.ViewModels.Tickets.
     public class UncategorizedTicketsGroup : TicketsGroup
     {
         public UncategorizedTicketsGroup(TicketFilter filter)
-            : base("Nezaradené doklady", MaterialDesignThemes.Wpf.PackIconKind.TableChairRemove, filter, displayMode: TicketDisplayMode.ForNewAndExistingTickets)
+            : base("Nezaradené doklady", MaterialDesignThemes.Wpf.PackIconKind.TableChairRemove, filter, forcedDisplayMode: TicketDisplayMode.Grid)
         {
         }
 

@@ -77,7 +77,7 @@ namespace CyroRex.Portos.POS.Modules.PresentationLogicModule.ViewModels.Tickets.
         {
             // In this mode the table is cleared so the filter covers the whole zone; the previous
             // table is kept so it can be restored.
-            if (newDisplayMode == TicketDisplayMode.ForNewAndExistingTickets)
+            if (newDisplayMode == TicketDisplayMode.Grid)
             {
                 this.forceablyUnselectedTable = this.SelectedTable;
                 this.SelectedTable = null;

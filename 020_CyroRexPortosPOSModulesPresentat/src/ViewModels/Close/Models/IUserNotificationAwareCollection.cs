@@ -1,0 +1,21 @@
+using CyroRex.mPOS.Core.Models;
+using System;
+using System.Collections.Generic;
+using System.Collections.Specialized;
+using System.ComponentModel;
+using System.Threading.Tasks;
+
+namespace CyroRex.Portos.POS.Modules.PresentationLogicModule.ViewModels.Close.Models
+{
+    /// <summary>
+    /// The active users, loaded once and kept up to date from change notifications.
+    /// </summary>
+    internal interface IUserNotificationAwareCollection : INotifyCollectionChanged, IDisposable
+    {
+        IReadOnlyList<UserProfile> GetItems();
+
+        ICollectionView CreateDefaultView();
+
+        Task EnsureDataLoaded();
+    }
+}
