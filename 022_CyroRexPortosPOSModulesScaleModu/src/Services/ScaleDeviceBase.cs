@@ -81,7 +81,7 @@ namespace CyroRex.Portos.POS.Modules.ScaleModule.Services
 
                         // Abs lets a negative reading of at least the minimum, such as -0.010,
                         // count as a success.
-                        bool isAboveMinWeight = Math.Abs(weight) >= this.measurementMinWeight;
+                        bool isAboveMinWeight = System.Math.Abs(weight) >= this.measurementMinWeight;
                         if (!isAboveMinWeight)
                             this.logger.LogDebug(
                                 "Scale device provided measurement result under minimum weight ({measurementMinWeight}). Measurement result will not be considered as successful.",

@@ -4,6 +4,7 @@ using CyroRex.NData.Extensions;
 using CyroRex.Portos.POS.Infrastructure.Events;
 using CyroRex.Portos.POS.Infrastructure.Services;
 using CyroRex.Portos.POS.Modules.ScaleModule.Configuration;
+using CyroRex.mPOS.Core.Models;
 using CyroRex.mPOS.Core.Models.Queries;
 using CyroRex.PosScale;
 using CyroRex.PosScale.Protocols.UniproxChecksum;
