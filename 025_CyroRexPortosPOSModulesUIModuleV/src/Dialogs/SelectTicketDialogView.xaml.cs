@@ -1,4 +1,5 @@
 using System.Windows;
+using CommonServiceLocator;
 
 namespace CyroRex.Portos.POS.Modules.UIModule.Views.Dialogs
 {
@@ -10,6 +11,7 @@ namespace CyroRex.Portos.POS.Modules.UIModule.Views.Dialogs
 		public SelectTicketViewDialog()
 		{
 			InitializeComponent();
+			DataContext = ServiceLocator.Current.GetInstance<object>("SelectTicketDialogViewModel");
 
             Loaded += SelectTicketViewDialog_Loaded;
 		}

@@ -6,6 +6,7 @@ using System.ComponentModel;
 using System.Windows;
 using System.Windows.Controls;
 using System.Windows.Data;
+using static CyroRex.Portos.POS.Modules.PresentationLogicModule.Models.TicketItemConfirmation;
 
 namespace CyroRex.Portos.POS.Modules.UIModule.Views.Dialogs
 {
@@ -119,7 +120,7 @@ namespace CyroRex.Portos.POS.Modules.UIModule.Views.Dialogs
                     return qtyTextBox;
                 case TicketItemActionHint.Price:
                     return priceTextBox;
-                case TicketItemActionHint.DiscountRate:
+                case TicketItemActionHint.Discount:
                     return discountTextBox;
                 case TicketItemActionHint.Comment:
                     return commentTextBox;

@@ -14,12 +14,12 @@ namespace CyroRex.Portos.POS.Modules.UIModule.Views.Tickets.Converters
         {
             // Null or any non-TicketDisplayMode value is treated as list mode, so bindings always
             // get a label.
-            var displayMode = value is TicketDisplayMode ? (TicketDisplayMode)value : TicketDisplayMode.listMode;
+            var displayMode = value is TicketDisplayMode ? (TicketDisplayMode)value : TicketDisplayMode.List;
             switch (displayMode) {
-                case TicketDisplayMode.gridMode:
+                case TicketDisplayMode.Grid:
                     return UiMessages.TicketDisplayMode_Grid;
 
-                case TicketDisplayMode.mapMode:
+                case TicketDisplayMode.Map:
                     return UiMessages.TicketDisplayMode_Map;
 
                 // Any mode besides grid and map, including values added later, shows the list

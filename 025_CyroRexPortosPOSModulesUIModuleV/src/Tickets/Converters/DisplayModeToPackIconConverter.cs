@@ -13,12 +13,12 @@ namespace CyroRex.Portos.POS.Modules.UIModule.Views.Tickets.Converters
         {
             // Unexpected or null input falls back to list mode, matching the label converter so
             // icon and label agree.
-            var displayMode = value is TicketDisplayMode ? (TicketDisplayMode)value : TicketDisplayMode.listMode;
+            var displayMode = value is TicketDisplayMode ? (TicketDisplayMode)value : TicketDisplayMode.List;
             switch (displayMode) {
-                case TicketDisplayMode.gridMode:
+                case TicketDisplayMode.Grid:
                     return PackIconKind.ViewGrid;
 
-                case TicketDisplayMode.mapMode:
+                case TicketDisplayMode.Map:
                     return PackIconKind.Map;
 
                 // Modes besides grid and map use the list icon, the same fallback as the label
