@@ -1,0 +1,115 @@
+using System;
+using System.Collections.Generic;
+using System.Dynamic;
+using System.IO;
+using System.Linq;
+using System.Reflection;
+using CyroRex.Portos.POS;
+using Microsoft.Extensions.Configuration;
+using Microsoft.Extensions.Logging.Abstractions;
+using Prism.Modularity;
+using Xunit;
+
+namespace POS.Tests.App
+{
+    /// <summary>
+    /// 010's start. App and the shell need WPF's PresentationFramework, which Mono lacks, so App's
+    /// config file is followed through the steps it takes (YamlDotNet's ExpandoObject, 010's Patch,
+    /// YamlDotNet's serializer, the YAML configuration source), and the Bootstrapper is loaded and
+    /// asked for its module catalog only.
+    /// </summary>
+    public class AppTests
+    {
+        private static readonly Assembly Program = typeof(ExpandoObjectExtensions).Assembly;
+
+        [Fact]
+        public void ConfigFileGetsTheDefaultsAndKeepsItsOwnValues()
+        {
+            var path = Path.Combine(Path.GetTempPath(), Guid.NewGuid() + ".txt");
+            File.WriteAllText(path, "ApiUrl: http://127.0.0.1:4000\nModules:\n  Scale:\n    PortName: COM9\n");
+            try
+            {
+                // As App.InitializeYamlConfigurationFile does on every start.
+                IDictionary<string, object> config;
+                using (var reader = new StringReader(File.ReadAllText(path)))
+                    config = new YamlDotNet.Serialization.Deserializer().Deserialize<ExpandoObject>(reader);
+                config
+                    .Patch("ApiUrl", "http://localhost:3000")
+                    .Patch("DeviceName", "P01")
+                    .Patch("Modules.Scale.Active", false)
+                    .Patch("Modules.Scale.PortName", "COM4")
+                    .Patch("Modules.CustomerDisplay.IdleMessages", new[] { "      Vitajte!" });
+                File.WriteAllText(path, new YamlDotNet.Serialization.Serializer().Serialize(config));
+
+                var configuration = new ConfigurationBuilder().AddYamlFile(path, optional: true).Build();
+
+                Assert.Equal("http://127.0.0.1:4000", configuration["ApiUrl"]);
+                Assert.Equal("COM9", configuration["Modules:Scale:PortName"]);
+                Assert.Equal("P01", configuration["DeviceName"]);
+                Assert.False(configuration.GetValue<bool>("Modules:Scale:Active"));
+                Assert.Equal("      Vitajte!", configuration["Modules:CustomerDisplay:IdleMessages:0"]);
+            }
+            finally
+            {
+                File.Delete(path);
+            }
+        }
+
+        [Fact]
+        public void ModuleCatalogPutsEachModuleAfterTheModulesItDependsOn()
+        {
+            var catalog = CreateBootstrapperModuleCatalog();
+
+            catalog.Initialize();
+
+            var order = catalog.Modules.Select(m => m.ModuleName).ToList();
+            Assert.Equal(14, order.Count);
+            foreach (var module in catalog.Modules)
+            {
+                Assert.NotNull(Type.GetType(module.ModuleType));
+                Assert.All(module.DependsOn, dependency => Assert.True(order.IndexOf(dependency) >= 0 && order.IndexOf(dependency) < order.IndexOf(module.ModuleName)));
+            }
+            Assert.True(order.IndexOf("NotificationModule") < order.IndexOf("BusinessLogicModule"));
+            Assert.True(order.IndexOf("PresentationLogicModule") < order.IndexOf("UIModule"));
+        }
+
+        [Fact]
+        public void ModuleCatalogAddsTheModulesFoundInItsDirectory()
+        {
+            var modulePath = Path.Combine(Path.GetTempPath(), Guid.NewGuid().ToString());
+            var moduleFile = typeof(CyroRex.Portos.POS.Modules.OrderEndpointRedirectionModule.OrderEndpointRedirectionModule).Assembly.Location;
+            Directory.CreateDirectory(modulePath);
+            File.Copy(moduleFile, Path.Combine(modulePath, Path.GetFileName(moduleFile)));
+            try
+            {
+                var catalog = (ModuleCatalog)Activator.CreateInstance(Program.GetType("CyroRex.Portos.POS.Services.POSDirectoryModuleCatalog", true));
+                catalog.GetType().GetProperty("ModulePath").SetValue(catalog, modulePath);
+                catalog.AddModule("BusinessLogicModule", typeof(CyroRex.Portos.POS.Modules.BusinessLogicModule.BusinessLogicModule).AssemblyQualifiedName);
+
+                catalog.Initialize();
+
+                var found = catalog.Modules.Last();
+                Assert.Equal("OrderEndpointRedirection", found.ModuleName);
+                Assert.Equal(new[] { "BusinessLogicModule" }, found.DependsOn);
+            }
+            finally
+            {
+                Directory.Delete(modulePath, true);
+            }
+        }
+
+        /// <summary>
+        /// The catalog as Bootstrapper.CreateModuleCatalog builds it, with the modules directory
+        /// beside the test (PathResolver in debug mode).
+        /// </summary>
+        private static IModuleCatalog CreateBootstrapperModuleCatalog()
+        {
+            var pathResolver = Activator.CreateInstance(Program.GetType("CyroRex.Portos.POS.Configuration.PathResolver", true), new object[] { true });
+            var bootstrapper = Activator.CreateInstance(Program.GetType("CyroRex.Portos.POS.Bootstrapper", true),
+                new ConfigurationBuilder().Build(), pathResolver, NullLoggerFactory.Instance);
+            return (IModuleCatalog)bootstrapper.GetType()
+                .GetMethod("CreateModuleCatalog", BindingFlags.Instance | BindingFlags.NonPublic)
+                .Invoke(bootstrapper, null);
+        }
+    }
+}
