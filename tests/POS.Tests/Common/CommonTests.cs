@@ -115,13 +115,19 @@ namespace POS.Tests.Common
 
     public class RegionNavigationJournalExTests
     {
+        /// <summary>
+        /// Records each navigation in the journal, as the region's navigation service does.
+        /// </summary>
         private sealed class NavigationTarget : INavigateAsync
         {
+            public IRegionNavigationJournal Journal { get; set; }
+
             public Uri Requested { get; private set; }
 
             public void RequestNavigate(Uri target, Action<NavigationResult> navigationCallback, NavigationParameters navigationParameters)
             {
                 Requested = target;
+                Journal.RecordNavigation(new RegionNavigationJournalEntry { Uri = target, Parameters = navigationParameters });
                 navigationCallback(new NavigationResult(null, true));
             }
         }
@@ -129,6 +135,7 @@ namespace POS.Tests.Common
         private static RegionNavigationJournalEx Navigate(NavigationTarget target, params string[] views)
         {
             var journal = new RegionNavigationJournalEx { NavigationTarget = target };
+            target.Journal = journal;
             foreach (var view in views)
             {
                 journal.RecordNavigation(new RegionNavigationJournalEntry { Uri = new Uri(view, UriKind.Relative) });
