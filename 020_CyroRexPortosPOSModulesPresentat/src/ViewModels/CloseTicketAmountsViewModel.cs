@@ -180,6 +180,7 @@ namespace CyroRex.Portos.POS.Modules.PresentationLogicModule.ViewModels
                     // is bound for the exact AmountToPayCashless.
                     return amountReceived >= this.AmountToPayByCash.Amount;
                 case PaymentTypeCategory.Cashless:
+                case PaymentTypeCategory.CreditCard:
                     return true;
 
                 default: return false;
@@ -222,6 +223,7 @@ namespace CyroRex.Portos.POS.Modules.PresentationLogicModule.ViewModels
 
                     break;
                 case PaymentTypeCategory.Cashless:
+                case PaymentTypeCategory.CreditCard:
                     paymentAmount = MoneyInfo.Create(this.AmountToPayCashless);
                     diffPayment = null;
                     roundingAmount = Money.Create(currencyLabel);

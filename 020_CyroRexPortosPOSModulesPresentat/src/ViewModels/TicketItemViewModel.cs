@@ -52,11 +52,13 @@ namespace CyroRex.Portos.POS.Modules.PresentationLogicModule.ViewModels
             // must re-evaluate them.
             this.authManager.UserChanged += authManager_UserChanged;
 
-            this.TicketItem = ticketItem ?? throw new ArgumentNullException(nameof(ticketItem));
-
             this.IncreaseQuantityCommand = new DelegateCommand(this.IncreaseQuantity, this.CanIncreaseQuantity);
             this.DecreaseQuantityCommand = new DelegateCommand(this.DecreaseQuantity, this.CanDecreaseQuantity);
             this.RemoveCommand = new DelegateCommand(this.Remove, this.CanRemove);
+
+            // The commands exist before the item is set, because setting it refreshes them, at
+            // once where no dispatcher queues the refresh.
+            this.TicketItem = ticketItem ?? throw new ArgumentNullException(nameof(ticketItem));
         }
 
         public DelegateCommand IncreaseQuantityCommand { get; private set; }

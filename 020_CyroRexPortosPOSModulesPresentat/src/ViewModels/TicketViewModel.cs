@@ -409,7 +409,10 @@ namespace CyroRex.Portos.POS.Modules.PresentationLogicModule.ViewModels
         /// </summary>
         public ITicketViewModel Split()
         {
-            return ticketViewModelFactory.Create(CreateCopy());
+            var split = CreateCopy();
+            split.Items.Clear();
+            split.DiscountRate = decimal.Zero;
+            return ticketViewModelFactory.Create(split);
         }
 
         public void RejectChanges()

@@ -1,0 +1,227 @@
+using System;
+using System.Collections.Generic;
+using System.Linq;
+using System.Threading.Tasks;
+using CyroRex.Math;
+using CyroRex.mPOS.Core.Models;
+using CyroRex.mPOS.Core.Models.Queries;
+using CyroRex.Portos.POS.Infrastructure.Events;
+using CyroRex.Portos.POS.Infrastructure.Services;
+using CyroRex.Portos.POS.Modules.PresentationLogicModule;
+using CyroRex.Portos.POS.Modules.PresentationLogicModule.Extensions;
+using CyroRex.Portos.POS.Modules.PresentationLogicModule.Factories;
+using CyroRex.Portos.POS.Modules.PresentationLogicModule.Models;
+using CyroRex.Portos.POS.Modules.PresentationLogicModule.Services;
+using CyroRex.Portos.POS.Modules.PresentationLogicModule.Services.PluQueryProcessing;
+using CyroRex.Portos.POS.Modules.PresentationLogicModule.ViewModels;
+using CyroRex.Portos.POS.Modules.PresentationLogicModule.ViewModels.Dialogs;
+using CyroRex.Portos.POS.Modules.SharedServicesModule;
+using POS.Tests.Fiscal;
+using Prism.Events;
+using Prism.Interactivity.InteractionRequest;
+using Unity;
+using Xunit;
+using static POS.Tests.Fiscal.ProgramHost;
+
+namespace POS.Tests.PresentationLogic
+{
+    /// <summary>
+    /// The sale jobs of 020 through its own registrations, against the API replacement. What is
+    /// built on PresentationCore/PresentationFramework can't run under Mono (the sale screen's key
+    /// binding, the PLU list's and close screen's collection views, the decimal text converters):
+    /// the PLU search runs through the query preprocessors and the filter as PluListViewModel runs
+    /// them, the pick is added as SaleViewModel adds it, and the close runs through the ticket view
+    /// model as the close screen binds it.
+    /// </summary>
+    public class PresentationLogicTests
+    {
+        private readonly List<object> published = new List<object>();
+
+        private async Task<ProgramHost> StartAsync()
+        {
+            var host = await ProgramHost.StartAsync();
+            new SharedServicesModule(host.Container).Initialize();
+            ProgramHost.Initialize(() => new PresentationLogicModule(host.Container).Initialize());
+            var events = host.Container.Resolve<IEventAggregator>();
+            events.GetEvent<TicketItemAddedEvent>().Subscribe((TicketItemAddedEventArgs e) => published.Add(e), true);
+            events.GetEvent<TicketItemDeletedEvent>().Subscribe((TicketItemDeletedEventArgs e) => published.Add(e), true);
+            events.GetEvent<TicketClosingEvent>().Subscribe((TicketClosingEventArgs e) => published.Add(e), true);
+            events.GetEvent<TicketClosedEvent>().Subscribe((Ticket e) => published.Add(e), true);
+            return host;
+        }
+
+        /// <summary>What the search text picks in PluListViewModel: the preprocessed query over the active PLUs.</summary>
+        private static async Task<PluSelectedEventArgs> SearchAsync(ProgramHost host, string searchText)
+        {
+            var context = new PluQueryPreprocessingContext(searchText);
+            foreach (var preprocessor in new IPluQueryPreprocessor[] { CalcModeQueryPreprocessor.Instance, ScaleCodeQueryPreprocessor.Instance, SearchModeQueryPreprocessor.Instance })
+                preprocessor.Process(context);
+            var filter = new PluQueryViewModel
+            {
+                SearchPattern = context.SearchQuery,
+                SkipSearchingByName = context.SkipSearchingByName ?? false,
+                SkipSearchingByCode = context.SkipSearchingByCode ?? false,
+            };
+            var query = new PluQuery();
+            query.Filter.IsActive.Value = true;
+            var plu = (await host.Container.Resolve<IPluManager>().GetAllAsync(query, None)).Items.Where(filter.Filter).OrderBy(p => p.Code).FirstOrDefault();
+            return plu is null ? null : new PluSelectedEventArgs(plu.DeepClone(), context.Quantity);
+        }
+
+        /// <summary>The pick added as SaleViewModel adds it: a line of the PLU at its price, merged on the device's maximum.</summary>
+        private static async Task AddAsync(ProgramHost host, ITicketViewModel ticket, PluSelectedEventArgs args)
+        {
+            var pluItem = await host.Container.Resolve<ITicketItemPluFactory>().CreateAsync(args.Plu, ticket.PurchaseType, None);
+            var ticketItem = new TicketItem(pluItem) { Quantity = new Quantity(args.Quantity ?? 1, args.Plu.Unit), UnitPriceBrutto = args.Plu.RetailPrice };
+            ticket.Items.MergeOrAdd(host.Container.Resolve<ITicketItemViewModelFactory>().Create(ticketItem), 999);
+        }
+
+        private static ITicketViewModel ViewModelOf(ProgramHost host, Ticket ticket) => host.Container.Resolve<ITicketViewModelCache>().GetOrCreate(ticket.Id, ticket);
+
+        [Fact]
+        public async Task Plus_added_by_code_by_quantity_times_code_and_by_scale_ean_make_the_ticket_total()
+        {
+            var host = await StartAsync();
+            // The back office gives the weighed apples the scale's item number.
+            var apples = host.Client.Api.Server.Find<Newtonsoft.Json.Linq.JObject>("plus", "plu-4");
+            apples["Codes"] = new Newtonsoft.Json.Linq.JArray("280004");
+            host.Client.Api.Server.Save<Newtonsoft.Json.Linq.JObject>(host.Auth.AccessToken, "plus", "plu-4", apples);
+            var ticket = ViewModelOf(host, await host.OpenTicketAsync());
+            Assert.True(ticket.IsEmpty);
+
+            await AddAsync(host, ticket, await SearchAsync(host, "1"));
+            await AddAsync(host, ticket, await SearchAsync(host, "3*2"));
+            await AddAsync(host, ticket, await SearchAsync(host, "2800040012500"));
+            await AddAsync(host, ticket, await SearchAsync(host, "2*1"));
+            await ticket.Submit(None);
+
+            var items = (await host.Container.Resolve<ITicketManager>().GetAsync(ticket.Id, None)).Items;
+            Assert.Equal(new[] { "Espresso", "Minerálna voda 0,5 l", "Jablká" }, items.Select(i => i.Plu.Name));
+            Assert.Equal(new[] { 3m, 3m, 1.25m }, items.Select(i => i.Quantity.Amount));
+            Assert.Equal(3 * 1.50m + 3 * 1.20m + 2.36m, ticket.TotalAmountNetto.Amount);
+
+            // A line removed on screen leaves the ticket and is reported.
+            ticket.Items[1].RemoveCommand.Execute();
+            Assert.Equal(2, ticket.GetUnderlyingModel().Items.Count);
+            Assert.Equal("Minerálna voda 0,5 l", Assert.Single(published.OfType<TicketItemDeletedEventArgs>()).TicketItem.Plu.Name);
+        }
+
+        [Fact]
+        public async Task An_empty_or_unknown_code_picks_no_plu_and_adds_nothing()
+        {
+            var host = await StartAsync();
+
+            Assert.Null(await SearchAsync(host, "999"));
+            Assert.Null(await SearchAsync(host, "2*999"));
+            // An empty search filters nothing out, so the first PLU of the list is the one picked.
+            Assert.Equal(1, (await SearchAsync(host, "")).Plu.Code);
+        }
+
+        [Fact]
+        public async Task A_ticket_is_closed_with_a_card_and_a_cash_payment_rounded_to_five_cents()
+        {
+            var host = await StartAsync();
+            var ticket = ViewModelOf(host, await host.OpenTicketAsync(1, 4));
+            var total = ticket.TotalAmountNetto;
+            Assert.Equal(2 * 1.50m + 2 * 1.89m, total.Amount);
+
+            // As the close screen binds two payment types: 5.00 by card, the rest in cash rounded.
+            var paymentTypes = await host.Container.Resolve<IPaymentTypeManager>().GetAllActiveAsync(None);
+            var card = new Money(5m, total.CurrencyLabel);
+            var rounding = host.Container.Resolve<IRoundingService>().GetRoundingAmount(total - card);
+            ticket.RoundingAmount = rounding;
+            ticket.Payments.Add(new TicketPaymentViewModel(TicketPayment.Create(paymentTypes.Single(p => p.Category == PaymentTypeCategory.CreditCard), card)));
+            ticket.Payments.Add(new TicketPaymentViewModel(TicketPayment.Create(paymentTypes.Single(p => p.Category == PaymentTypeCategory.Cash), total - card + rounding)));
+
+            await ticket.Close(new TicketCloseContext { Fiscal = { Name = "F01" } }, None);
+
+            Assert.Equal(0.02m, rounding.Amount);
+            Assert.True(ticket.IsClosed);
+            var closed = await host.Container.Resolve<ITicketManager>().GetAsync(ticket.Id, None);
+            Assert.True(closed.IsClosed);
+            Assert.Equal(new[] { 5m, 1.80m }, closed.Payments.Select(p => p.Amount.Amount));
+            Assert.IsType<TicketClosingEventArgs>(published[published.Count - 2]);
+            Assert.Equal(ticket.Id, Assert.IsType<Ticket>(published.Last()).Id);
+            await Assert.ThrowsAsync<InvalidOperationException>(() => ticket.Close(null, None));
+        }
+
+        [Fact]
+        public async Task A_ticket_is_split_by_moving_an_item_to_a_new_ticket()
+        {
+            var host = await StartAsync();
+            var source = ViewModelOf(host, await host.OpenTicketAsync(1, 2));
+            var destination = source.Split();
+            var move = (MoveTicketItemDialogViewModel)host.Container.Resolve<object>("MoveTicketItemDialogViewModel");
+            var confirmation = new MoveTicketItemConfirmation { SourceTicket = source, DestinationTicket = destination, TicketItem = source.Items[0] };
+
+            // The dialog moves the whole line unless a part is typed in.
+            ((IInteractionRequestAware)move).Notification = confirmation;
+            move.OkCommand.Execute();
+            Assert.True(source.IsDirty && destination.IsNew);
+            await new BatchTicketUpdateService(host.Container.Resolve<ITicketManager>()).Update(new[] { source, destination }, TicketsUpdateAction.Split, None);
+
+            Assert.True(confirmation.Confirmed);
+            var tickets = host.Container.Resolve<ITicketManager>();
+            Assert.Equal("Minerálna voda 0,5 l", Assert.Single((await tickets.GetAsync(source.Id, None)).Items).Plu.Name);
+            var moved = Assert.Single((await tickets.GetAsync(destination.Id, None)).Items);
+            Assert.Equal(("Espresso", 2m), (moved.Plu.Name, moved.Quantity.Amount));
+            Assert.Equal(source.Employee.UserName, destination.Employee.UserName);
+            Assert.False(source.IsDirty || destination.IsDirty);
+        }
+
+        [Fact]
+        public async Task A_ticket_discount_confirmed_in_its_dialog_lowers_the_saved_total_and_a_cancelled_one_is_undone()
+        {
+            var host = await StartAsync();
+            var ticket = ViewModelOf(host, await host.OpenTicketAsync(1, 2));
+            var dialog = (TicketDiscountDialogViewModel)host.Container.Resolve<object>("TicketDiscountDialogViewModel");
+            var confirmation = new TicketConfirmation { Ticket = ticket };
+
+            // The rate is set on the ticket as the dialog's text field sets it (its converter needs WPF).
+            ((IInteractionRequestAware)dialog).Notification = confirmation;
+            ticket.GetUnderlyingModel().DiscountRate = 10m;
+            dialog.OkCommand.Execute();
+            await ticket.Submit(None);
+
+            Assert.True(confirmation.Confirmed);
+            Assert.Equal(0.9m * (2 * 1.50m + 2 * 1.20m), ticket.TotalAmountNetto.Amount);
+            Assert.Equal(10m, (await host.Container.Resolve<ITicketManager>().GetAsync(ticket.Id, None)).DiscountRate);
+
+            ((IInteractionRequestAware)dialog).Notification = new TicketConfirmation { Ticket = ticket };
+            ticket.GetUnderlyingModel().DiscountRate = 50m;
+            dialog.CancelCommand.Execute();
+            Assert.Equal(10m, ticket.GetUnderlyingModel().DiscountRate);
+            Assert.False(ticket.IsDirty);
+        }
+
+        [Fact]
+        public async Task A_ticket_changed_on_another_till_is_merged_keeping_both_sides_items()
+        {
+            var host = await StartAsync();
+            var tickets = host.Container.Resolve<ITicketManager>();
+            // Saved lines are told apart by their number, which the API replacement doesn't give: set here.
+            var opened = await host.OpenTicketAsync(1);
+            opened.Items[0].Id = 1;
+            opened = await tickets.UpdateOrCreateAsync(opened, None);
+            var ticket = ViewModelOf(host, opened);
+            await AddAsync(host, ticket, await SearchAsync(host, "2"));
+
+            // Another till adds halušky and saves first; its version reaches this till.
+            var remote = await tickets.GetAsync(opened.Id, None);
+            var halusky = (await host.Container.Resolve<IPluManager>().GetAllAsync(new PluQuery(), None)).Items.Single(p => p.Code == 3);
+            var vats = await host.Container.Resolve<IVatManager>().GetAllAsync(None);
+            remote.Items.Add(new TicketItem(TicketItemPlu.Create(halusky, vats.Single(v => v.Category == halusky.VatCategory))) { Id = 2, Quantity = new Quantity(1, "ks"), UnitPriceBrutto = halusky.RetailPrice });
+            remote = await tickets.UpdateOrCreateAsync(remote, None);
+            ViewModelOf(host, remote);
+
+            // As the sale screen answers an available update.
+            Assert.True(ticket.IsUpdateAvailable);
+            ticket.SolveMergeConflicts().Resolve();
+            await ticket.Submit(None);
+
+            Assert.False(ticket.IsUpdateAvailable);
+            var saved = await tickets.GetAsync(opened.Id, None);
+            Assert.Equal(new[] { "Espresso", "Bryndzové halušky", "Minerálna voda 0,5 l" }, saved.Items.Select(i => i.Plu.Name));
+        }
+    }
+}
