@@ -27,11 +27,11 @@ namespace CyroRex.Portos.POS.Modules.PresentationLogicModule.ViewModels
     {
         private IRegionNavigationJournal navigationJournal;
         private readonly IEventAggregator eventAggregator;
-        private readonly RegionManager regionManager;
+        private readonly IRegionManager regionManager;
         private readonly IAuthManager authManager;
         private readonly IMenuManager menuManager;
 
-        public HomeViewModel(IEventAggregator eventAggregator, RegionManager regionManager, IAuthManager authManager, IMenuManager menuManager)
+        public HomeViewModel(IEventAggregator eventAggregator, IRegionManager regionManager, IAuthManager authManager, IMenuManager menuManager)
         {
             this.eventAggregator = eventAggregator;
             this.regionManager = regionManager;

@@ -504,6 +504,7 @@ namespace CyroRex.Portos.POS.Modules.PresentationLogicModule.ViewModels
         private void Reset(Ticket model, bool keepBase = false)
         {
             var wasClosed = ticket?.IsClosed;
+            var oldId = ticket?.Id;
             Detach();
             Attach(model);
             if (!keepBase)
@@ -515,6 +516,12 @@ namespace CyroRex.Portos.POS.Modules.PresentationLogicModule.ViewModels
             discountRate = null;
             OnReadOnlyChanged();
             RaiseAllPropertiesChanged();
+            if (oldId != model.Id)
+            {
+                // Named, so that the cache keys a ticket first saved here under its new Id.
+                RaisePropertyChanged(nameof(Id));
+            }
+
             ItemsChanged?.Invoke(this, EventArgs.Empty);
             if (wasClosed != model.IsClosed)
             {
