@@ -25,7 +25,7 @@ namespace FakeDevices
                 UseShellExecute = false
             });
 
-            var deadline = DateTime.UtcNow.AddSeconds(10);
+            var deadline = DateTime.UtcNow.AddSeconds(30);
             while (!(File.Exists(AppPort) && File.Exists(DevicePort)))
             {
                 if (socat.HasExited || DateTime.UtcNow > deadline)

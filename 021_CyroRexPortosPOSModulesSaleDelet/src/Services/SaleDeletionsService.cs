@@ -22,6 +22,7 @@ namespace CyroRex.Portos.POS.Modules.SaleDeletionsModule.Services
         private readonly IFormatProvider culture;
         private readonly IEventAggregator eventAggregator;
         private readonly ILogger logger;
+        private readonly object fileLock = new object();
         private const char SeparatorChar = ';';
 
         public SaleDeletionsService(
@@ -62,7 +63,7 @@ namespace CyroRex.Portos.POS.Modules.SaleDeletionsModule.Services
         private void OnTicketItemQuantityUpdated(
             Prism.Events.EventContext<TicketItemQuantityUpdatedEventArgs> e)
         {
-            // The file append runs off the publishing thread; several events may write
+            // The file append runs off the publishing thread; several events may run
             // concurrently and lines are not ordered.
             Task.Run(() => OnTicketItemQuantityUpdatedImpl(e.Payload));
         }
@@ -106,9 +107,10 @@ namespace CyroRex.Portos.POS.Modules.SaleDeletionsModule.Services
 
                 string csv = string.Join(sc.ToString(culture), d, u, p, q);
 
-                // Each event appends one line; a failure here is thrown inside the task and is not
-                // logged.
-                File.AppendAllText(filePath, csv + Environment.NewLine, encoding);
+                // Each event appends one line, one append at a time; a failure here is thrown
+                // inside the task and is not logged.
+                lock (fileLock)
+                    File.AppendAllText(filePath, csv + Environment.NewLine, encoding);
             }
         }
     }

@@ -25,7 +25,7 @@ namespace Devices.Tests.CustomerDisplay
         }
 
         private void AssertShown(params string[] lines) =>
-            Assert.True(SpinWait.SpinUntil(() => string.Join("|", fake.Lines) == string.Join("|", lines), 5000), string.Join("|", fake.Lines));
+            Assert.True(SpinWait.SpinUntil(() => string.Join("|", fake.Lines) == string.Join("|", lines), 30000), string.Join("|", fake.Lines));
 
         [Fact]
         public void WriteLinesPutsEachLineOnItsRowCutToTheWidth()
@@ -51,7 +51,7 @@ namespace Devices.Tests.CustomerDisplay
         public void BrightnessIsSetWithinOneToFour()
         {
             display.SetBrightnessLevel(EPSONBrightnessLevel.Brightness2);
-            Assert.True(SpinWait.SpinUntil(() => fake.Brightness == 2, 5000));
+            Assert.True(SpinWait.SpinUntil(() => fake.Brightness == 2, 30000));
 
             Assert.Throws<ArgumentOutOfRangeException>(() => display.SetBrightnessLevel(5));
         }

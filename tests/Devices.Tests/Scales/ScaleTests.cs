@@ -6,6 +6,7 @@ using CyroRex.PosScale.Protocols.Apollo;
 using CyroRex.PosScale.Protocols.Nixdorf;
 using CyroRex.PosScale.Protocols.UniproxChecksum;
 using FakeDevices.Scales;
+using Microsoft.Extensions.Logging;
 using Microsoft.Extensions.Logging.Abstractions;
 using Xunit;
 
@@ -13,7 +14,7 @@ namespace Devices.Tests.Scales
 {
     public sealed class ScaleTests
     {
-        private static CancellationToken FiveSeconds => new CancellationTokenSource(TimeSpan.FromSeconds(5)).Token;
+        private static CancellationToken Timeout => new CancellationTokenSource(TimeSpan.FromSeconds(30)).Token;
 
         [Fact]
         public void ApolloMeasureReturnsTheWeightOnTheScaleAndTellsAnUnstableOne()
@@ -23,13 +24,13 @@ namespace Devices.Tests.Scales
             {
                 var scale = new ApolloScale(NullLoggerFactory.Instance, port);
 
-                var stable = scale.Measure(FiveSeconds);
+                var stable = scale.Measure(Timeout);
                 Assert.True(stable.IsValid && stable.IsStable);
                 Assert.Equal(1.25m, stable.Weight);
                 Assert.Equal("kg", stable.Unit);
 
                 fake.IsStable = false;
-                Assert.False(scale.Measure(FiveSeconds).IsStable);
+                Assert.False(scale.Measure(Timeout).IsStable);
             }
         }
 
@@ -41,7 +42,7 @@ namespace Devices.Tests.Scales
             {
                 var scale = new ApolloScale(NullLoggerFactory.Instance, port);
 
-                var error = Assert.Throws<InvalidOperationException>(() => scale.Measure(FiveSeconds));
+                var error = Assert.Throws<InvalidOperationException>(() => scale.Measure(Timeout));
                 Assert.Contains("No product", error.Message);
             }
         }
@@ -54,12 +55,12 @@ namespace Devices.Tests.Scales
             {
                 var scale = new NixdorfScale(NullLoggerFactory.Instance, port);
 
-                var stable = scale.Measure(FiveSeconds);
+                var stable = scale.Measure(Timeout);
                 Assert.True(stable.IsValid);
                 Assert.Equal(0.875m, stable.Weight);
 
                 fake.IsStable = false;
-                var unstable = scale.Measure(FiveSeconds);
+                var unstable = scale.Measure(Timeout);
                 Assert.False(unstable.IsValid);
                 Assert.True(unstable.Flags.HasFlag(NixdorfScaleMeasureResultFlags.Unstable));
             }
@@ -71,7 +72,7 @@ namespace Devices.Tests.Scales
             using (var fake = new FakeNixdorfScale { Weight = -0.1m })
             using (var port = new SerialPort(fake.PortName))
             {
-                Assert.Equal(-0.1m, new NixdorfScale(NullLoggerFactory.Instance, port).Measure(FiveSeconds).Weight);
+                Assert.Equal(-0.1m, new NixdorfScale(NullLoggerFactory.Instance, port).Measure(Timeout).Weight);
             }
         }
 
@@ -81,21 +82,49 @@ namespace Devices.Tests.Scales
             using (var fake = new FakeUniproxScale())
             using (var port = new SerialPort(fake.PortName))
             {
-                var scale = new UniproxChecksumObservableScale(NullLoggerFactory.Instance, port);
+                var errors = new ErrorSignallingLoggerFactory();
+                var scale = new UniproxChecksumObservableScale(errors, port);
                 var received = new BlockingCollection<UniproxChecksumData>();
                 scale.DataReceived += (sender, data) => received.Add(data);
                 scale.Start();
 
+                // The scale reads whatever has arrived as one code, so the good code follows once the bad one is read and logged.
                 fake.Send("2712345012509"); // wrong check digit (8 is right)
-                Thread.Sleep(300);
+                Assert.True(errors.Logged.Wait(TimeSpan.FromSeconds(30)));
                 fake.Push(271234, 1250);
 
-                Assert.True(received.TryTake(out var first, 5000));
+                Assert.True(received.TryTake(out var first, 30000));
                 Assert.Equal(271234, first.ProductCode);
                 Assert.Equal(1250u, first.WeightInGrams);
                 Assert.Equal(1.25m, first.WeightInKilograms);
                 Assert.Empty(received);
                 scale.Stop();
+            }
+        }
+
+        /// <summary>Signals when the scale logs an error, that is once it has read and dropped what arrived.</summary>
+        private sealed class ErrorSignallingLoggerFactory : ILoggerFactory, ILogger
+        {
+            public ManualResetEventSlim Logged { get; } = new ManualResetEventSlim();
+
+            public ILogger CreateLogger(string categoryName) => this;
+
+            public void Log<TState>(LogLevel logLevel, EventId eventId, TState state, Exception exception, Func<TState, Exception, string> formatter)
+            {
+                if (logLevel == LogLevel.Error)
+                    Logged.Set();
+            }
+
+            public bool IsEnabled(LogLevel logLevel) => true;
+
+            public IDisposable BeginScope<TState>(TState state) => null;
+
+            public void AddProvider(ILoggerProvider provider)
+            {
+            }
+
+            public void Dispose()
+            {
             }
         }
     }

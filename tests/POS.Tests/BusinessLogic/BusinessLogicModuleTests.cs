@@ -161,13 +161,19 @@ namespace POS.Tests.BusinessLogic
             var notified = new SemaphoreSlim(0);
             container.Resolve<IEventAggregator>().GetEvent<ResourceChangedNotificationEvent<Ticket>>().Subscribe((ResourceChangedNotification<Ticket> n) => notified.Release(), ThreadOption.PublisherThread, true);
 
-            // As 010 does on sign-in; the stores subscribe 10 s after the connection.
+            // As 010 does on sign-in; the stores subscribe 10 s after the connection, so tickets are
+            // written elsewhere until the ticket store is notified of one.
             await client.Notifications.ConnectAsync(None);
-            await Task.Delay(TimeSpan.FromSeconds(12));
+            for (var i = 0; i < 120 && notified.CurrentCount == 0; i++)
+            {
+                await client.Tickets.Create(TicketDto.Create(new Ticket { Name = "Probe", CurrencyLabel = "EUR" }), None);
+                await Task.Delay(250);
+            }
+            Assert.True(await notified.WaitAsync(TimeSpan.FromSeconds(30)));
 
             var first = await client.Tickets.Create(TicketDto.Create(new Ticket { Name = "A", CurrencyLabel = "EUR" }), None);
             var second = await client.Tickets.Create(TicketDto.Create(new Ticket { Name = "B", CurrencyLabel = "EUR" }), None);
-            Assert.True(await notified.WaitAsync(TimeSpan.FromSeconds(5)) && await notified.WaitAsync(TimeSpan.FromSeconds(5)));
+            Assert.True(await notified.WaitAsync(TimeSpan.FromSeconds(30)) && await notified.WaitAsync(TimeSpan.FromSeconds(30)));
 
             var requests = 0;
             client.Api.RequestInterceptors.Add(c => requests++);

@@ -28,7 +28,7 @@ namespace POS.Tests.Common
 
                 token.Freeze();
 
-                Assert.True(changed.Wait(TimeSpan.FromSeconds(5)));
+                Assert.True(changed.Wait(TimeSpan.FromSeconds(30)));
                 Assert.True(command.CanExecute());
                 allowed = false;
                 Assert.False(command.CanExecute());

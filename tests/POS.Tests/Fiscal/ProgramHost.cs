@@ -115,12 +115,14 @@ namespace POS.Tests.Fiscal
     }
 
     /// <summary>
-    /// The operator in front of the dialogs: confirms what is asked, notes notices and toasts,
-    /// and chooses SavePath in the save dialog.
+    /// The operator in front of the dialogs: confirms what is asked, notes notices, toasts and
+    /// the activities that ended, and chooses SavePath in the save dialog.
     /// </summary>
     internal sealed class Operator : IInteractionService, IFileInteractionService
     {
         public List<INotificationContext> Notifications { get; } = new List<INotificationContext>();
+
+        public List<string> EndedActivities { get; } = new List<string>();
 
         public List<string> Toasts { get; } = new List<string>();
 
@@ -137,7 +139,17 @@ namespace POS.Tests.Fiscal
 
         public Task<ActivityContext> ActivityAsync(string message) => ActivityAsync(message, (string)null);
 
-        public Task<ActivityContext> ActivityAsync(string message, string iconName) => Task.FromResult(new ActivityContext(message, iconName, a => { }));
+        public Task<ActivityContext> ActivityAsync(string message, string iconName) => Task.FromResult(new ActivityContext(message, iconName, a =>
+        {
+            lock (EndedActivities)
+                EndedActivities.Add(a.Message);
+        }));
+
+        public bool HasEnded(string activity)
+        {
+            lock (EndedActivities)
+                return EndedActivities.Contains(activity);
+        }
 
         public Task<ProgressActivityContext> ProgressActivityAsync(string message) => Task.FromResult(new ProgressActivityContext(message, a => { }));
 

@@ -41,15 +41,31 @@ namespace POS.Tests.SaleDeletions
         }
 
         /// <summary>
-        /// The lines are appended off the publisher's thread, each on its own.
+        /// The lines are appended off the publisher's thread, each on its own; a read while a line
+        /// is appended fails and is tried again.
         /// </summary>
         private string[][] WaitForLines(int count)
         {
-            for (var i = 0; i < 100 && (!File.Exists(filePath) || File.ReadAllLines(filePath).Length < count); i++)
+            for (var i = 0; i < 600 && ReadLines().Length < count; i++)
                 Thread.Sleep(50);
 
             Thread.Sleep(100);
-            return File.ReadAllLines(filePath).Select(l => l.Split(';')).OrderBy(f => f[2]).ToArray();
+            return ReadLines().Select(l => l.Split(';')).OrderBy(f => f[2]).ToArray();
+        }
+
+        private string[] ReadLines()
+        {
+            for (var i = 0; ; i++)
+            {
+                try
+                {
+                    return File.Exists(filePath) ? File.ReadAllLines(filePath) : new string[0];
+                }
+                catch (IOException) when (i < 100)
+                {
+                    Thread.Sleep(10);
+                }
+            }
         }
 
         [Fact]

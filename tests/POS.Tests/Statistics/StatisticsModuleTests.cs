@@ -26,10 +26,11 @@ namespace POS.Tests.Statistics
             await host.SignInAsync("admin", "1234");
             ProgramHost.Initialize(host.Container.Resolve<StatisticsModule>().Initialize);
 
-            // Entering the page loads the filter and then the statistics of the open daily sales report.
+            // Entering the page loads the filter and then the statistics of the open daily sales report,
+            // under an activity that ends once every chart has its data.
             var stats = host.Container.Resolve<StatsViewModel>();
             stats.NavigateTo(host.Navigation, () => { });
-            for (var i = 0; i < 100 && stats.TotalAmountStats.Items.Count == 0; i++)
+            for (var i = 0; i < 300 && !host.Operator.HasEnded("Počkajte prosím, prebieha kalkulácia"); i++)
                 await Task.Delay(100);
 
             host.Operator.SavePath = Path.Combine(Path.GetTempPath(), Guid.NewGuid() + ".txt");
