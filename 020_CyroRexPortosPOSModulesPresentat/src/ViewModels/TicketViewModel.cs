@@ -38,6 +38,7 @@ namespace CyroRex.Portos.POS.Modules.PresentationLogicModule.ViewModels
         private Ticket editTicket;
         private bool editWasDirty;
         private bool isDirty;
+        private bool isSubmitting;
         private bool isClosing;
         private bool isRemoved;
         private bool isUpdateAvailable;
@@ -229,6 +230,12 @@ namespace CyroRex.Portos.POS.Modules.PresentationLogicModule.ViewModels
                 return;
             }
 
+            // While a save is under way, the version it stores comes back through the save itself.
+            if (isSubmitting)
+            {
+                return;
+            }
+
             if (isDirty && !IsNew)
             {
                 if (baseTicket.HasLowerVersionThan(ticket))
@@ -264,7 +271,17 @@ namespace CyroRex.Portos.POS.Modules.PresentationLogicModule.ViewModels
                 return;
             }
 
-            var saved = await ticketUpdateService.Update(ticket, cancellationToken).ConfigureAwait(true);
+            Ticket saved;
+            isSubmitting = true;
+            try
+            {
+                saved = await ticketUpdateService.Update(ticket, cancellationToken).ConfigureAwait(true);
+            }
+            finally
+            {
+                isSubmitting = false;
+            }
+
             if (saved != null)
             {
                 Reset(saved);

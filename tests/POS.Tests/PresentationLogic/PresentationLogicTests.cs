@@ -15,6 +15,7 @@ using CyroRex.Portos.POS.Modules.PresentationLogicModule.Services;
 using CyroRex.Portos.POS.Modules.PresentationLogicModule.Services.PluQueryProcessing;
 using CyroRex.Portos.POS.Modules.PresentationLogicModule.ViewModels;
 using CyroRex.Portos.POS.Modules.PresentationLogicModule.ViewModels.Dialogs;
+using CyroRex.Portos.POS.Modules.PresentationLogicModule.ViewModels.Tickets.Models;
 using CyroRex.Portos.POS.Modules.SharedServicesModule;
 using POS.Tests.Fiscal;
 using Prism.Events;
@@ -204,6 +205,8 @@ namespace POS.Tests.PresentationLogic
             opened.Items[0].Id = 1;
             opened = await tickets.UpdateOrCreateAsync(opened, None);
             var ticket = ViewModelOf(host, opened);
+            var openTickets = host.Container.Resolve<OpenedTicketsCollection>();
+            await openTickets.Refresh(None);
             await AddAsync(host, ticket, await SearchAsync(host, "2"));
 
             // Another till adds halušky and saves first; its version reaches this till.
@@ -212,7 +215,8 @@ namespace POS.Tests.PresentationLogic
             var vats = await host.Container.Resolve<IVatManager>().GetAllAsync(None);
             remote.Items.Add(new TicketItem(TicketItemPlu.Create(halusky, vats.Single(v => v.Category == halusky.VatCategory))) { Id = 2, Quantity = new Quantity(1, "ks"), UnitPriceBrutto = halusky.RetailPrice });
             remote = await tickets.UpdateOrCreateAsync(remote, None);
-            ViewModelOf(host, remote);
+            for (var i = 0; i < 300 && !ticket.IsUpdateAvailable; i++)
+                await Task.Delay(10);
 
             // As the sale screen answers an available update.
             Assert.True(ticket.IsUpdateAvailable);

@@ -199,10 +199,9 @@ namespace CyroRex.Portos.POS.Modules.PresentationLogicModule.ViewModels.Tickets.
 
             // Server fetches for a single notification are cancelled after 3000 ms.
             var cancellationTokenSource = new CancellationTokenSource(3000);
-            // Captured on the publisher's thread. Because the subscription uses PublisherThread,
-            // this must be a thread that has a synchronization context, or
-            // FromCurrentSynchronizationContext throws.
-            var taskScheduler = TaskScheduler.FromCurrentSynchronizationContext();
+            // Captured on the publisher's thread. A data store publishes its own saves from a
+            // pool thread, which has no synchronization context; the results then apply there.
+            var taskScheduler = SynchronizationContext.Current is null ? TaskScheduler.Default : TaskScheduler.FromCurrentSynchronizationContext();
             var notificationIds = notification.ResourceInfo.Select(i => i.Id);
             var cancellationToken = cancellationTokenSource.Token;
 
@@ -265,12 +264,11 @@ namespace CyroRex.Portos.POS.Modules.PresentationLogicModule.ViewModels.Tickets.
                 this.RemoveTicket(id);
             });
 
-            // Only tickets already in the list are reported as replaced. Updates for unknown
-            // tickets do not add them.
+            // Only tickets already in the list are reported as replaced, each handed to its view
+            // model. Updates for unknown tickets do not add them.
             var ticketsToUpdate = tickets
-                    .Where(m => !ticketsIdsToExclude.Contains(m.Id))
-                    .Select(m => this.GetById(m.Id))
-                    .Where(vm => vm != null)
+                    .Where(m => m != default(Ticket) && !ticketsIdsToExclude.Contains(m.Id) && this.ContainsTicket(m.Id))
+                    .Select(m => this.ticketViewModelCache.GetOrCreate(m.Id, m))
                     .ToArray();
 
             if (ticketsToUpdate.Length > 0)
