@@ -128,6 +128,9 @@ namespace CyroRex.Portos.POS.Modules.PresentationLogicModule.ViewModels
             GoToCloseTicketCommand = new FreezableDelegateCommand(GoToCloseTicket, CanGoToCloseTicket);
             GoToSplitTicketCommand = new FreezableDelegateCommand(GoToSplitTicket, CanGoToSplitTicket);
             TicketNameDialogRequest = new InteractionRequest<TicketConfirmation>();
+            TicketDiscountDialogRequest = new InteractionRequest<TicketConfirmation>();
+            TicketNameCommand = new DelegateCommand(() => RaiseTicketDialog(TicketNameDialogRequest, "Premenovať účet"), CanEditTicket);
+            TicketDiscountCommand = new DelegateCommand(() => RaiseTicketDialog(TicketDiscountDialogRequest, "Zľava na účet"), CanEditTicket);
             // Both subscriptions pass true to keep a strong reference, so they stay alive as long
             // as the aggregator does. The view model is never unsubscribed here.
             this.eventAggregator.GetEvent<PluSelectedEvent>().Subscribe(InvokeOnPluSelectedOnUI, true);
@@ -185,6 +188,21 @@ namespace CyroRex.Portos.POS.Modules.PresentationLogicModule.ViewModels
         /// </summary>
         /// <value>The item name form request.</value>
         public InteractionRequest<TicketConfirmation> TicketNameDialogRequest { get; private set; }
+
+        /// <summary>
+        /// Gets the request of the dialog that sets the discount rate of the whole ticket.
+        /// </summary>
+        public InteractionRequest<TicketConfirmation> TicketDiscountDialogRequest { get; private set; }
+
+        /// <summary>
+        /// Command to rename the ticket and set its purchase type.
+        /// </summary>
+        public DelegateCommand TicketNameCommand { get; private set; }
+
+        /// <summary>
+        /// Command to set the discount of the ticket.
+        /// </summary>
+        public DelegateCommand TicketDiscountCommand { get; private set; }
 
         /// <summary>
         /// Gets or sets the navigation service.
@@ -265,6 +283,14 @@ namespace CyroRex.Portos.POS.Modules.PresentationLogicModule.ViewModels
         }
 
         private bool CanOpenDrawer() => authManager.User.IsInRole(Roles.OpenDrawer);
+
+        /// <summary>
+        /// The dialogs edit the open ticket in place; each checks the user's role for its own OK.
+        /// </summary>
+        private void RaiseTicketDialog(InteractionRequest<TicketConfirmation> request, string title) =>
+            request.Raise(new TicketConfirmation { Title = title, Ticket = Ticket });
+
+        private bool CanEditTicket() => Ticket is not null && Ticket.IsReadOnly is false;
 
         private async Task PrintTicketCopy()
         {
@@ -792,6 +818,8 @@ namespace CyroRex.Portos.POS.Modules.PresentationLogicModule.ViewModels
 
         private void RaiseNavigationCommandsCanExecuteChanged()
         {
+            TicketNameCommand.RaiseCanExecuteChanged();
+            TicketDiscountCommand.RaiseCanExecuteChanged();
             GoBackCommand.RaiseCanExecuteChanged();
             GoToCloseTicketCommand.RaiseCanExecuteChanged();
             GoToSplitTicketCommand.RaiseCanExecuteChanged();
