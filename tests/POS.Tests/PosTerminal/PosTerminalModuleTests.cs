@@ -81,6 +81,16 @@ namespace POS.Tests.PosTerminal
         }
 
         [Fact]
+        public async Task AnUnknownProtocolStopsTheStart()
+        {
+            var host = await ProgramHost.StartAsync();
+
+            var error = Assert.Throws<InvalidOperationException>(() => host.Modules.Initialize<PosTerminalModule>(("Active", "true"), ("Protocol:Name", "Unknown"), ("Protocol:Version", "2")));
+
+            Assert.Equal("POS Terminal protocol 'Unknown' in version 2 is not supported.", error.Message);
+        }
+
+        [Fact]
         public async Task PrintecChargesTheCardAndTheTicketCloses()
         {
             using (var device = new FakePrintecTerminal { AvailableFunds = 10000 })
@@ -168,14 +178,22 @@ namespace POS.Tests.PosTerminal
         }
 
         [Fact]
-        public async Task CsobPrtc02PaysAndADeclineCancelsTheClosing()
+        public async Task CsobPrtc02PaysCancelsThePaymentOfAFailedClosingAndADeclineCancelsTheClosing()
         {
             using (var device = new FakePrtc02Terminal())
             {
                 var (host, _, terminal) = await StartWithScreenAsync("CsobPrtc02", ("Transport:IpAddress", "127.0.0.1"), ("Transport:Port", device.Port.ToString()), ("Transport:AckTimeoutSeconds", "5"),
                     ("Session:CashRegisterDeviceId", "POS001"), ("Session:PosTerminalDeviceId", "TIL001"), ("Session:DeviceResponseTimeoutSeconds", "10"));
 
-                Assert.True((await CloseByCardAsync(host)).Ticket.IsClosed);
+                var paid = (await CloseByCardAsync(host)).Ticket;
+                Assert.True(paid.IsClosed);
+
+                // A closing that fails afterwards cancels the payment; a second cancel finds none and is told.
+                var failed = host.Container.Resolve<IEventAggregator>().GetEvent<TicketClosingFailedEvent>();
+                await Task.Run(() => failed.Publish(new TicketClosingFailedContext(paid, null)));
+                Assert.Empty(host.Operator.Notifications);
+                await Task.Run(() => failed.Publish(new TicketClosingFailedContext(paid, null)));
+                Assert.Equal("Transaction not found", Assert.Single(host.Operator.Notifications).Content);
 
                 device.Result = 1;
                 device.Message = "Card declined";
