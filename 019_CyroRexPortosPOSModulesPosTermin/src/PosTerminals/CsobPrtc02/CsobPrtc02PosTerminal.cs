@@ -94,6 +94,9 @@ namespace CyroRex.Portos.POS.Modules.PosTerminalModule.PosTerminals.CsobPrtc02
                         this.lastTransactionId = result.TransactionId;
                     }
 
+                    // Finishing waits for the messages being handled, so the customer's slip is whole.
+                    await observer.FinishInteractionAsync(cancellationToken).ConfigureAwait(true);
+
                     if (!string.IsNullOrEmpty(observer.CustomerPrintOutputBuffer))
                     {
                         closingContext.AddTicketFooter(
@@ -101,8 +104,6 @@ namespace CyroRex.Portos.POS.Modules.PosTerminalModule.PosTerminals.CsobPrtc02
                             + observer.CustomerPrintOutputBuffer + Environment.NewLine
                             + "------------------------------------------");
                     }
-
-                    await observer.FinishInteractionAsync(cancellationToken).ConfigureAwait(true);
                 }
             }
             catch (CommandFailedException ex)
