@@ -16,7 +16,7 @@ namespace CyroRex.mPOS.ApiClient.Server
         /// <summary>
         /// Stores the tickets, all or none: one without a key as a new ticket, one with a key over
         /// the ticket the server has, which must be open. The closing fields stay as the server
-        /// has them. Each order endpoint the items name gets an order of the ticket, once.
+        /// has them; new lines are numbered. Each order endpoint the items name gets an order of the ticket, once.
         /// </summary>
         public T[] SaveTickets<T>(string accessToken, IReadOnlyList<KeyValuePair<string, object>> tickets)
         {
@@ -32,6 +32,11 @@ namespace CyroRex.mPOS.ApiClient.Server
                         throw ServerError.Conflict($"The ticket '{key}' is closed.");
                     foreach (var field in TicketCloseFields)
                         row[field] = old?[field]?.DeepClone() ?? (field == "IsClosed" ? new JValue(false) : JValue.CreateNull());
+                    // A line without a number gets the next after the ticket's highest (the first is 1); numbered lines keep theirs.
+                    var items = ((JArray)row["Items"]).Cast<JObject>().ToList();
+                    var number = items.Select(i => (uint?)i["Id"] ?? 0).DefaultIfEmpty().Max();
+                    foreach (var item in items.Where(i => IsEmpty(i["Id"])))
+                        item["Id"] = ++number;
                     return new KeyValuePair<string, JObject>(key, row);
                 }).ToList();
 

@@ -200,10 +200,7 @@ namespace POS.Tests.PresentationLogic
         {
             var host = await StartAsync();
             var tickets = host.Container.Resolve<ITicketManager>();
-            // Saved lines are told apart by their number, which the API replacement doesn't give: set here.
             var opened = await host.OpenTicketAsync(1);
-            opened.Items[0].Id = 1;
-            opened = await tickets.UpdateOrCreateAsync(opened, None);
             var ticket = ViewModelOf(host, opened);
             var openTickets = host.Container.Resolve<OpenedTicketsCollection>();
             await openTickets.Refresh(None);
@@ -213,7 +210,7 @@ namespace POS.Tests.PresentationLogic
             var remote = await tickets.GetAsync(opened.Id, None);
             var halusky = (await host.Container.Resolve<IPluManager>().GetAllAsync(new PluQuery(), None)).Items.Single(p => p.Code == 3);
             var vats = await host.Container.Resolve<IVatManager>().GetAllAsync(None);
-            remote.Items.Add(new TicketItem(TicketItemPlu.Create(halusky, vats.Single(v => v.Category == halusky.VatCategory))) { Id = 2, Quantity = new Quantity(1, "ks"), UnitPriceBrutto = halusky.RetailPrice });
+            remote.Items.Add(new TicketItem(TicketItemPlu.Create(halusky, vats.Single(v => v.Category == halusky.VatCategory))) { Quantity = new Quantity(1, "ks"), UnitPriceBrutto = halusky.RetailPrice });
             remote = await tickets.UpdateOrCreateAsync(remote, None);
             for (var i = 0; i < 300 && !ticket.IsUpdateAvailable; i++)
                 await Task.Delay(10);
