@@ -94,7 +94,7 @@ namespace CyroRex.Portos.POS.Modules.PosTerminalModule.PosTerminals.CsobPrtc02
                         this.lastTransactionId = result.TransactionId;
                     }
 
-                    // Finishing waits for the messages being handled, so the customer's slip is whole.
+                    // The slip is read once the messages handled so far have been taken in.
                     await observer.FinishInteractionAsync(cancellationToken).ConfigureAwait(true);
 
                     if (!string.IsNullOrEmpty(observer.CustomerPrintOutputBuffer))
