@@ -129,6 +129,7 @@ namespace CyroRex.Portos.POS.Modules.PresentationLogicModule.ViewModels
             GoToSplitTicketCommand = new FreezableDelegateCommand(GoToSplitTicket, CanGoToSplitTicket);
             TicketNameDialogRequest = new InteractionRequest<TicketConfirmation>();
             TicketDiscountDialogRequest = new InteractionRequest<TicketConfirmation>();
+            CreditTicketItemDialogRequest = new InteractionRequest<CreditTicketItemConfirmation>();
             TicketNameCommand = new DelegateCommand(() => RaiseTicketDialog(TicketNameDialogRequest, "Premenovať účet"), CanEditTicket);
             TicketDiscountCommand = new DelegateCommand(() => RaiseTicketDialog(TicketDiscountDialogRequest, "Zľava na účet"), CanEditTicket);
             // Both subscriptions pass true to keep a strong reference, so they stay alive as long
@@ -193,6 +194,11 @@ namespace CyroRex.Portos.POS.Modules.PresentationLogicModule.ViewModels
         /// Gets the request of the dialog that sets the discount rate of the whole ticket.
         /// </summary>
         public InteractionRequest<TicketConfirmation> TicketDiscountDialogRequest { get; private set; }
+
+        /// <summary>
+        /// Gets the request of the dialog that credits a picked credit item to the ticket's customer card.
+        /// </summary>
+        public InteractionRequest<CreditTicketItemConfirmation> CreditTicketItemDialogRequest { get; private set; }
 
         /// <summary>
         /// Command to rename the ticket and set its purchase type.
@@ -986,7 +992,22 @@ namespace CyroRex.Portos.POS.Modules.PresentationLogicModule.ViewModels
                 var ticketItemViewModel = ticketItemViewModelFactory.Create(ticketItem);
 
                 bool didNeedToBeConfirmed = GetWhetherTicketItemAddingDialogNeedsToBeRaised(ticketItem, args, out hint);
-                if (didNeedToBeConfirmed)
+                // A credit item is confirmed for the ticket's customer card in the credit dialog,
+                // which edits the item in place, instead of in the item dialog.
+                if (ticketItem.Plu.Type == PluType.CreditKredit)
+                {
+                    var creditConfirmation = new CreditTicketItemConfirmation
+                    {
+                        Title = "Kredit na zákaznícku kartu",
+                        TicketItem = ticketItemViewModel,
+                        CustomerCardId = ticket.GetUnderlyingModel().Customer?.CardId
+                    };
+
+                    await CreditTicketItemDialogRequest.RaiseAsync(creditConfirmation).ConfigureAwait(true);
+                    if (creditConfirmation.Confirmed is false)
+                        return;
+                }
+                else if (didNeedToBeConfirmed)
                 {
                     context = new TicketItemConfirmation
                     {

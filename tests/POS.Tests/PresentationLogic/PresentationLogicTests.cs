@@ -196,6 +196,42 @@ namespace POS.Tests.PresentationLogic
         }
 
         [Fact]
+        public async Task A_credit_item_confirmed_for_a_customer_card_keeps_its_amount_a_cancelled_one_is_undone_and_needs_the_credit_role()
+        {
+            var host = await StartAsync();
+            var plus = (await host.Container.Resolve<IPluManager>().GetAllAsync(new PluQuery(), None)).Items;
+            var vats = await host.Container.Resolve<IVatManager>().GetAllAsync(None);
+            ITicketItemViewModel ItemOf(Plu plu) => host.Container.Resolve<ITicketItemViewModelFactory>().Create(
+                new TicketItem(TicketItemPlu.Create(plu, vats.Single(v => v.Category == plu.VatCategory))) { Quantity = new Quantity(1, plu.Unit), UnitPriceBrutto = plu.RetailPrice });
+            var credit = plus.First().DeepClone();
+            credit.Type = PluType.CreditKredit;
+            var item = ItemOf(credit);
+            var dialog = (CreditTicketItemDialogViewModel)host.Container.Resolve<object>("CreditTicketItemDialogViewModel");
+
+            // As the sale screen raises it for the ticket's customer; the amount is set as the dialog's text field sets it (its converter needs WPF).
+            var confirmation = new CreditTicketItemConfirmation { TicketItem = item, CustomerCardId = "1002" };
+            ((IInteractionRequestAware)dialog).Notification = confirmation;
+            for (var i = 0; i < 300 && dialog.Customer is null; i++)
+                await Task.Delay(10);
+            Assert.Equal("Ján Novák", dialog.Customer.Name);
+            item.GetUnderlyingModel().Quantity = new Quantity(20, credit.Unit);
+            dialog.OkCommand.Execute();
+            Assert.True(confirmation.Confirmed);
+            Assert.Equal(20m, item.GetUnderlyingModel().Quantity.Amount);
+
+            ((IInteractionRequestAware)dialog).Notification = new CreditTicketItemConfirmation { TicketItem = item, CustomerCardId = "1002" };
+            item.GetUnderlyingModel().Quantity = new Quantity(50, credit.Unit);
+            dialog.CancelCommand.Execute();
+            Assert.Equal(20m, item.GetUnderlyingModel().Quantity.Amount);
+
+            // Only a credit item is taken, and only a user with the credit role confirms it.
+            Assert.Throws<InvalidOperationException>(() => ((IInteractionRequestAware)dialog).Notification = new CreditTicketItemConfirmation { TicketItem = ItemOf(plus.First()) });
+            await host.SignInAsync("jana", "1111");
+            ((IInteractionRequestAware)dialog).Notification = new CreditTicketItemConfirmation { TicketItem = item, CustomerCardId = "1002" };
+            Assert.False(dialog.OkCommand.CanExecute());
+        }
+
+        [Fact]
         public async Task A_ticket_changed_on_another_till_is_merged_keeping_both_sides_items()
         {
             var host = await StartAsync();
