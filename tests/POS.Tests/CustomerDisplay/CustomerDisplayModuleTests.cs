@@ -16,12 +16,12 @@ namespace POS.Tests.CustomerDisplay
 {
     public class CustomerDisplayModuleTests
     {
-        /// <summary>The display is written off the publisher's thread.</summary>
-        private static string[] WaitFor(FakeEpsonDisplay display, string firstLine)
+        /// <summary>The display is written off the publisher's thread, a line at a time: wait for the whole text.</summary>
+        private static string[] WaitFor(FakeEpsonDisplay display, params string[] lines)
         {
-            for (var i = 0; i < 100 && display.Lines[0] != firstLine; i++)
+            for (var i = 0; i < 600 && !display.Lines.Take(lines.Length).SequenceEqual(lines); i++)
                 Thread.Sleep(50);
-            return display.Lines;
+            return display.Lines.Take(lines.Length).ToArray();
         }
 
         [Fact]
@@ -35,15 +35,15 @@ namespace POS.Tests.CustomerDisplay
             {
                 var module = host.Modules.Initialize<CustomerDisplayModule>(("Active", "true"), ("DisplayType", "EPSON"), ("PortName", display.PortName), ("BaudRate", "9600"),
                     ("ColumnsCount", "20"), ("RowsCount", "2"), ("IdleTimeout", "300"), ("IdleMessages:0", "Vitajte"), ("IdleMessages:1", "Ďakujeme"));
-                Assert.Equal(new[] { "Vitajte", "Ďakujeme" }, WaitFor(display, "Vitajte"));
+                Assert.Equal(new[] { "Vitajte", "Ďakujeme" }, WaitFor(display, "Vitajte", "Ďakujeme"));
 
                 var ticket = await host.OpenTicketAsync(1);
                 host.Modules.EventAggregator.GetEvent<TicketItemAddedEvent>().Publish(new TicketItemAddedEventArgs(ticket.Items.Single(), ticket));
-                Assert.Equal(new[] { "2x Espresso", "3.00    Suma:   3.00" }, WaitFor(display, "2x Espresso"));
+                Assert.Equal(new[] { "2x Espresso", "3.00    Suma:   3.00" }, WaitFor(display, "2x Espresso", "3.00    Suma:   3.00"));
 
                 var closed = await host.CloseAsync(ticket, await host.Container.Resolve<IPaymentTypeManager>().GetCashAsync(ProgramHost.None));
                 host.Modules.EventAggregator.GetEvent<TicketClosingEvent>().Publish(new TicketClosingEventArgs(closed));
-                Assert.Equal(new[] { "Prijal:     3.00 EUR", "Vrátiť:     0.00 EUR" }, WaitFor(display, "Prijal:     3.00 EUR"));
+                Assert.Equal(new[] { "Prijal:     3.00 EUR", "Vrátiť:     0.00 EUR" }, WaitFor(display, "Prijal:     3.00 EUR", "Vrátiť:     0.00 EUR"));
                 Assert.Equal("Vitajte", WaitFor(display, "Vitajte")[0]);
 
                 module.Dispose();
