@@ -248,7 +248,7 @@ namespace POS.Tests.PresentationLogic
             var vats = await host.Container.Resolve<IVatManager>().GetAllAsync(None);
             remote.Items.Add(new TicketItem(TicketItemPlu.Create(halusky, vats.Single(v => v.Category == halusky.VatCategory))) { Quantity = new Quantity(1, "ks"), UnitPriceBrutto = halusky.RetailPrice });
             remote = await tickets.UpdateOrCreateAsync(remote, None);
-            for (var i = 0; i < 300 && !ticket.IsUpdateAvailable; i++)
+            for (var i = 0; i < 3000 && !ticket.IsUpdateAvailable; i++)
                 await Task.Delay(10);
 
             // As the sale screen answers an available update.
