@@ -286,7 +286,7 @@ namespace CyroRex.Portos.POS
                 .Patch("Modules.OrderEndpointRedirection.Active", false)
                 .Patch("Modules.OrderEndpointRedirection.Redirections", new[]
                 {
-                    new { From = "00", To = "01" },
+                    new { EndpointNameOrigin = "00", EndpointNameDestination = "01" },
                 })
                 .Patch("Modules.Scale.Active", false)
                 .Patch("Modules.Scale.ScaleType", "Apollo")

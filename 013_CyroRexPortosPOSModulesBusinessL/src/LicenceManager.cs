@@ -38,6 +38,8 @@ namespace CyroRex.Portos.POS.Modules.BusinessLogicModule.Services
             // Registered once per instance, so every API response from this client is inspected
             // for the licence-expired error.
             client.Api.ResponseInterceptors.Add(LicenceExpiredResponseInterceptor);
+            // Each connection subscribes to the licence-activated push again.
+            notificationClient.IsConnectedChanged += OnNotificationClientIsConnectedChanged;
         }
 
         private ProductLicence? Licence

@@ -125,7 +125,13 @@ namespace CyroRex.Portos.POS.Resolvers
         switch (registrationPolicy)
         {
           case RegistrationPolicy.ExportThisType:
+          case RegistrationPolicy.Register:
+          case RegistrationPolicy.Manual:
             unityViewModelContainer.RegisterType(viewModelType, contractName, (ITypeLifetimeManager)lifeTimeManager);
+            break;
+          case RegistrationPolicy.Singleton:
+            // One instance for every resolve, whatever the creation policy.
+            unityViewModelContainer.RegisterType(viewModelType, contractName, new ContainerControlledLifetimeManager());
             break;
           case RegistrationPolicy.SubstituteSingleType:
             // An instance is created now by an unnamed resolve and then returned for the contract

@@ -1,3 +1,4 @@
+using System.Linq;
 using CommonServiceLocator;
 using Prism.Regions;
 
@@ -12,6 +13,22 @@ namespace CyroRex.Portos.POS.Services
     public RegionAsyncNavigationContentLoader(IServiceLocator serviceLocator)
       : base(serviceLocator)
     {
+    }
+
+    public override object LoadContent(IRegion region, NavigationContext navigationContext)
+    {
+      var candidateName = GetContractFromNavigationContext(navigationContext);
+
+      var existing = GetCandidatesFromRegion(region, candidateName).FirstOrDefault(view =>
+        RegionAsyncNavigationService.NavigationParts(view).OfType<IAsyncNavigationAware>().All(aware => aware.IsNavigationTarget(navigationContext)));
+      if (existing != null)
+        return existing;
+
+      var newView = CreateNewRegionItem(candidateName);
+      if (!region.Views.Contains(newView))
+        region.Add(newView);
+
+      return newView;
     }
   }
 }

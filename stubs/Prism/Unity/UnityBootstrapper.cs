@@ -85,7 +85,6 @@ namespace Prism.Unity
             RegisterTypeIfMissing(typeof(IRegionBehaviorFactory), typeof(RegionBehaviorFactory), true);
             RegisterTypeIfMissing(typeof(IRegionNavigationJournal), typeof(RegionNavigationJournal), false);
             RegisterTypeIfMissing(typeof(IRegionNavigationContentLoader), typeof(RegionNavigationContentLoader), true);
-            RegisterTypeIfMissing(typeof(IRegionNavigationService), typeof(RegionNavigationService), false);
         }
 
         protected virtual void ConfigureServiceLocator()

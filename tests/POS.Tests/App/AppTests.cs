@@ -1,13 +1,27 @@
 using System;
 using System.Collections.Generic;
+using System.ComponentModel.Composition.Hosting;
 using System.Dynamic;
 using System.IO;
 using System.Linq;
 using System.Reflection;
+using System.Threading.Tasks;
+using CyroRex.mPOS.Core.Models;
 using CyroRex.Portos.POS;
+using CyroRex.Portos.POS.Configuration;
+using CyroRex.Portos.POS.Infrastructure.Events;
+using CyroRex.Portos.POS.Infrastructure.Models;
+using CyroRex.Portos.POS.Modules.FiscalModule.ViewModels;
+using CyroRex.Portos.POS.Modules.OrderEndpointRedirectionModule;
+using CyroRex.Portos.POS.Modules.PresentationLogicModule.ViewModels;
+using CyroRex.Portos.POS.Modules.StatisticsModule.ViewModels;
+using CyroRex.Portos.POS.Resolvers;
 using Microsoft.Extensions.Configuration;
 using Microsoft.Extensions.Logging.Abstractions;
+using POS.Tests.Fiscal;
+using POS.Tests.Infrastructure;
 using Prism.Modularity;
+using Unity;
 using Xunit;
 
 namespace POS.Tests.App
@@ -52,6 +66,66 @@ namespace POS.Tests.App
             finally
             {
                 File.Delete(path);
+            }
+        }
+
+        [Fact]
+        public void OrderEndpointRedirectionDefaultsOfTheConfigFileRedirectTheFirstEndpoint()
+        {
+            var path = Path.Combine(Path.GetTempPath(), Guid.NewGuid() + ".txt");
+            File.WriteAllText(path, "Modules:\n  OrderEndpointRedirection:\n    Active: true\n");
+            try
+            {
+                // As App.InitializeYamlConfigurationFile writes the module's defaults.
+                IDictionary<string, object> config;
+                using (var reader = new StringReader(File.ReadAllText(path)))
+                    config = new YamlDotNet.Serialization.Deserializer().Deserialize<ExpandoObject>(reader);
+                config
+                    .Patch("Modules.OrderEndpointRedirection.Active", false)
+                    .Patch("Modules.OrderEndpointRedirection.Redirections", new[]
+                    {
+                        new { EndpointNameOrigin = "00", EndpointNameDestination = "01" },
+                    });
+                File.WriteAllText(path, new YamlDotNet.Serialization.Serializer().Serialize(config));
+                IAppSettings appSettings = new AppSettings(new ConfigurationBuilder().AddYamlFile(path, optional: true).Build());
+
+                // As POSModuleInitializer hands the module its settings.
+                var host = new PosModuleHost();
+                var module = host.Container.Resolve<OrderEndpointRedirectionModule>();
+                module.Settings = appSettings.GetSettingsForModule(module.Name);
+                module.Initialize();
+                var plu = new Plu { Name = "Cola", OrderEndpointNames = new OrderEndpointNames(new[] { "00" }) };
+                host.EventAggregator.GetEvent<PluSelectedEvent>().Publish(new PluSelectedEventArgs(plu, null));
+
+                Assert.Equal(new[] { "01" }, plu.OrderEndpointNames);
+            }
+            finally
+            {
+                File.Delete(path);
+            }
+        }
+
+        [Fact]
+        public async Task ViewModelsOfEveryRegistrationPolicyResolveByNameAndSharedOnesOnce()
+        {
+            var host = await ProgramHost.StartAsync();
+            ProgramHost.Initialize(host.Container.Resolve<CyroRex.Portos.POS.Modules.FiscalModule.FiscalModule>().Initialize);
+            ProgramHost.Initialize(host.Container.Resolve<CyroRex.Portos.POS.Modules.StatisticsModule.StatisticsModule>().Initialize);
+            var catalog = new AggregateCatalog();
+            var resolver = new UnityViewModelResolver(new CompositionContainer(catalog), host.Container);
+
+            // As Bootstrapper.LoadModuleExports adds each loaded module's exports (its whole assembly,
+            // whose WPF types Mono can't load: here the view models that declare a registration policy).
+            catalog.Catalogs.Add(new TypeCatalog(typeof(HomeViewModel)));
+            catalog.Catalogs.Add(new TypeCatalog(typeof(RecordCopyViewModel), typeof(CashTransferListViewModel), typeof(SalesReportsViewModel), typeof(CashCalculationViewModel)));
+            catalog.Catalogs.Add(new TypeCatalog(typeof(StatsViewModel)));
+
+            // Manual, Register, Register, Singleton and Manual, Singleton.
+            foreach (var name in new[] { "HomeViewModel", "RecordCopyViewModel", "CashTransferListViewModel", "SalesReportsViewModel", "CashCalculationViewModel", "StatsViewModel" })
+            {
+                var viewModel = resolver.Resolve(name);
+                Assert.NotNull(viewModel);
+                Assert.Same(viewModel, resolver.Resolve(name));
             }
         }
 

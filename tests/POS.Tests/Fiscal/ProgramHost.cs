@@ -68,7 +68,7 @@ namespace POS.Tests.Fiscal
             Client.Api.Server.Commands.Where(c => c.DeviceName == "F01").Select(c => (c.Command, c.Payload)).ToList();
 
         /// <summary>A navigation as the region gives it to the page, with a journal to go back in.</summary>
-        public NavigationContext Navigation => new NavigationContext(new RegionNavigationService(new RegionNavigationContentLoader(ServiceLocator.Current), new RegionNavigationJournal()), null, null);
+        public NavigationContext Navigation => new NavigationContext(new RegionAsyncNavigationService(new RegionAsyncNavigationContentLoader(ServiceLocator.Current), new RegionNavigationJournal()), null, null);
 
         public static async Task<ProgramHost> StartAsync()
         {

@@ -2,6 +2,7 @@ using System;
 using CommonServiceLocator;
 using CyroRex.Portos.POS.Infrastructure.Events;
 using CyroRex.Portos.POS.Infrastructure.Services;
+using CyroRex.Portos.POS.Services;
 using CyroRex.Portos.POS.Modules.SharedServicesModule;
 using Prism.Events;
 using Prism.Regions;
@@ -26,7 +27,7 @@ namespace POS.Tests.SharedServices
 
             // A region made after the module started is watched too.
             var region = new Region { Name = "MainRegion" };
-            region.NavigationService = new RegionNavigationService(new RegionNavigationContentLoader(new UnityServiceLocator(container)), new RegionNavigationJournal());
+            region.NavigationService = new RegionAsyncNavigationService(new RegionAsyncNavigationContentLoader(new UnityServiceLocator(container)), new RegionNavigationJournal());
             region.NavigationService.Region = region;
             region.Add(new object(), "HomeView");
             regionManager.Regions.Add(region);
