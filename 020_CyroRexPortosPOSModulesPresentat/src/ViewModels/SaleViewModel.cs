@@ -127,6 +127,7 @@ namespace CyroRex.Portos.POS.Modules.PresentationLogicModule.ViewModels
             GoBackCommand = new FreezableDelegateCommand(GoBack, CanGoBack);
             GoToCloseTicketCommand = new FreezableDelegateCommand(GoToCloseTicket, CanGoToCloseTicket);
             GoToSplitTicketCommand = new FreezableDelegateCommand(GoToSplitTicket, CanGoToSplitTicket);
+            CustomerDetailCommand = new DelegateCommand(GoToCustomerDetail, CanGoToCustomerDetail);
             TicketNameDialogRequest = new InteractionRequest<TicketConfirmation>();
             TicketDiscountDialogRequest = new InteractionRequest<TicketConfirmation>();
             CreditTicketItemDialogRequest = new InteractionRequest<CreditTicketItemConfirmation>();
@@ -158,6 +159,11 @@ namespace CyroRex.Portos.POS.Modules.PresentationLogicModule.ViewModels
         /// Command to go to the <see cref="CloseTicketView"/>.
         /// </summary>
         public FreezableDelegateCommand GoToCloseTicketCommand { get; private set; }
+
+        /// <summary>
+        /// Command to go to the <see cref="CustomerDetailView"/> of the ticket's customer.
+        /// </summary>
+        public DelegateCommand CustomerDetailCommand { get; private set; }
 
         /// <summary>
         /// Command to print a copy of the closed ticket.
@@ -621,6 +627,16 @@ namespace CyroRex.Portos.POS.Modules.PresentationLogicModule.ViewModels
             && authManager.User.IsInAnyRole(Roles.AddTicketItemToExistingGroup, Roles.CreateTicketItemGroup)
             && isInAutomaticSaleMode is false;
 
+        private void GoToCustomerDetail()
+        {
+            var navParams = new NavigationParameters();
+            navParams.Add("cardId", Ticket.GetUnderlyingModel().Customer.CardId);
+            navigationService.RequestNavigate("CustomerDetailView", navParams);
+        }
+
+        private bool CanGoToCustomerDetail() =>
+            Ticket?.GetUnderlyingModel().Customer?.CardId is not null;
+
         #endregion Command handlers
 
         #region Navigation logic
@@ -829,6 +845,7 @@ namespace CyroRex.Portos.POS.Modules.PresentationLogicModule.ViewModels
             GoBackCommand.RaiseCanExecuteChanged();
             GoToCloseTicketCommand.RaiseCanExecuteChanged();
             GoToSplitTicketCommand.RaiseCanExecuteChanged();
+            CustomerDetailCommand.RaiseCanExecuteChanged();
         }
 
         #endregion Navigation logic

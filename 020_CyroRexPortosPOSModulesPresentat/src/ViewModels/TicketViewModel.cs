@@ -611,6 +611,13 @@ namespace CyroRex.Portos.POS.Modules.PresentationLogicModule.ViewModels
 
         private void Items_CollectionChanged(object sender, NotifyCollectionChangedEventArgs e)
         {
+            // Lines added on screen (SaleViewModel) are hooked as the ones made from the ticket, once.
+            foreach (var viewModel in e.NewItems?.OfType<ITicketItemViewModel>() ?? Enumerable.Empty<ITicketItemViewModel>())
+            {
+                viewModel.PropertyChanged -= TicketItemViewModel_PropertyChanged;
+                viewModel.PropertyChanged += TicketItemViewModel_PropertyChanged;
+            }
+
             CloseTicketCommand.RaiseCanExecuteChanged();
         }
 

@@ -17,9 +17,11 @@ using CyroRex.Portos.POS.Modules.PresentationLogicModule.ViewModels;
 using CyroRex.Portos.POS.Modules.PresentationLogicModule.ViewModels.Dialogs;
 using CyroRex.Portos.POS.Modules.PresentationLogicModule.ViewModels.Tickets.Models;
 using CyroRex.Portos.POS.Modules.SharedServicesModule;
+using CyroRex.Portos.POS.Services;
 using POS.Tests.Fiscal;
 using Prism.Events;
 using Prism.Interactivity.InteractionRequest;
+using Prism.Regions;
 using Unity;
 using Xunit;
 using static POS.Tests.Fiscal.ProgramHost;
@@ -105,6 +107,45 @@ namespace POS.Tests.PresentationLogic
             ticket.Items[1].RemoveCommand.Execute();
             Assert.Equal(2, ticket.GetUnderlyingModel().Items.Count);
             Assert.Equal("Minerálna voda 0,5 l", Assert.Single(published.OfType<TicketItemDeletedEventArgs>()).TicketItem.Plu.Name);
+        }
+
+        [Fact]
+        public async Task A_line_added_on_screen_is_removed_before_any_save()
+        {
+            var host = await StartAsync();
+            var ticket = ViewModelOf(host, await host.OpenTicketAsync());
+            await AddAsync(host, ticket, await SearchAsync(host, "1"));
+
+            ticket.Items.Single().RemoveCommand.Execute();
+
+            Assert.Empty(ticket.GetUnderlyingModel().Items);
+            Assert.Equal("Espresso", Assert.Single(published.OfType<TicketItemDeletedEventArgs>()).TicketItem.Plu.Name);
+        }
+
+        [Fact]
+        public async Task The_customer_detail_shows_the_customer_of_the_ticket()
+        {
+            var host = await StartAsync();
+            var ticket = await host.OpenTicketAsync();
+            ticket.Customer = CustomerInfo.Create(await host.Container.Resolve<ICustomerManager>().GetAsync("1001", None));
+            var customer = host.Container.Resolve<CustomerViewModel>();
+            host.Container.RegisterInstance<object>("CustomerDetailView", new View { DataContext = customer });
+            var region = new Region { Name = "MainRegion" };
+            region.NavigationService = new RegionAsyncNavigationService(new RegionAsyncNavigationContentLoader(CommonServiceLocator.ServiceLocator.Current), new RegionNavigationJournal()) { Region = region };
+
+            // As the sale screen goes to its ticket's customer.
+            var navigated = new TaskCompletionSource<NavigationResult>();
+            region.NavigationService.RequestNavigate("CustomerDetailView", navigated.SetResult, new NavigationParameters { { "cardId", ticket.Customer.CardId } });
+
+            Assert.True((await navigated.Task).Result);
+            Assert.Equal("Firma s.r.o.", customer.Name);
+            Assert.Equal("1001", customer.CardId);
+        }
+
+        /// <summary>A view as the region holds it: its view model is its DataContext.</summary>
+        private sealed class View
+        {
+            public object DataContext { get; set; }
         }
 
         [Fact]
