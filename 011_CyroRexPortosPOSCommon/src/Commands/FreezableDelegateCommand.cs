@@ -6,6 +6,10 @@ namespace CyroRex.Portos.POS.Common.Commands
     public class FreezableDelegateCommand : DelegateCommand
     {
         private readonly FreezableToken freezableToken;
+        /// <summary>
+        /// The token holds its handlers weakly, so the command keeps its own alive as long as it lives.
+        /// </summary>
+        private readonly EventHandler isFrozenChangedHandler;
 
         /// <summary>
         /// Without a token this acts as a plain DelegateCommand.
@@ -23,7 +27,8 @@ namespace CyroRex.Portos.POS.Common.Commands
         public FreezableDelegateCommand(Action executeMethod, Func<bool> canExecuteMethod, FreezableToken freezableToken) : base(executeMethod, () => freezableToken.IsFrozen && canExecuteMethod.Invoke())
         {
             // Requery on every token change so bound controls re-evaluate CanExecute.
-            freezableToken.IsFrozenChanged += this.FreezableToken_IsFrozenChanged;
+            this.isFrozenChangedHandler = this.FreezableToken_IsFrozenChanged;
+            freezableToken.IsFrozenChanged += this.isFrozenChangedHandler;
 
             this.freezableToken = freezableToken;
         }

@@ -25,6 +25,9 @@ namespace POS.Tests.Common
             {
                 command.CanExecuteChanged += (s, e) => changed.Set();
                 Assert.False(command.CanExecute());
+                // The token holds its handlers weakly; the live command's handler stays.
+                GC.Collect();
+                GC.WaitForPendingFinalizers();
 
                 token.Freeze();
 
