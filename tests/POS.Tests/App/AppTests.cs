@@ -36,32 +36,23 @@ namespace POS.Tests.App
     {
         private static readonly Assembly Program = typeof(ExpandoObjectExtensions).Assembly;
 
-        [Fact]
-        public void ConfigFileGetsTheDefaultsAndKeepsItsOwnValues()
+        /// <summary>
+        /// The config file with the given content, patched with defaults as
+        /// App.InitializeYamlConfigurationFile does on every start, then read as App reads it.
+        /// </summary>
+        private static IConfiguration ConfigFile(string content, Action<IDictionary<string, object>> patchDefaults)
         {
             var path = Path.Combine(Path.GetTempPath(), Guid.NewGuid() + ".txt");
-            File.WriteAllText(path, "ApiUrl: http://127.0.0.1:4000\nModules:\n  Scale:\n    PortName: COM9\n");
+            File.WriteAllText(path, content);
             try
             {
-                // As App.InitializeYamlConfigurationFile does on every start.
                 IDictionary<string, object> config;
                 using (var reader = new StringReader(File.ReadAllText(path)))
                     config = new YamlDotNet.Serialization.Deserializer().Deserialize<ExpandoObject>(reader);
-                config
-                    .Patch("ApiUrl", "http://localhost:3000")
-                    .Patch("DeviceName", "P01")
-                    .Patch("Modules.Scale.Active", false)
-                    .Patch("Modules.Scale.PortName", "COM4")
-                    .Patch("Modules.CustomerDisplay.IdleMessages", new[] { "      Vitajte!" });
+                patchDefaults(config);
                 File.WriteAllText(path, new YamlDotNet.Serialization.Serializer().Serialize(config));
 
-                var configuration = new ConfigurationBuilder().AddYamlFile(path, optional: true).Build();
-
-                Assert.Equal("http://127.0.0.1:4000", configuration["ApiUrl"]);
-                Assert.Equal("COM9", configuration["Modules:Scale:PortName"]);
-                Assert.Equal("P01", configuration["DeviceName"]);
-                Assert.False(configuration.GetValue<bool>("Modules:Scale:Active"));
-                Assert.Equal("      Vitajte!", configuration["Modules:CustomerDisplay:IdleMessages:0"]);
+                return new ConfigurationBuilder().AddYamlFile(path, optional: true).Build();
             }
             finally
             {
@@ -70,39 +61,42 @@ namespace POS.Tests.App
         }
 
         [Fact]
+        public void ConfigFileGetsTheDefaultsAndKeepsItsOwnValues()
+        {
+            var configuration = ConfigFile("ApiUrl: http://127.0.0.1:4000\nModules:\n  Scale:\n    PortName: COM9\n", config => config
+                .Patch("ApiUrl", "http://localhost:3000")
+                .Patch("DeviceName", "P01")
+                .Patch("Modules.Scale.Active", false)
+                .Patch("Modules.Scale.PortName", "COM4")
+                .Patch("Modules.CustomerDisplay.IdleMessages", new[] { "      Vitajte!" }));
+
+            Assert.Equal("http://127.0.0.1:4000", configuration["ApiUrl"]);
+            Assert.Equal("COM9", configuration["Modules:Scale:PortName"]);
+            Assert.Equal("P01", configuration["DeviceName"]);
+            Assert.False(configuration.GetValue<bool>("Modules:Scale:Active"));
+            Assert.Equal("      Vitajte!", configuration["Modules:CustomerDisplay:IdleMessages:0"]);
+        }
+
+        [Fact]
         public void OrderEndpointRedirectionDefaultsOfTheConfigFileRedirectTheFirstEndpoint()
         {
-            var path = Path.Combine(Path.GetTempPath(), Guid.NewGuid() + ".txt");
-            File.WriteAllText(path, "Modules:\n  OrderEndpointRedirection:\n    Active: true\n");
-            try
-            {
-                // As App.InitializeYamlConfigurationFile writes the module's defaults.
-                IDictionary<string, object> config;
-                using (var reader = new StringReader(File.ReadAllText(path)))
-                    config = new YamlDotNet.Serialization.Deserializer().Deserialize<ExpandoObject>(reader);
-                config
-                    .Patch("Modules.OrderEndpointRedirection.Active", false)
-                    .Patch("Modules.OrderEndpointRedirection.Redirections", new[]
-                    {
-                        new { EndpointNameOrigin = "00", EndpointNameDestination = "01" },
-                    });
-                File.WriteAllText(path, new YamlDotNet.Serialization.Serializer().Serialize(config));
-                IAppSettings appSettings = new AppSettings(new ConfigurationBuilder().AddYamlFile(path, optional: true).Build());
+            // The module switched on, with the redirections App writes by default.
+            IAppSettings appSettings = new AppSettings(ConfigFile("Modules:\n  OrderEndpointRedirection:\n    Active: true\n", config => config
+                .Patch("Modules.OrderEndpointRedirection.Active", false)
+                .Patch("Modules.OrderEndpointRedirection.Redirections", new[]
+                {
+                    new { EndpointNameOrigin = "00", EndpointNameDestination = "01" },
+                })));
 
-                // As POSModuleInitializer hands the module its settings.
-                var host = new PosModuleHost();
-                var module = host.Container.Resolve<OrderEndpointRedirectionModule>();
-                module.Settings = appSettings.GetSettingsForModule(module.Name);
-                module.Initialize();
-                var plu = new Plu { Name = "Cola", OrderEndpointNames = new OrderEndpointNames(new[] { "00" }) };
-                host.EventAggregator.GetEvent<PluSelectedEvent>().Publish(new PluSelectedEventArgs(plu, null));
+            // As POSModuleInitializer hands the module its settings.
+            var host = new PosModuleHost();
+            var module = host.Container.Resolve<OrderEndpointRedirectionModule>();
+            module.Settings = appSettings.GetSettingsForModule(module.Name);
+            module.Initialize();
+            var plu = new Plu { Name = "Cola", OrderEndpointNames = new OrderEndpointNames(new[] { "00" }) };
+            host.EventAggregator.GetEvent<PluSelectedEvent>().Publish(new PluSelectedEventArgs(plu, null));
 
-                Assert.Equal(new[] { "01" }, plu.OrderEndpointNames);
-            }
-            finally
-            {
-                File.Delete(path);
-            }
+            Assert.Equal(new[] { "01" }, plu.OrderEndpointNames);
         }
 
         [Fact]
