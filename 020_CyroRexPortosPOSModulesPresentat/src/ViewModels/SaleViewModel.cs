@@ -245,6 +245,8 @@ namespace CyroRex.Portos.POS.Modules.PresentationLogicModule.ViewModels
                     RaisePropertyChanged(nameof(Ticket));
                     // Refreshes every bound property, since most of them depend on the ticket.
                     RaiseAllPropertiesChanged();
+                    // The commands that depend on the ticket are asked again too.
+                    RaiseNavigationCommandsCanExecuteChanged();
                 }
             }
         }
