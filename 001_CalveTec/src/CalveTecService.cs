@@ -779,7 +779,7 @@ namespace CalveTec
                 }
                 catch (CalveTecException ex)
                 {
-                    if (ex.Code == -2 && attempts > 0)
+                    if (ex.Code == -2 && attempts > 1)
                         attempts--;
                     else
                     {
@@ -790,7 +790,7 @@ namespace CalveTec
             }
             while (attempts > 0);
 
-            // Reached only after the checksum has failed on every allowed attempt.
+            // Not reached: the last failed attempt throws above.
             return string.Empty;
         }
         /// <inheritdoc cref="SendData(string, bool)"/>
@@ -809,7 +809,7 @@ namespace CalveTec
                 }
                 catch (CalveTecException ex)
                 {
-                    if (ex.Code == -2 && attempts > 0)
+                    if (ex.Code == -2 && attempts > 1)
                         attempts--;
                     else
                     {
@@ -848,7 +848,10 @@ namespace CalveTec
             // streams, so the loop keeps reading until the whole payload has arrived.
             while (pos < length)
             {
-                pos += dataStream.Read(receivedData, pos, length - pos);
+                int read = dataStream.Read(receivedData, pos, length - pos);
+                if (read == 0)
+                    throw new EndOfStreamException();
+                pos += read;
             }
             int lrc = dataStream.ReadByte();
 
@@ -891,7 +894,10 @@ namespace CalveTec
             byte[] receivedData = new byte[length];
             while (pos < length)
             {
-                pos += await dataStream.ReadAsync(receivedData, pos, length - pos, cancellationToken);
+                int read = await dataStream.ReadAsync(receivedData, pos, length - pos, cancellationToken);
+                if (read == 0)
+                    throw new EndOfStreamException();
+                pos += read;
             }
             int lrc = dataStream.ReadByte();
 
@@ -957,11 +963,16 @@ namespace CalveTec
                 // if 0 -> connection has been closed -> reconnect
                 if (tcpClient.Client.Poll(0, SelectMode.SelectRead))
                 {
-                    // A Peek leaves any pending byte in the socket buffer, so a real reply is
-                    // still read by SendDataInternal afterwards.
+                    // Nothing has been sent yet, so any pending bytes are left over from an
+                    // earlier exchange and are read and dropped here.
                     byte[] bytes = new byte[1];
                     if (tcpClient.Client.Receive(bytes, SocketFlags.Peek) == 0)
                         Connect();
+                    else
+                    {
+                        byte[] stale = new byte[tcpClient.Available];
+                        tcpClient.Client.Receive(stale);
+                    }
                 }
             }
         }

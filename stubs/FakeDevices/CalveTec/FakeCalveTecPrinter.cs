@@ -60,6 +60,9 @@ namespace FakeDevices.CalveTec
 
         public int DrawerOpenings { get; private set; }
 
+        /// <summary>How many of the next replies go out with a wrong checksum.</summary>
+        public int CorruptReplies { get; set; }
+
         public void Dispose() => listener.Stop();
 
         private async Task AcceptAsync()
@@ -93,7 +96,13 @@ namespace FakeDevices.CalveTec
                             commands.Add(command);
                             reply = Answer(command);
                         }
-                        stream.Write(Frame(reply), 0, reply.Length + 3);
+                        var frame = Frame(reply);
+                        if (CorruptReplies > 0)
+                        {
+                            CorruptReplies--;
+                            frame[frame.Length - 1] ^= 0xFF;
+                        }
+                        stream.Write(frame, 0, frame.Length);
                     }
                 }
                 catch (IOException) { }

@@ -119,5 +119,17 @@ namespace Devices.Tests.CalveTec
 
             Assert.Equal(15, ex.Code);
         }
+
+        [Fact]
+        public void ReplyWithAWrongChecksumIsAskedForAgainOnceThenThrows()
+        {
+            printer.CorruptReplies = 1;
+            service.FtUid(Guid.NewGuid());
+
+            printer.CorruptReplies = 2;
+            var ex = Assert.Throws<CalveTecException>(() => service.FtUid(Guid.NewGuid()));
+
+            Assert.Equal(-2, ex.Code);
+        }
     }
 }
