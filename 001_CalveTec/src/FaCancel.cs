@@ -10,13 +10,15 @@ namespace CalveTec
         /// </summary>
         public FaCancel(string[] data) : base(data)
         {
+            UID = base.UID;
+            Result = base.Result;
             TerminalID = data[3];
             OrigDate = data[4];
             OrigTerminalID = data[5];
             OrigSeqNumber = data[6];
-            // decimal.Parse uses the current culture, so the decimal separator the terminal sends
-            // must match it.
-            Amount = decimal.Parse(data[7]);
+            // The terminal sends a dot as the decimal separator, so the amount is parsed with the
+            // invariant culture.
+            Amount = decimal.Parse(data[7], CultureInfo.InvariantCulture);
             Message = data[8];
             // An empty date field leaves DateTime null; a non-empty one must be exactly 14 digits,
             // for example 20240131235959.
@@ -28,8 +30,8 @@ namespace CalveTec
             ReasonNotAccepted = data[10];
         }
         /// <summary>
-        /// These hide the base UID and Result, which the base constructor fills; these copies stay
-        /// unset.
+        /// These hide the base UID and Result, which the base constructor fills; the constructor
+        /// copies those values here.
         /// </summary>
         public string UID { get; set; }
 
