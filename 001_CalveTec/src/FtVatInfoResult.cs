@@ -20,8 +20,8 @@ namespace CalveTec
         public IDictionary<Int16, Tuple<decimal, decimal>> Data { get; private set; }
 
         /// <summary>
-        /// Reads fields 0 to 8 with invariant culture, so a reply with fewer than nine fields
-        /// throws IndexOutOfRangeException.
+        /// Reads fields 0 to 8, and field 9 when present, with invariant culture, so a reply with
+        /// fewer than nine fields throws IndexOutOfRangeException.
         /// </summary>
         public FtVatInfoResult(string[] data)
         {
@@ -34,6 +34,8 @@ namespace CalveTec
             VatValue2 = Convert.ToDecimal(data[6], CultureInfo.InvariantCulture);
             VatValue3 = Convert.ToDecimal(data[7], CultureInfo.InvariantCulture);
             VatValue4 = Convert.ToDecimal(data[8], CultureInfo.InvariantCulture);
+            if (data.Length > 9)
+                VatValue5 = Convert.ToDecimal(data[9], CultureInfo.InvariantCulture);
 
             // Keys 1 to 5 pair the price with VAT and the VAT amount of the same slot. For
             // example, fields "121.00" and "21.00" give Data[1] = (121.00, 21.00).
@@ -42,7 +44,7 @@ namespace CalveTec
             Data.Add(2, new Tuple<decimal, decimal>(PriceWithVat2, VatValue2));
             Data.Add(3, new Tuple<decimal, decimal>(PriceWithVat3, VatValue3));
             Data.Add(4, new Tuple<decimal, decimal>(PriceWithVat4, VatValue4));
-            Data.Add(5, new Tuple<decimal, decimal>(0, 0));
+            Data.Add(5, new Tuple<decimal, decimal>(PriceWithVat5, VatValue5));
         }
     }
 }

@@ -131,5 +131,18 @@ namespace Devices.Tests.CalveTec
 
             Assert.Equal(-2, ex.Code);
         }
+
+        [Fact]
+        public void VatInfoHoldsAllFiveVatIndexes()
+        {
+            service.FtUid(Guid.NewGuid());
+            service.FtOpen(TransactionType.SalesDocument);
+            service.FItem(FtItemType.Positive, "Kniha", 1, 9.90m, 9.90m, 5, false, "102", null, null, "ks", null, FtItemSpecialRegulation.None);
+            service.FTota(9.90m);
+            service.FPay(1, 9.90m, FPayType.Payment, null, null);
+            service.FtClose();
+
+            Assert.Equal(9.90m, service.FtVatInfo().Data[5].Item1);
+        }
     }
 }
