@@ -55,7 +55,7 @@ namespace CyroRex.BrariVo.Models
 
         /// <summary>
         /// Only one of SetResponse or Cancel may succeed; a second call, or one after the timeout,
-        /// throws from the base.
+        /// is ignored by the base.
         /// </summary>
         public void SetResponse(string response)
         {

@@ -44,9 +44,9 @@ namespace CyroRex.BrariVo.Models
 
         private protected void SetResponse(ICommand command)
         {
-            // SetResult throws if the task already ended, which happens once it was answered or
-            // timed out.
-            tcs.SetResult(command);
+            // TrySetResult ignores the answer if the task already ended, which happens once it was
+            // answered or timed out.
+            tcs.TrySetResult(command);
         }
     }
 }
