@@ -108,14 +108,18 @@ namespace CyroRex.BrariVo.Models
 
             var fieldSeparator = (char)DataFieldSeparator;
 
-            // The fixed-length part ends at the first separator; content with no separator gives
-            // -1 and Substring throws.
+            // The fixed-length part ends at the first separator; content with no separator is
+            // all fixed data.
             var fixedLengthPartEndIndex = responseContent.IndexOf(fieldSeparator); // index of first separator symbol
 
-            var fixedLengthData = responseContent.Substring(0, fixedLengthPartEndIndex);
+            var fixedLengthData = fixedLengthPartEndIndex < 0
+                ? responseContent
+                : responseContent.Substring(0, fixedLengthPartEndIndex);
 
             // we begin from the fixed part end index because it is just data field separator symbol
-            var responseDataFields = responseContent.Substring(fixedLengthPartEndIndex + 1)
+            var responseDataFields = fixedLengthPartEndIndex < 0
+                ? new string[0]
+                : responseContent.Substring(fixedLengthPartEndIndex + 1)
                 .Split(new[] { fieldSeparator });
 
             var commandId = data[1];
