@@ -255,9 +255,10 @@ namespace CyroRex.BrariVo.Models
 
 				foreach (var line in lines.Skip(1))
 				{
-					// If a line has no 0x0D, IndexOf returns -1 and Substring throws instead of
-					// returning false.
+					// If a line has no 0x0D, IndexOf returns -1 and the parse returns false.
 					var separator = line.IndexOf((Char)0x0D);
+					if (separator < 0)
+						return false;
 					var categoryName = line.Substring(0, separator);
 
 					// Trims possible end-of-transmission characters from the values
