@@ -58,6 +58,8 @@ namespace CyroRex.BrariVo.Transport
             catch (SocketException ex)
             {
                 logger.LogError(ex, "Connection failed.");
+                this.tcpClient.Dispose();
+                this.tcpClient = null;
                 throw new AxaTerminalTransportException($"The POS terminal cannot be reached on address '{this.iPEndPoint.Address}:{this.iPEndPoint.Port}'.", ex);
             }
         }
@@ -180,6 +182,11 @@ namespace CyroRex.BrariVo.Transport
 
             logger.LogDebug("Reading partial device response (at least {minResponseLength} bytes).", minResponseLength);
             int readBytesCount = await stream.ReadAsync(buffer, 0, minResponseLength, cancellationToken).ConfigureAwait(false);
+            int chunk;
+            while (readBytesCount < minResponseLength && (chunk = await stream.ReadAsync(buffer, readBytesCount, minResponseLength - readBytesCount, cancellationToken).ConfigureAwait(false)) > 0)
+            {
+                readBytesCount += chunk;
+            }
 
             if (!ResponsePacket.TryParseResponseTotalLength(buffer, this.encoding, out int totalResponseLength))
             {
@@ -193,7 +200,11 @@ namespace CyroRex.BrariVo.Transport
                 logger.LogDebug("Total response length determined from partial response is {responseLength}, additional bytes to read: {additionalBytesToRead}. Partial response: {buffer}. Reading remaining bytes to receive complete response.", totalResponseLength, additionalBytesToRead, buffer);
                 Array.Resize<byte>(ref buffer, totalResponseLength);
 
-                int remainingBytesReadCount = await stream.ReadAsync(buffer, readBytesCount, additionalBytesToRead, cancellationToken).ConfigureAwait(false);
+                int remainingBytesReadCount = 0;
+                while (remainingBytesReadCount < additionalBytesToRead && (chunk = await stream.ReadAsync(buffer, readBytesCount + remainingBytesReadCount, additionalBytesToRead - remainingBytesReadCount, cancellationToken).ConfigureAwait(false)) > 0)
+                {
+                    remainingBytesReadCount += chunk;
+                }
                 if (remainingBytesReadCount != additionalBytesToRead)
                 {
                     throw new InvalidOperationException("Could not read response from stream, less than minumum response length was received.");

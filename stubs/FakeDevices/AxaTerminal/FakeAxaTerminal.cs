@@ -53,6 +53,9 @@ namespace FakeDevices.AxaTerminal
         /// <summary>The option chosen in the last answered value request.</summary>
         public int? ChosenValue { get; private set; }
 
+        /// <summary>While set, each packet goes out in pieces of 20 bytes, one TCP segment each.</summary>
+        public bool SplitReplies { get; set; }
+
         private async Task AcceptAsync()
         {
             try
@@ -60,6 +63,7 @@ namespace FakeDevices.AxaTerminal
                 while (true)
                 {
                     var client = await listener.AcceptTcpClientAsync().ConfigureAwait(false);
+                    client.NoDelay = true;
                     lock (clients)
                         clients.Add(client);
                     _ = Task.Run(() => ServeAsync(client.GetStream()));
@@ -165,7 +169,12 @@ namespace FakeDevices.AxaTerminal
 
             for (var attempt = 0; attempt < 4; attempt++)
             {
-                await stream.WriteAsync(frame.ToArray(), 0, frame.Count).ConfigureAwait(false);
+                for (var sent = 0; sent < frame.Count; sent += SplitReplies ? 20 : frame.Count)
+                {
+                    if (sent > 0)
+                        await Task.Delay(20).ConfigureAwait(false);
+                    await stream.WriteAsync(frame.ToArray(), sent, System.Math.Min(SplitReplies ? 20 : frame.Count, frame.Count - sent)).ConfigureAwait(false);
+                }
                 var answer = new byte[1];
                 if (await stream.ReadAsync(answer, 0, 1).ConfigureAwait(false) == 0 || answer[0] != (byte)CyroRexControlCharacter.NAK)
                     return;

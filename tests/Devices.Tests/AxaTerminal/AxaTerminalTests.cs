@@ -52,6 +52,17 @@ namespace Devices.Tests.AxaTerminal
         }
 
         [Fact]
+        public async Task PaymentIsReadWhenTheReplyArrivesInPieces()
+        {
+            device.SplitReplies = true;
+
+            var response = await terminal.PaymentAsync(1250, observer, CancellationToken.None);
+
+            Assert.True(response.IsSuccess);
+            Assert.Equal(1250, response.Amount);
+        }
+
+        [Fact]
         public async Task RefundIsApprovedForTheRequestedAmount()
         {
             var response = await terminal.RefundAsync(300, observer, CancellationToken.None);
