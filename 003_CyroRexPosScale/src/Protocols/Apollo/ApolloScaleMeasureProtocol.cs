@@ -135,9 +135,9 @@ namespace CyroRex.PosScale.Protocols.Apollo
             // An 'F' weight kind leaves both weight and unit null.
             if (weightKind != ApolloScaleMeasureWeightKind.Invalid)
             {
-                // Only a decimal point is allowed, so a field such as " 1.250" with a leading
-                // space fails to parse.
-                weight = decimal.Parse(rawResult.Substring(4, 6), NumberStyles.AllowDecimalPoint, CultureInfo.InvariantCulture);
+                // Leading spaces and a decimal point are allowed, so a field such as " 1.250"
+                // parses.
+                weight = decimal.Parse(rawResult.Substring(4, 6), NumberStyles.AllowLeadingWhite | NumberStyles.AllowDecimalPoint, CultureInfo.InvariantCulture);
 
                 if (weightKind == ApolloScaleMeasureWeightKind.ValidNegative)
                 {
