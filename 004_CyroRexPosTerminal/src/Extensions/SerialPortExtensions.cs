@@ -36,10 +36,14 @@ namespace CyroRex.PosTerminal.Extensions
             var originalTimeout = self.ReadTimeout;
             self.ReadTimeout = timeout;
 
-            var dataByte = self.ReadByte();
-            self.ReadTimeout = originalTimeout;
-
-            return dataByte;
+            try
+            {
+                return self.ReadByte();
+            }
+            finally
+            {
+                self.ReadTimeout = originalTimeout;
+            }
         }
     }
 }
