@@ -32,7 +32,14 @@ namespace System.IO
         public static async Task<byte[]> ReadAsync(this Stream self, int count, CancellationToken cancellationToken)
         {
             var buffer = new byte[count];
-            await self.ReadAsync(buffer, 0, count, cancellationToken).ConfigureAwait(continueOnCapturedContext: false);
+            var read = 0;
+            while (read < count)
+            {
+                var n = await self.ReadAsync(buffer, read, count - read, cancellationToken).ConfigureAwait(continueOnCapturedContext: false);
+                if (n == 0)
+                    throw new EndOfStreamException();
+                read += n;
+            }
             return buffer;
         }
     }
