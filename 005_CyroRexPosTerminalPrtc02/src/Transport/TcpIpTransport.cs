@@ -40,6 +40,7 @@ namespace CyroRex.PosTerminal.Prtc02.Transport
         private readonly IPEndPoint ipEndpoint;
         private readonly TcpClient client;
         private readonly TimeSpan ackTimeout;
+        private bool connectionChecked;
 
         private readonly ILogger logger;
 
@@ -58,15 +59,21 @@ namespace CyroRex.PosTerminal.Prtc02.Transport
 
         public async Task SendAsync(RequestPacket request, CancellationToken cancellationToken)
         {
-            // Connect and check only when not connected; later sends reuse the open connection
-            // without a new check.
+            // Connect only when not connected, and check until the check succeeds; later sends
+            // reuse the open, checked connection without a new check.
             if (!this.client.Connected)
             {
                 this.logger.LogDebug("Opening TCP/IP connection with {ipEndpoint}", this.ipEndpoint);
                 await client.ConnectAsync(this.ipEndpoint.Address, this.ipEndpoint.Port).ConfigureAwait(false);
+                this.connectionChecked = false;
+            }
+
+            if (!this.connectionChecked)
+            {
                 // The device must answer ENQ with ACK before any packet is sent; any other byte
                 // ends the send with a TransportException.
                 await ConnectionCheckAsync(cancellationToken).ConfigureAwait(false);
+                this.connectionChecked = true;
             }
 
             await SendRequestPacketAsync(request, cancellationToken).ConfigureAwait(false);
@@ -230,7 +237,17 @@ namespace CyroRex.PosTerminal.Prtc02.Transport
 
             NetworkStream stream = this.client.GetStream();
 
-            int firstBytesReadLength = await stream.ReadAsync(buffer, 0, minResponseLength, cancellationToken).ConfigureAwait(false);
+            int firstBytesReadLength = 0;
+            while (firstBytesReadLength < minResponseLength)
+            {
+                int bytesRead = await stream.ReadAsync(buffer, firstBytesReadLength, minResponseLength - firstBytesReadLength, cancellationToken).ConfigureAwait(false);
+                if (bytesRead == 0)
+                {
+                    break;
+                }
+
+                firstBytesReadLength += bytesRead;
+            }
 
             if (!ResponsePacket.TryGetTotalResponseLength(buffer, this.encoding, out int totalResponseLength))
             {

@@ -19,7 +19,7 @@ namespace FakeDevices.Prtc02
     /// </summary>
     public sealed class FakePrtc02Terminal : IDisposable
     {
-        private const byte Stx = 0x02, Etx = 0x03, Enq = 0x05, Ack = 0x06, Nak = 0x15;
+        private const byte Stx = 0x02, Etx = 0x03, Enq = 0x05, Ack = 0x06, Nak = 0x15, Busy = 0x1B;
         private const char FieldSeparator = (char)0x1C;
         private const int HeaderLength = 49;
 
@@ -55,6 +55,9 @@ namespace FakeDevices.Prtc02
         /// <summary>The information shown on the terminal during a payment.</summary>
         public string Display { get; set; } = "Insert card";
 
+        /// <summary>While set, the next connection check is answered busy, and the terminal waits for another one.</summary>
+        public bool BusyOnce { get; set; }
+
         private async Task AcceptAsync()
         {
             while (running)
@@ -86,6 +89,16 @@ namespace FakeDevices.Prtc02
             if (ReadByte(stream) != Enq)
             {
                 return;
+            }
+
+            if (BusyOnce)
+            {
+                BusyOnce = false;
+                stream.WriteByte(Busy);
+                if (ReadByte(stream) != Enq)
+                {
+                    return;
+                }
             }
 
             stream.WriteByte(Ack);

@@ -53,6 +53,16 @@ namespace Devices.Tests.Prtc02
         }
 
         [Fact]
+        public async Task BusyTerminalIsCheckedAgainBeforeTheNextRequest()
+        {
+            device.BusyOnce = true;
+
+            await Assert.ThrowsAsync<TransportException>(() => terminal.LineCheckAsync(progress, none));
+
+            Assert.Equal(ResponseErrorCode.Success, (await terminal.LineCheckAsync(progress, none)).Code);
+        }
+
+        [Fact]
         public async Task LastPaymentIsCancelledByItsTransactionId()
         {
             var payment = await terminal.PaymentAsync(progress, 990, none);
