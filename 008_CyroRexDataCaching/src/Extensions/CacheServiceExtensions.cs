@@ -34,12 +34,12 @@ namespace CyroRex.Data.Caching.Extensions
 
 
         /// <summary>
-        /// keyConverter is not used here; the key always comes from the model ID's ToString.
+        /// When keyConverter is null, the key comes from the model ID's ToString.
         /// </summary>
         public static void Set<T, TKey>(this CacheService<T> self, T item, Func<TKey, string> keyConverter, CacheItemPolicy policy)
             where T : class, IModel<TKey>
         {
-            var key = GetStringModelId(item);
+            var key = keyConverter != null ? keyConverter(item.GetId()) : GetStringModelId(item);
 
 
             self.Set(key, item, policy);
