@@ -50,7 +50,7 @@ namespace CyroRex.CalveTecAdapter.Models
 
             // The format check runs only when a postal code is supplied, so an empty code is
             // accepted.
-            if (!string.IsNullOrEmpty(postalCode) && !Regex.IsMatch(postalCode, PostalCodeFormat))
+            if (!string.IsNullOrEmpty(postalCode) && !Regex.IsMatch(postalCode, "^(?:" + PostalCodeFormat + @")\z"))
                 throw new ArgumentException("Hodnota má nesprávny formát.", nameof(postalCode));
 
             if (propertyRegistrationNumber.HasValue)
