@@ -67,6 +67,6 @@ namespace CyroRex.CalveTecAdapter.Models
             return string.Equals(x.Value, y.Value, StringComparison.Ordinal);
         }
 
-        internal ReceiptText DeepClone() => new ReceiptText(Value, ReceiptTextOptions.None);
+        internal ReceiptText DeepClone() => new ReceiptText(Value.Substring("%N".Length), ReceiptTextOptions.None);
     }
 }
