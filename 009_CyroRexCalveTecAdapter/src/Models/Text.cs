@@ -27,7 +27,7 @@ namespace CyroRex.CalveTecAdapter.Models
         #region ICloneable
 
         [DebuggerStepThrough]
-        public object Clone() => Value.Clone();
+        public object Clone() => MemberwiseClone();
 
         #endregion
 
