@@ -101,9 +101,9 @@ namespace CyroRex.CalveTecAdapter.Models
 
         public static bool TryParse(string s, out VatIndex receiptNumber)
         {
-            // Parses with the current culture, unlike Parse. The return value reflects only the
-            // integer parse, so a number outside 1 to 5 still throws from the constructor.
-            bool success = int.TryParse(s, out int rnn);
+            // Parses with the current culture, unlike Parse. A number outside 1 to 5 returns
+            // false rather than throwing from the constructor.
+            bool success = int.TryParse(s, out int rnn) && IsValid(rnn);
             receiptNumber = success ? new VatIndex(rnn) : default(VatIndex);
 
             return success;
