@@ -21,8 +21,9 @@ namespace CyroRex.Portos.POS.Resolvers
 
     public UnityViewModelResolver()
     {
-      this.compositionContainer = new CompositionContainer();
+      this.compositionContainer = new CompositionContainer(new AggregateCatalog());
       this.unityContainer = new UnityContainer();
+      this.unityViewModelContainer = this.unityContainer.CreateChildContainer();
     }
     
     public UnityViewModelResolver(CompositionContainer compositionContainer, IUnityContainer unityContainer)
