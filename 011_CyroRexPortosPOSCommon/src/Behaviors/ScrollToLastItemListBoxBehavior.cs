@@ -1,4 +1,6 @@
+using System;
 using System.Collections.Specialized;
+using System.ComponentModel;
 using System.Windows;
 using System.Windows.Controls;
 using System.Windows.Data;
@@ -26,6 +28,8 @@ namespace CyroRex.Portos.POS.Common.Behaviors
             if (listBox != null)
             {
                 listBox.SourceUpdated += listBox_SourceUpdated;
+                DependencyPropertyDescriptor.FromProperty(ItemsControl.ItemsSourceProperty, typeof(ListBox))
+                    .AddValueChanged(listBox, listBox_ItemsSourceChanged);
                 // Subscribes to the current source collection; it must be resubscribed when the
                 // binding replaces the source.
                 collection = listBox.Items.SourceCollection as INotifyCollectionChanged;
@@ -39,14 +43,16 @@ namespace CyroRex.Portos.POS.Common.Behaviors
             if (listBox != null)
             {
                 listBox.SourceUpdated -= listBox_SourceUpdated;
+                DependencyPropertyDescriptor.FromProperty(ItemsControl.ItemsSourceProperty, typeof(ListBox))
+                    .RemoveValueChanged(listBox, listBox_ItemsSourceChanged);
                 if (collection != null)
                     collection.CollectionChanged -= scrollToEndHandler;
             }
         }
 
         /// <summary>
-        /// SourceUpdated signals a new source, so the handler moves from the old collection to the
-        /// new one to avoid listening to a stale list.
+        /// Moves the handler from the old collection to the list's current source collection, so a
+        /// replaced list is not listened to.
         /// </summary>
         private void listBox_SourceUpdated(object sender, DataTransferEventArgs e)
         {
@@ -57,6 +63,11 @@ namespace CyroRex.Portos.POS.Common.Behaviors
             collection = items.SourceCollection as INotifyCollectionChanged;
             if (collection != null)
                 collection.CollectionChanged += scrollToEndHandler;
+        }
+
+        private void listBox_ItemsSourceChanged(object sender, EventArgs e)
+        {
+            listBox_SourceUpdated(sender, null);
         }
 
         private void scrollToEndHandler(object sender, NotifyCollectionChangedEventArgs e)
