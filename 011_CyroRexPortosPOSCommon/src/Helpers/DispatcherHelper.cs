@@ -31,12 +31,11 @@ namespace CyroRex.Portos.POS.Common.Helpers
 				BeginInvokeOnUI(
 					evtWaitHandle =>
 					{
-						action();
-						evtWaitHandle.Set();
+						try { action(); }
+						finally { evtWaitHandle.Set(); }
 					},
 					waitHandle);
-				// Waits until the dispatched action has run; if the action throws, Set is never
-				// reached.
+				// Waits until the dispatched action has run, whether or not it throws.
 				waitHandle.WaitOne();
 			}
 		}
