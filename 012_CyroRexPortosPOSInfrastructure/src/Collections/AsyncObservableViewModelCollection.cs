@@ -227,7 +227,7 @@ namespace CyroRex.Portos.POS.Infrastructure.Collections
 
             for (int i = 0; i < e.OldItems.Count; i++)
             {
-                int destIndex = e.OldStartingIndex + i;
+                int destIndex = e.OldStartingIndex;
 
                 this.RemoveAt(destIndex);
             }
