@@ -63,11 +63,12 @@ namespace CyroRex.Portos.POS.Infrastructure.Controls.Filters
                     // example, with "to" at index 2 and "from" at index 5, the count is 5 - 2 + 1
                     // = 4.
                     var startIndex = DailySalesReports.FindIndex(i => i == dsrTo);
-                    var count = DailySalesReports.FindIndex(i => i == dsrFrom) - startIndex + 1;
+                    var endIndex = DailySalesReports.FindIndex(i => i == dsrFrom);
+                    if (startIndex < 0 || endIndex < 0)
+                        return new DailySalesReport[0];
+                    var count = endIndex - startIndex + 1;
 
-                    // FindIndex returns -1 for a report that is not in the list. Clamping keeps
-                    // Skip and Take from receiving a negative value, and a reversed pair gives
-                    // zero reports.
+                    // A reversed pair gives a negative count, which is clamped to zero reports.
                     var start = System.Math.Max(0, startIndex);
                     var length = System.Math.Max(0, count);
 
