@@ -204,7 +204,9 @@ namespace CyroRex.Portos.POS.Infrastructure.Extensions
 		/// </summary>
 		private static void ItemKeyBindingsCollectionChanged(this FrameworkElement self, object sender, NotifyCollectionChangedEventArgs e)
 		{
-			var item = (MenuItem) sender;
+			var item = registrations.Keys.OfType<MenuItem>().FirstOrDefault(m => ReferenceEquals(m.KeyBindings, sender));
+			if (item is null)
+				return;
 
 			switch (e.Action)
 			{
@@ -270,9 +272,15 @@ namespace CyroRex.Portos.POS.Infrastructure.Extensions
 						int index = e.NewStartingIndex + i;
 						var item = (MenuItem) e.NewItems[i];
 
-						// A new item with no command throws inside CreateInputBindings. Handlers
-						// are not attached to new items here.
-						RegisterInputBindings(self, item);
+						// A new item gets the handlers, and bindings only once it has a command.
+						item.PropertyChanging += self.MenuItemPropertyChanging;
+						item.PropertyChanged += self.MenuItemPropertyChanged;
+						item.KeyBindings.CollectionChanged += self.ItemKeyBindingsCollectionChanged;
+
+						if (item.Command != null)
+						{
+							RegisterInputBindings(self, item);
+						}
 					}
 					break;
 				case NotifyCollectionChangedAction.Remove:
@@ -283,6 +291,10 @@ namespace CyroRex.Portos.POS.Infrastructure.Extensions
 					{
 						int index = e.OldStartingIndex + i;
 						var item = (MenuItem) e.OldItems[i];
+
+						item.PropertyChanging -= self.MenuItemPropertyChanging;
+						item.PropertyChanged -= self.MenuItemPropertyChanged;
+						item.KeyBindings.CollectionChanged -= self.ItemKeyBindingsCollectionChanged;
 
 						UnregisterInputBindings(self, item);
 					}
