@@ -62,7 +62,10 @@ namespace CyroRex.Data.Caching
             {
                 // Removing first lets the old value go through dispose and keeps Add from throwing
                 // on a duplicate key.
-                TryRemove(key, out _);
+                if (TryRemove(key, out var oldValue))
+                {
+                    dispose?.Invoke(oldValue);
+                }
                 Add(key, value);
             }
         }
@@ -73,8 +76,9 @@ namespace CyroRex.Data.Caching
             {
                 if (cacheMap.TryGetValue(key, out var node))
                 {
-                    // Dispose runs before the value is handed back to the caller.
-                    Remove(node);
+                    // The value is handed back to the caller without being disposed.
+                    lruList.Remove(node);
+                    cacheMap.Remove(key);
                     value = node.Value.Value;
                     return true;
                 }
@@ -92,7 +96,10 @@ namespace CyroRex.Data.Caching
                 var keys = cacheMap.Keys.ToArray();
                 foreach (var key in keys)
                 {
-                    TryRemove(key, out _);
+                    if (TryRemove(key, out var removed))
+                    {
+                        dispose?.Invoke(removed);
+                    }
                 }
             }
         }
