@@ -30,6 +30,7 @@ namespace CyroRex.Portos.POS.Modules.BusinessLogicModule.Services
 		protected readonly IAuthManager authManager;
 		protected readonly ILogger logger;
 		private IResourceChangedSubscriptionToken resourceChangedSubscription;
+		private CancellationTokenSource subscriptionCancellation;
 
 		public event EventHandler<DataStoreChanged> Changed;
 
@@ -253,10 +254,17 @@ namespace CyroRex.Portos.POS.Modules.BusinessLogicModule.Services
 				// disabled until then.
 				await Task.Delay(retryInterval, cancellationToken).ConfigureAwait(false);
 
-				this.ResourceChangedSubscription = await this.NotificationClient.SubscribeResourceChangedAsync(subscriptionRequest, cancellationToken).ConfigureAwait(false);
+				var subscription = await this.NotificationClient.SubscribeResourceChangedAsync(subscriptionRequest, cancellationToken).ConfigureAwait(false);
+				if (cancellationToken.IsCancellationRequested)
+				{
+					if (subscription != null) await subscription.UnsubscribeAsync(CancellationToken.None).ConfigureAwait(false);
+					return;
+				}
+
+				this.ResourceChangedSubscription = subscription;
 				// A null token means the attempt failed, so the loop waits another interval. It
-				// ends only on success or cancellation, and the callers here pass
-				// CancellationToken.None.
+				// ends only on success or cancellation, and it is cancelled whenever the
+				// connection state changes.
 				if (this.ResourceChangedSubscription != null) break;
 			}
 		}
@@ -374,6 +382,9 @@ namespace CyroRex.Portos.POS.Modules.BusinessLogicModule.Services
 
 			this.UpdateCachingEnabled();
 
+			this.subscriptionCancellation?.Cancel();
+			this.subscriptionCancellation = null;
+
 			var token = this.ResourceChangedSubscription;
 			if (token != null)
 			{
@@ -387,7 +398,9 @@ namespace CyroRex.Portos.POS.Modules.BusinessLogicModule.Services
 
 			if (isConnected)
 			{
-				Task.Run(() => this.SubscribeResourceChangedAsync(CancellationToken.None));
+				var cancellation = new CancellationTokenSource();
+				this.subscriptionCancellation = cancellation;
+				Task.Run(() => this.SubscribeResourceChangedAsync(cancellation.Token));
 			}
 		}
 

@@ -183,6 +183,32 @@ namespace POS.Tests.BusinessLogic
         }
 
         [Fact]
+        public async Task A_connection_dropped_and_made_again_delivers_each_change_once()
+        {
+            var container = await StartAsync();
+            var client = container.Resolve<PortosClient>();
+            container.Resolve<ITicketManager>();
+            var notified = 0;
+            container.Resolve<IEventAggregator>().GetEvent<ResourceChangedNotificationEvent<Ticket>>().Subscribe((ResourceChangedNotification<Ticket> n) => Interlocked.Increment(ref notified), ThreadOption.PublisherThread, true);
+
+            await client.Notifications.ConnectAsync(None);
+            await client.Notifications.DisconnectAsync(None);
+            await client.Notifications.ConnectAsync(None);
+            for (var i = 0; i < 120 && notified == 0; i++)
+            {
+                await client.Tickets.Create(TicketDto.Create(new Ticket { Name = "Probe", CurrencyLabel = "EUR" }), None);
+                await Task.Delay(250);
+            }
+            await Task.Delay(1000);
+            Interlocked.Exchange(ref notified, 0);
+
+            await client.Tickets.Create(TicketDto.Create(new Ticket { Name = "A", CurrencyLabel = "EUR" }), None);
+            await Task.Delay(1000);
+
+            Assert.Equal(1, notified);
+        }
+
+        [Fact]
         public async Task The_licence_is_refused_and_LicenceExpiredEvent_published()
         {
             var container = await StartAsync();
