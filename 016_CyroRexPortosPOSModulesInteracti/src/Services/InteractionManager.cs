@@ -720,13 +720,14 @@ namespace CyroRex.Portos.POS.Modules.InteractionModule.Services
 
                 EventHandler<NotificationStatusChangedEventArgs> statusChangedHandler  =  null;
 
-                // This clears the current item again when the view finally hides. Whatever becomes
-                // current in between is reset to null here as well.
+                // This clears the current item when the view finally hides, unless another item has
+                // become current meanwhile.
                 statusChangedHandler  =  (_, e) =>
                                          {
                                              if(e.Status == NotificationStatus.Disposed)
                                              {
-                                                 currentNotification = null;
+                                                 if(currentNotification == notification)
+                                                     currentNotification = null;
                                                  notification.StatusChanged -= statusChangedHandler;
                                              }
                                          };
@@ -748,9 +749,9 @@ namespace CyroRex.Portos.POS.Modules.InteractionModule.Services
         /// <summary>
         /// A new item may replace the current one only when it outranks it. Toasts, activities and
         /// notices yield only to a strictly higher priority. Confirmations and message boxes also
-        /// yield to an equal one. For example, a current confirmation at 4 lets another
-        /// confirmation at 4 in, but a current notice at 3 does not let another notice at 3 in.
-        /// With nothing current, anything is shown.
+        /// yield only to a strictly higher one. For example, a current confirmation at 4 does not
+        /// let another confirmation at 4 in, and a current notice at 3 does not let another notice
+        /// at 3 in. With nothing current, anything is shown.
         /// </summary>
         private bool CanDisplayNotification(Notification notification)
         {
@@ -769,7 +770,7 @@ namespace CyroRex.Portos.POS.Modules.InteractionModule.Services
 
                     case NotificationType.Confirmation:
                     case NotificationType.MessageBox:
-                        if(notification.Priority < currentNotification.Priority)
+                        if(notification.Priority <= currentNotification.Priority)
                         {
                             return false;
                         }
@@ -809,11 +810,12 @@ namespace CyroRex.Portos.POS.Modules.InteractionModule.Services
                 {
                     notificationQueue.Dequeue();
 
+                    // The current item is recorded as soon as it is taken from the queue, so
+                    // another item processed before the view becomes visible already sees it.
+                    currentNotification = notification;
+
                     EventHandler<NotificationStatusChangedEventArgs> statusChangedHandler  =  null;
 
-                    // The current item is recorded only once the view actually becomes visible.
-                    // Until then, another item processed in the meantime still sees the previous
-                    // current item.
                     statusChangedHandler  =  (_, e) =>
                                              {
                                                  if(e.Status == NotificationStatus.Displayed)
