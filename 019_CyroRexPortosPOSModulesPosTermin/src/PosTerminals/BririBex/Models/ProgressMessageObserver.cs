@@ -78,7 +78,22 @@ namespace CyroRex.Portos.POS.Modules.PosTerminalModule.PosTerminals.BririBex.Mod
         {
             // Returns at once; handling runs on the thread pool. The lock in OnNextAsync makes
             // handlers run one at a time, never concurrently.
-            Task.Run(() => OnNextAsync(message, CancellationToken.None));
+            Task.Run(async () =>
+            {
+                try
+                {
+                    await OnNextAsync(message, CancellationToken.None);
+                }
+                catch (Exception ex)
+                {
+                    logger.LogError(ex, "Progress message handling failed.");
+
+                    if (message is RequestProgressMessage requestProgressMessage)
+                    {
+                        requestProgressMessage.Cancel();
+                    }
+                }
+            });
         }
 
         private async Task OnNextAsync(ProgressMessage message, CancellationToken cancellationToken)
