@@ -61,7 +61,7 @@ namespace CyroRex.Portos.POS.Modules.PosTerminalModule.PosTerminals.CsobPrtc02.M
             activityMessagePrefix = (messagePrefix ?? "Komunikácia s platobným terminálom ...") + Environment.NewLine;
             interactionLock = new AsyncLock();
 
-            // Empty rather than null, so the += appends and the IsNullOrEmpty checks in
+            // Empty rather than null, so appending and the IsNullOrEmpty checks in
             // FinishInteractionAsync work before any text arrives.
             CustomerPrintOutputBuffer = "";
             MerchantPrintOutputBuffer = "";
@@ -108,10 +108,10 @@ namespace CyroRex.Portos.POS.Modules.PosTerminalModule.PosTerminals.CsobPrtc02.M
         /// </summary>
         void IObserver<ProgressMessage>.OnNext(ProgressMessage message)
         {
-            Task.Run(() =>
+            lock (pendingMessagesSync)
             {
-                return OnNextAsync(message, CancellationToken.None);
-            });
+                pendingMessages = pendingMessages.ContinueWith(_ => OnNextAsync(message, CancellationToken.None), TaskScheduler.Default).Unwrap();
+            }
         }
 
         async Task OnNextAsync(ProgressMessage message, CancellationToken cancellationToken)
@@ -238,16 +238,27 @@ namespace CyroRex.Portos.POS.Modules.PosTerminalModule.PosTerminals.CsobPrtc02.M
             {
                 case PrintType.Customer:
                     // Empty lines are dropped, and lines within one message are joined with
-                    // newlines. Nothing is inserted between messages, so buffering "A" and then
-                    // "B" gives "AB".
-                    CustomerPrintOutputBuffer += string.Join(Environment.NewLine, formattedPrintText.Where(i => i.Text.Length > 0));
+                    // newlines. A newline is also inserted between messages, so buffering "A" and
+                    // then "B" gives "A" and "B" on separate lines.
+                    CustomerPrintOutputBuffer = AppendPrintLines(CustomerPrintOutputBuffer, formattedPrintText);
                     break;
                 case PrintType.Merchant:
-                    MerchantPrintOutputBuffer += string.Join(Environment.NewLine, formattedPrintText.Where(i => i.Text.Length > 0));
+                    MerchantPrintOutputBuffer = AppendPrintLines(MerchantPrintOutputBuffer, formattedPrintText);
                     break;
                 default:
                     throw new NotImplementedException("Unknown print type.");
             }
+        }
+
+        static string AppendPrintLines(string buffer, FormattedText printText)
+        {
+            var lines = string.Join(Environment.NewLine, printText.Where(i => i.Text.Length > 0));
+            if (lines.Length == 0)
+            {
+                return buffer;
+            }
+
+            return buffer.Length == 0 ? lines : buffer + Environment.NewLine + lines;
         }
 
         async Task PrintOnDefaultFiscalAsync(string printContent, CancellationToken cancellationToken)
@@ -360,6 +371,8 @@ namespace CyroRex.Portos.POS.Modules.PosTerminalModule.PosTerminals.CsobPrtc02.M
         readonly bool printMerchantOutput;
         readonly AsyncLock interactionLock;
         readonly string activityMessagePrefix;
+        readonly object pendingMessagesSync = new object();
+        Task pendingMessages = Task.CompletedTask;
         #endregion
     }
 }
