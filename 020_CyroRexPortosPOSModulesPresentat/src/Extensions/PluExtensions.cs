@@ -11,7 +11,7 @@ namespace CyroRex.Portos.POS.Modules.PresentationLogicModule.Extensions
         private static readonly CompareOptions CompareOpts = CompareOptions.IgnoreCase | CompareOptions.IgnoreNonSpace;
 
         /// <summary>
-        /// True when any barcode contains the pattern anywhere, not only at its start, ignoring
+        /// True when any barcode begins with the pattern, ignoring
         /// case and diacritics.
         /// </summary>
         public static bool AnyBarcodeBeginsWith(this Plu self, CompareInfo cultureCompareInfo, string pattern)
@@ -30,7 +30,7 @@ namespace CyroRex.Portos.POS.Modules.PresentationLogicModule.Extensions
             }
 
             // Null barcodes are skipped.
-            return barcodes.Any(barcode => barcode != null && cultureCompareInfo.IndexOf(barcode, pattern, CompareOpts) != -1);
+            return barcodes.Any(barcode => barcode != null && cultureCompareInfo.IsPrefix(barcode, pattern, CompareOpts));
         }
     }
 }
