@@ -44,9 +44,9 @@ namespace CyroRex.Portos.POS.Modules.PresentationLogicModule.Models
 
             lock (locker)
             {
-                // Reuses view models already in the collection and builds the rest with the
-                // factory; tickets with a null id always get a new one.
-                var ticketViewModels = tickets.Select(t =>
+                // Skips tickets that already have a view model in the collection and builds the rest
+                // with the factory; tickets with a null id always get a new one.
+                var ticketViewModels = tickets.Where(t => t.Id == null || GetById(t.Id) == null).Select(t =>
                 {
                     ITicketViewModel vm = null;
                     if (t.Id != null)
