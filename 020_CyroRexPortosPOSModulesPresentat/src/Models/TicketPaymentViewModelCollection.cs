@@ -64,6 +64,9 @@ namespace CyroRex.Portos.POS.Modules.PresentationLogicModule.Models
 			source.CollectionChanged -= OnPaymentsCollectionChanged;
 			CollectionChanged -= OnCollectionChanged;
 
+			UnsubscribeTicketPayments(subscribedTicketPayments.ToArray());
+			Clear();
+
 			viewModelFactory = null;
 			source = null;
 		}
