@@ -160,6 +160,26 @@ namespace POS.Tests.PresentationLogic
         }
 
         [Fact]
+        public void A_quantity_typed_with_a_decimal_comma_is_read_as_such_in_any_culture()
+        {
+            var culture = System.Globalization.CultureInfo.CurrentUICulture;
+            try
+            {
+                System.Globalization.CultureInfo.CurrentUICulture = new System.Globalization.CultureInfo("en-US");
+                var context = new PluQueryPreprocessingContext("2,5*1");
+
+                CalcModeQueryPreprocessor.Instance.Process(context);
+
+                Assert.Equal(2.5m, context.Quantity);
+                Assert.Equal("1", context.SearchQuery);
+            }
+            finally
+            {
+                System.Globalization.CultureInfo.CurrentUICulture = culture;
+            }
+        }
+
+        [Fact]
         public async Task A_ticket_is_closed_with_a_card_and_a_cash_payment_rounded_to_five_cents()
         {
             var host = await StartAsync();

@@ -37,9 +37,10 @@ namespace CyroRex.Portos.POS.Modules.PresentationLogicModule.Services.PluQueryPr
                     string firstQueryPart = querySplit[0];
                     string secondQueryPart = querySplit[1];
 
-                    // Tries the UI culture first, then the invariant culture as a fallback.
-                    if (decimal.TryParse(firstQueryPart, NumberStyles.Number, CultureInfo.CurrentUICulture, out var n1) ||
-                        decimal.TryParse(firstQueryPart, NumberStyles.Number, CultureInfo.InvariantCulture, out n1))
+                    // Tries the UI culture first, then the invariant culture with ',' read as the
+                    // decimal mark; neither reads a thousands separator.
+                    if (decimal.TryParse(firstQueryPart, NumberStyles.Number & ~NumberStyles.AllowThousands, CultureInfo.CurrentUICulture, out var n1) ||
+                        decimal.TryParse(firstQueryPart.Replace(',', '.'), NumberStyles.Number & ~NumberStyles.AllowThousands, CultureInfo.InvariantCulture, out n1))
                     {
                         context.SearchQuery = secondQueryPart;
                         context.Quantity = n1;
