@@ -83,9 +83,8 @@ namespace CyroRex.Portos.POS.Modules.PresentationLogicModule.ViewModels.Close.Mo
         /// <inheritdoc />
         public bool TrySelectFirst()
         {
-            // Orders by Number over all items, inactive included, so this may pick an item the
-            // view does not show.
-            var item = data.GetItems().OrderBy(i => i.Number).FirstOrDefault();
+            // Orders active items by Number, so this picks the first item the view shows.
+            var item = data.GetItems().Where(i => i.IsActive).OrderBy(i => i.Number).FirstOrDefault();
 
             var itemFound = item != null;
             if (itemFound)
