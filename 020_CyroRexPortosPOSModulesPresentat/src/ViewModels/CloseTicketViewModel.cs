@@ -531,6 +531,7 @@ namespace CyroRex.Portos.POS.Modules.PresentationLogicModule.ViewModels
         /// </summary>
         public async void NavigateTo(NavigationContext navigationContext, Action continuationCallback)
         {
+            var continued = false;
             try
             {
                 this.navigationJournal = navigationContext.NavigationService.Journal;
@@ -567,8 +568,9 @@ namespace CyroRex.Portos.POS.Modules.PresentationLogicModule.ViewModels
                 // changes.
                 this.OnUserChanged(authManager.User);
 
-                // The continuation runs only after all loading succeeds; if loading fails, the
-                // error is only logged and the callback is never invoked.
+                // The continuation runs here after all loading succeeds; if loading fails, the
+                // error is logged and the callback is invoked from the catch block.
+                continued = true;
                 continuationCallback.Invoke();
 
                 // The entered event is raised after navigation has completed, with the model from
@@ -578,6 +580,10 @@ namespace CyroRex.Portos.POS.Modules.PresentationLogicModule.ViewModels
             catch (Exception ex)
             {
                 logger.LogError(ex, "Navigation to close ticket failed.");
+                if (!continued)
+                {
+                    continuationCallback.Invoke();
+                }
             }
         }
 
