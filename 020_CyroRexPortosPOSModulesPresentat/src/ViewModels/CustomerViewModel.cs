@@ -512,6 +512,7 @@ namespace CyroRex.Portos.POS.Modules.PresentationLogicModule.ViewModels
                         Content = string.Join(Environment.NewLine, validationResult.Errors.Select(e => e.PropertyName + ": " + e.ErrorMessage))
                     };
                     _ = this.Interactivity.NotificationAsync(context);
+                    return;
                 }
                 else
                 {
