@@ -254,9 +254,9 @@ namespace CyroRex.Portos.POS.Modules.PresentationLogicModule.ViewModels {
 
 			pluFilter.SearchPattern = context.SearchQuery;
 			pluFilter.SkipSearchingByName = context.SkipSearchingByName ?? false;
-			// When codes are preferred, searching by code is always skipped, whatever the
+			// When codes are preferred, searching by code is never skipped, whatever the
 			// preprocessors decide.
-			pluFilter.SkipSearchingByCode = (context.SkipSearchingByCode ?? false) || AreCodesPreferred;
+			pluFilter.SkipSearchingByCode = (context.SkipSearchingByCode ?? false) && !AreCodesPreferred;
 			// The quantity parsed from the search text is used by the next selection and cleared
 			// once it has been used.
 			SelectedPluQuantity = context.Quantity;
@@ -413,10 +413,12 @@ namespace CyroRex.Portos.POS.Modules.PresentationLogicModule.ViewModels {
 
 			Plu plu;
 
-			// With pending text, only the preprocessors are run, with no refresh, so the view's
-			// first item reflects the last applied filter.
+			// With pending text, the preprocessors are run and the view is refreshed, so the
+			// view's first item reflects the typed text.
 			if (!string.IsNullOrEmpty(SearchPattern) && isFilterEnabled) {
 				RunQueryPreprocessors();
+				isPluListFilteredBySearchPattern = true;
+				plus.Refresh();
 				plu = (Plu)plus.FirstOrDefault();
 			} else {
 				plu = GetFirstPluOrDefault();
