@@ -71,8 +71,7 @@ namespace CyroRex.Portos.POS.Modules.PresentationLogicModule.ViewModels
 
             if (result && articleCategoryLabel.IsNotNullNorEmpty())
             {
-                // Assumes the product's category label is not null when a category filter is set.
-                result &= p.ArticleCategoryLabel.Equals(articleCategoryLabel, StringComparison.InvariantCultureIgnoreCase);
+                result &= string.Equals(p.ArticleCategoryLabel, articleCategoryLabel, StringComparison.InvariantCultureIgnoreCase);
             }
 
             if (result && searchPattern.IsNotNullNorEmpty())
@@ -84,7 +83,7 @@ namespace CyroRex.Portos.POS.Modules.PresentationLogicModule.ViewModels
                 result &= (!skipSearchingByCode && cmp.IndexOf(p.Code.ToString(), searchPattern, CompareOptions.IgnoreCase | CompareOptions.IgnoreNonSpace) != -1)
                     || (!skipSearchingByName && cmp.IndexOf(p.Name, searchPattern, CompareOptions.IgnoreCase | CompareOptions.IgnoreNonSpace) != -1)
                     || (p.Codes?.Any(c => c != null && c.Equals(searchPattern, StringComparison.OrdinalIgnoreCase)) ?? false)
-                    || p.ArticleCategoryLabel.Equals(searchPattern, StringComparison.InvariantCultureIgnoreCase);
+                    || string.Equals(p.ArticleCategoryLabel, searchPattern, StringComparison.InvariantCultureIgnoreCase);
             }
 
             return result;

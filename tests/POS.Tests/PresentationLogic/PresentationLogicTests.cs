@@ -157,6 +157,11 @@ namespace POS.Tests.PresentationLogic
             Assert.Null(await SearchAsync(host, "2*999"));
             // An empty search filters nothing out, so the first PLU of the list is the one picked.
             Assert.Equal(1, (await SearchAsync(host, "")).Plu.Code);
+            // A PLU without a category is passed over by a name that matches nothing.
+            var apples = host.Client.Api.Server.Find<Newtonsoft.Json.Linq.JObject>("plus", "plu-4");
+            apples["ArticleCategoryLabel"] = null;
+            host.Client.Api.Server.Save<Newtonsoft.Json.Linq.JObject>(host.Auth.AccessToken, "plus", "plu-4", apples);
+            Assert.Null(await SearchAsync(host, "Čaj"));
         }
 
         [Fact]
