@@ -484,10 +484,11 @@ namespace CyroRex.Portos.POS.Modules.PresentationLogicModule.ViewModels
                     activity = await Interactivity.ActivityAsync("Storno účet sa uzatvára.")
                         .ConfigureAwait(true);
                     // Orders are marked as ToBeProcessed before closing. The close itself is
-                    // started only after that succeeds, and it is not awaited, so a failed close
-                    // is not caught by this try block.
+                    // started only after that succeeds, and it is awaited, so a failed close
+                    // is caught by this try block.
                     await stornoTicket.SetOrdersStatus(OrderStatus.ToBeProcessed, cancellationToken)
-                        .OnSuccess(t => { _ = stornoTicket.Close(closeContext, cancellationToken); })
+                        .ConfigureAwait(true);
+                    await stornoTicket.Close(closeContext, cancellationToken)
                         .ConfigureAwait(true);
                     activity.EndActivity();
                     activity = null;
