@@ -342,7 +342,7 @@ namespace CyroRex.Portos.POS.Modules.PresentationLogicModule.ViewModels
             {
                 decimal maxQuantityAmount = principal.Identity.GetDevice().Settings.MaxQuantity;
 
-                if (quantity.Amount > maxQuantityAmount)
+                if (maxQuantityAmount > decimal.Zero && quantity.Amount > maxQuantityAmount)
                 {
                     return "Maximálna hodnota množstva {0} bola prekočená.".FormatWith(maxQuantityAmount);
                 }
