@@ -261,9 +261,10 @@ namespace CyroRex.Portos.POS.Modules.StatisticsModule.Services
 			}
             else
             {
-                // Anonymous items have no code and are matched by untrimmed name against the
-                // stored trimmed name, so names with padding never match.
-                pluItem = ticketItems.FirstOrDefault(statsItem => statsItem.Name == plu.Name);
+                // Anonymous items have no code and are matched by trimmed name against the
+                // stored trimmed name.
+                var trimmedName = plu.Name.Trim();
+                pluItem = ticketItems.FirstOrDefault(statsItem => statsItem.Name == trimmedName);
 				if (pluItem == null)
 				{
                     pluItem = new PluStatsItem
