@@ -178,6 +178,9 @@ namespace CyroRex.Portos.POS.Modules.VoucherModule.ViewModels
             if (ticket is null)
                 return;
 
+            if (CurrentTicket?.Id == ticket.Id)
+                CurrentTicket = null;
+
             // Only tickets closed on this device are processed, so vouchers are not activated
             // twice when several tills receive the same event. A ticket without close info is
             // always processed.

@@ -55,6 +55,7 @@ namespace POS.Tests.Voucher
                 // As 020 does when a ticket closes on this till.
                 var closed = await host.CloseAsync(saved, await host.Container.Resolve<IPaymentTypeManager>().GetCashAsync(ProgramHost.None));
                 host.Modules.EventAggregator.GetEvent<TicketClosedEvent>().Publish(closed);
+                Assert.Null(lookup.CurrentTicket);
                 for (var i = 0; i < 300 && !server.StateOf("V-100").Used; i++)
                     await Task.Delay(100);
 
