@@ -38,10 +38,15 @@ namespace CyroRex.PosScale.Extensions
             int readTimeout = self.ReadTimeout;
             // The port's own timeout is swapped in just for this read and restored afterwards.
             self.ReadTimeout = unchecked((int)timeout.TotalMilliseconds);
-            int received = self.ReadByte();
-            // If ReadByte throws, this line is skipped and the shortened timeout stays on the
-            // port.
-            self.ReadTimeout = readTimeout;
+            int received;
+            try
+            {
+                received = self.ReadByte();
+            }
+            finally
+            {
+                self.ReadTimeout = readTimeout;
+            }
 
             // A return of -1 at end of stream would become 255.
             return unchecked((byte)received);
