@@ -22,7 +22,7 @@ namespace CyroRex.CalveTecAdapter
             }
 
             // Joins with Environment.NewLine, which SplitToLines accepts both as "\r\n" and "\n".
-            return (ReceiptText)((string)self + Environment.NewLine + (string)new ReceiptText(line, options));
+            return (ReceiptText)(((string)self).Substring("%N".Length) + Environment.NewLine + (string)new ReceiptText(line, options));
         }
 
         /// <summary>
