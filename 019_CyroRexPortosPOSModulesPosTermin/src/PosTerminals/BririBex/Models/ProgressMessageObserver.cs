@@ -25,6 +25,8 @@ namespace CyroRex.Portos.POS.Modules.PosTerminalModule.PosTerminals.BririBex.Mod
         private readonly bool printMerchantOutput;
         private readonly Nito.AsyncEx.AsyncLock interactionLock;
         private readonly string activityMessagePrefix;
+        private readonly object pendingMessagesSync = new object();
+        private Task pendingMessages = Task.CompletedTask;
 
         public ProgressMessageObserver(
             IInteractionService interactionService,
@@ -76,24 +78,27 @@ namespace CyroRex.Portos.POS.Modules.PosTerminalModule.PosTerminals.BririBex.Mod
 
         void IObserver<ProgressMessage>.OnNext(ProgressMessage message)
         {
-            // Returns at once; handling runs on the thread pool. The lock in OnNextAsync makes
-            // handlers run one at a time, never concurrently.
-            Task.Run(async () =>
+            // Returns at once; handling runs on the thread pool, one message at a time in arrival
+            // order.
+            lock (pendingMessagesSync)
             {
-                try
+                pendingMessages = pendingMessages.ContinueWith(async _ =>
                 {
-                    await OnNextAsync(message, CancellationToken.None);
-                }
-                catch (Exception ex)
-                {
-                    logger.LogError(ex, "Progress message handling failed.");
-
-                    if (message is RequestProgressMessage requestProgressMessage)
+                    try
                     {
-                        requestProgressMessage.Cancel();
+                        await OnNextAsync(message, CancellationToken.None);
                     }
-                }
-            });
+                    catch (Exception ex)
+                    {
+                        logger.LogError(ex, "Progress message handling failed.");
+
+                        if (message is RequestProgressMessage requestProgressMessage)
+                        {
+                            requestProgressMessage.Cancel();
+                        }
+                    }
+                }, TaskScheduler.Default).Unwrap();
+            }
         }
 
         private async Task OnNextAsync(ProgressMessage message, CancellationToken cancellationToken)
@@ -251,11 +256,11 @@ namespace CyroRex.Portos.POS.Modules.PosTerminalModule.PosTerminals.BririBex.Mod
             // Every print type other than ToCustomer goes to the merchant buffer.
             if (progressMessage.PrintType == PrintType.ToCustomer)
             {
-                CustomerPrintOutputBuffer += messageToPrint;
+                CustomerPrintOutputBuffer += (CustomerPrintOutputBuffer.Length > 0 ? Environment.NewLine : "") + messageToPrint;
             }
             else
             {
-                MerchantPrintOutputBuffer += messageToPrint;
+                MerchantPrintOutputBuffer += (MerchantPrintOutputBuffer.Length > 0 ? Environment.NewLine : "") + messageToPrint;
             }
         }
 
