@@ -8,7 +8,7 @@ namespace CyroRex.Portos.POS.Modules.PresentationLogicModule.Extensions
         /// <summary>
         /// Lines merge only when discount, comment, unit, unit price and product all match and the
         /// summed amount stays within maxQuantity, e.g. 3 + 2 with a limit of 5 merges but 3 + 3
-        /// does not.
+        /// does not. A maxQuantity of 0 means no limit.
         /// </summary>
         public static bool IsMergeable(this TicketItem self, TicketItem ticketItem, decimal maxQuantity)
         {
@@ -27,7 +27,7 @@ namespace CyroRex.Portos.POS.Modules.PresentationLogicModule.Extensions
                 self.Quantity.Unit == ticketItem.Quantity.Unit &&
                 self.UnitPriceBrutto == ticketItem.UnitPriceBrutto &&
                 self.Plu.Equals(ticketItem.Plu) &&
-                (self.Quantity.Amount + ticketItem.Quantity.Amount) <= maxQuantity;
+                (maxQuantity == decimal.Zero || (self.Quantity.Amount + ticketItem.Quantity.Amount) <= maxQuantity);
 
         }
     }

@@ -1225,8 +1225,7 @@ namespace CyroRex.Portos.POS.Modules.PresentationLogicModule.ViewModels
             {
                 CashRegisterReadOnlyDeviceSettings settings = identity.GetDevice().Settings;
                 mergeTicketItems = settings.MergeTicketItems;
-                // The device maximum used for merging. Elsewhere, a value of 0 is treated as no
-                // limit.
+                // The device maximum used for merging; 0 means no limit.
                 maxQuantity = settings.MaxQuantity;
                 openedPricesByDeviceSettings = settings.OpenedPrices;
             }
