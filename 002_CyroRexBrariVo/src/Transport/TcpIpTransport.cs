@@ -177,7 +177,7 @@ namespace CyroRex.BrariVo.Transport
 
         private async Task<ResponsePacket> ReadResponseOnceAsync(Stream stream, CancellationToken cancellationToken)
         {
-            int minResponseLength = 48;
+            int minResponseLength = ResponsePacket.MinResponseLength;
             var buffer = new byte[minResponseLength];
 
             logger.LogDebug("Reading partial device response (at least {minResponseLength} bytes).", minResponseLength);

@@ -230,7 +230,7 @@ namespace CyroRex.PosTerminal.Prtc02.Transport
         {
             // The first 56 bytes are read to find the total response length, which the full read
             // then uses.
-            const int minResponseLength = 56;
+            const int minResponseLength = ResponsePacket.MinLength;
             byte[] buffer = new byte[minResponseLength];
 
             this.logger.LogDebug("Reading partial device response (at least {minResponseLength} bytes).", minResponseLength);
