@@ -136,9 +136,9 @@ namespace CalveTec
         /// <summary>
         /// 2.9.9	Vrací datum a čas vytvoření výsledku poslední odpovědi na příkaz přes rozhraní
         /// </summary>
-        public string FrDKP() => SendData("FRDPK", readData: true);
-        /// <inheritdoc cref="FrDKP()"/>
-        public async Task<string> FrDKPAsync(CancellationToken cancellationToken) => await SendDataAsync("FRDPK", readData: true, cancellationToken);
+        public string FrDPK() => SendData("FRDPK", readData: true);
+        /// <inheritdoc cref="FrDPK()"/>
+        public async Task<string> FrDPKAsync(CancellationToken cancellationToken) => await SendDataAsync("FRDPK", readData: true, cancellationToken);
 
         /// <summary>
         /// Zapíše text na pomocnou tiskárnu, řádkovou tiskárnu nebo programovatelný displej
