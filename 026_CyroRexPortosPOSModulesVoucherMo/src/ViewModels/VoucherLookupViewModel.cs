@@ -98,7 +98,7 @@ namespace CyroRex.Portos.POS.Modules.VoucherModule.ViewModels
 
             // Subscribed with a strong reference, so this view model stays alive as long as the
             // event aggregator.
-            eventAggregator.GetEvent<SaleEnteredEvent>().Subscribe(OnSaleEnetered, true);
+            eventAggregator.GetEvent<SaleEnteredEvent>().Subscribe(OnSaleEntered, true);
             eventAggregator.GetEvent<TicketClosedEvent>().Subscribe(OnTicketClosed, true);
 
             goBackCommand = new DelegateCommand(GoBack, CanGoBack);
@@ -161,7 +161,7 @@ namespace CyroRex.Portos.POS.Modules.VoucherModule.ViewModels
 
         #region Private methods
 
-        private void OnSaleEnetered(Ticket ticket)
+        private void OnSaleEntered(Ticket ticket)
         {
             // A closed ticket leaves the previous current ticket in place; the button state is
             // still re-evaluated.
