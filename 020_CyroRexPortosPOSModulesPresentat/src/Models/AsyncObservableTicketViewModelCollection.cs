@@ -46,21 +46,7 @@ namespace CyroRex.Portos.POS.Modules.PresentationLogicModule.Models
             {
                 // Skips tickets that already have a view model in the collection and builds the rest
                 // with the factory; tickets with a null id always get a new one.
-                var ticketViewModels = tickets.Where(t => t.Id == null || GetById(t.Id) == null).Select(t =>
-                {
-                    ITicketViewModel vm = null;
-                    if (t.Id != null)
-                    {
-                        vm = GetById(t.Id);
-                    }
-
-                    if (vm == null)
-                    {
-                        vm = factory(t);
-                    }
-
-                    return vm;
-                });
+                var ticketViewModels = tickets.Where(t => t.Id == null || GetById(t.Id) == null).Select(factory);
 
                 // The query is lazy and runs inside AddRange while the lock is still held.
                 AddRange(ticketViewModels);
