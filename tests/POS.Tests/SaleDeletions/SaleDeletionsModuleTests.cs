@@ -41,8 +41,9 @@ namespace POS.Tests.SaleDeletions
         }
 
         /// <summary>
-        /// The lines are appended off the publisher's thread, each on its own; a read while a line
-        /// is appended fails and is tried again.
+        /// The lines are appended off the publisher's thread, each on its own. The file is read
+        /// sharing write access, so an append is never refused while it is read; a read that
+        /// still fails is tried again.
         /// </summary>
         private string[][] WaitForLines(int count)
         {
@@ -59,7 +60,10 @@ namespace POS.Tests.SaleDeletions
             {
                 try
                 {
-                    return File.Exists(filePath) ? File.ReadAllLines(filePath) : new string[0];
+                    if (!File.Exists(filePath))
+                        return new string[0];
+                    using (var reader = new StreamReader(new FileStream(filePath, FileMode.Open, FileAccess.Read, FileShare.ReadWrite)))
+                        return reader.ReadToEnd().Split(new[] { Environment.NewLine }, StringSplitOptions.RemoveEmptyEntries);
                 }
                 catch (IOException) when (i < 100)
                 {
