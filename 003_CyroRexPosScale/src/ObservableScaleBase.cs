@@ -48,10 +48,10 @@ namespace CyroRex.PosScale.Abstraction
                 // place first.
                 OnBeforeObserving(serialPort);
 
-                isObserving = true;
-
                 serialPort.Open();
                 serialPort.DataReceived += SerialPort_DataReceived;
+
+                isObserving = true;
             }
         }
 

@@ -80,12 +80,16 @@ namespace Devices.Tests.Scales
         public void UniproxScaleRaisesThePushedProductCodeAndWeightAndDropsABadCode()
         {
             using (var fake = new FakeUniproxScale())
-            using (var port = new SerialPort(fake.PortName))
+            using (var port = new SerialPort(fake.PortName + "-missing"))
             {
                 var errors = new ErrorSignallingLoggerFactory();
                 var scale = new UniproxChecksumObservableScale(errors, port);
                 var received = new BlockingCollection<UniproxChecksumData>();
                 scale.DataReceived += (sender, data) => received.Add(data);
+
+                // A port that could not be opened leaves the scale stopped, so Start can be tried again.
+                Assert.Throws<UnauthorizedAccessException>(() => scale.Start());
+                port.PortName = fake.PortName;
                 scale.Start();
 
                 // The scale reads whatever has arrived as one code, so the good code follows once the bad one is read and logged.
