@@ -171,14 +171,15 @@ namespace CyroRex.Portos.POS.Modules.FiscalModule.ViewModels
         {
             var fiscalName = FiscalName;
             var cancellationToken = CancellationToken.None;
-            // The slip is built before printing starts, so it reflects the quantities at the
-            // moment Print was pressed.
-            var recordBody = Items.GetPrintOutput();
-
-            var nonfiscalRecordContext = new NonfiscalRecordContext { RecordBody = recordBody };
 
             try
             {
+                // The slip is built before printing starts, so it reflects the quantities at the
+                // moment Print was pressed.
+                var recordBody = Items.GetPrintOutput();
+
+                var nonfiscalRecordContext = new NonfiscalRecordContext { RecordBody = recordBody };
+
                 var task = fiscals.PrintNonfiscalRecord(fiscalName, nonfiscalRecordContext, cancellationToken);
 
                 // Exposing the task lets the UI show progress, and makes CanPrint false while it

@@ -80,5 +80,30 @@ namespace POS.Tests.Fiscal
             Assert.Equal(30m, transfers.CashTransfersSum.Amount);
             Assert.Equal(2, host.PrinterJobs.Count(j => j.Command == "PrintCashTransfer"));
         }
+
+        [Fact]
+        public async Task The_counted_cash_is_printed_and_without_a_domestic_currency_the_print_tells_its_error()
+        {
+            var host = await StartAsync();
+            var currencies = host.Container.Resolve<ICurrencyManager>();
+            await currencies.CreateAsync(new Currency { Label = "USD", Name = "Dolár", IsDomestic = true }, ProgramHost.None);
+            var calculation = host.Container.Resolve<CashCalculationViewModel>();
+            calculation.NavigateTo(host.Navigation, () => { });
+
+            // Two domestic currencies: the items can't be made, and the print says why.
+            await calculation.PrintCommand.Execute();
+            Assert.Equal(NotificationLevel.Error, Assert.Single(host.Operator.Notifications).Level);
+
+            await currencies.DeleteAsync("USD", ProgramHost.None);
+            calculation.NavigateFrom(host.Navigation, () => { });
+            calculation.NavigateTo(host.Navigation, () => { });
+            for (var i = 0; i < 100 && calculation.Items == null; i++)
+                await Task.Delay(100);
+            calculation.Items.Single(item => item.CashValue == 20m).Quantity = 10;
+            await calculation.PrintCommand.Execute();
+
+            Assert.Single(host.Operator.Notifications);
+            Assert.Contains("200.00 EUR", (string)host.PrinterJobs.Last().Payload["RecordBody"]);
+        }
     }
 }
