@@ -6,6 +6,7 @@ using CyroRex.Math;
 using CyroRex.mPOS.Core.Models;
 using CyroRex.mPOS.Core.Models.Queries;
 using CyroRex.Portos.POS.Infrastructure.Events;
+using CyroRex.Portos.POS.Infrastructure.Models;
 using CyroRex.Portos.POS.Infrastructure.Services;
 using CyroRex.Portos.POS.Modules.PresentationLogicModule;
 using CyroRex.Portos.POS.Modules.PresentationLogicModule.Extensions;
@@ -182,6 +183,26 @@ namespace POS.Tests.PresentationLogic
             {
                 System.Globalization.CultureInfo.CurrentUICulture = culture;
             }
+        }
+
+        [Fact]
+        public void A_zone_keeps_its_table_through_the_grid_and_takes_the_mode_it_is_selected_in()
+        {
+            var zone = new Zone { Name = "Terasa", Items = { new ZoneItem { Name = "T1", IsTable = true }, new ZoneItem { Name = "T2", IsTable = true } } };
+            var filter = new TicketFilter();
+            var group = new ZoneTicketsGroup(zone, new System.Collections.ObjectModel.ObservableCollection<ITicketViewModel>(), filter);
+
+            // As TicketsViewModel tells the group: OnActivated when it is selected, OnDisplayModeChanged when the mode changes on it.
+            group.OnActivated(TicketDisplayMode.List);
+            group.SelectedTable = group.Tables[1];
+            group.OnDisplayModeChanged(TicketDisplayMode.Grid);
+            group.OnActivated(TicketDisplayMode.Grid);
+            group.OnDisplayModeChanged(TicketDisplayMode.List);
+            Assert.Equal("T2", filter.LocationTableName);
+
+            // The grid was chosen while another group was shown.
+            group.OnActivated(TicketDisplayMode.Grid);
+            Assert.Null(filter.LocationTableName);
         }
 
         [Fact]

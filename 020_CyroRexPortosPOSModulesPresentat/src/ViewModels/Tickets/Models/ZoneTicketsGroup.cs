@@ -91,6 +91,8 @@ namespace CyroRex.Portos.POS.Modules.PresentationLogicModule.ViewModels.Tickets.
                     this.SelectedTable = this.forceablyUnselectedTable ?? this.Tables.FirstOrDefault();
                 }
             }
+
+            this.lastDisplayMode = newDisplayMode;
         }
 
         private void tickets_CollectionChanged(Object sender, NotifyCollectionChangedEventArgs e)
@@ -111,9 +113,9 @@ namespace CyroRex.Portos.POS.Modules.PresentationLogicModule.ViewModels.Tickets.
 
         private void SetLastDisplayMode(TicketDisplayMode selectedDisplayMode)
         {
-            // Applied only on first activation or when the mode equals the last one seen; a
-            // different mode is left to OnDisplayModeChanged callers.
-            if (!this.lastDisplayMode.HasValue || this.lastDisplayMode == selectedDisplayMode)
+            // Applied only on first activation or when the mode differs from the last one
+            // applied, so a repeated mode keeps the remembered table.
+            if (!this.lastDisplayMode.HasValue || this.lastDisplayMode != selectedDisplayMode)
             {
                 OnDisplayModeChanged(selectedDisplayMode);
                 this.lastDisplayMode = selectedDisplayMode;
