@@ -44,6 +44,14 @@ namespace POS.Tests.Statistics
             foreach (var line in new[] { "Celkový obrat: 18.80 EUR", "Platobná karta         15.80 EUR  84.04%", "Hotovosť                3.00 EUR  15.96%",
                 "10 %      1.44 EUR     15.80 EUR  84.04%", "20 %      0.50 EUR      3.00 EUR  15.96%", "Jana Predavačová       15.80 EUR  84.04%", "Anna Adminová           3.00 EUR  15.96%" })
                 Assert.Contains(line + Environment.NewLine, text);
+
+            // A worker picked in the filter narrows the statistics to that worker's tickets.
+            stats.UsersFilter.SelectedItems.Add(stats.UsersFilter.Items.Single(user => user.UserName == "jana"));
+            await stats.LoadStatsCommand.Execute();
+            await stats.SaveToFileCommand.Execute();
+            text = File.ReadAllText(host.Operator.SavePath);
+            File.Delete(host.Operator.SavePath);
+            Assert.Contains("Celkový obrat: 15.80 EUR" + Environment.NewLine, text);
         }
     }
 }

@@ -60,9 +60,10 @@ namespace CyroRex.Portos.POS.Infrastructure.Controls.Filters
         }
 
         /// <summary>
-        /// The typed view copies the items into a new list, and it throws if any item is not a T.
+        /// The typed view is the list itself, so items added or removed through it change the
+        /// selection; it throws if the list was replaced by one that is not a list of T.
         /// </summary>
-        IList<T> IFilterCategoryViewModel<T>.SelectedItems => SelectedItems.Cast<T>().ToList();
+        IList<T> IFilterCategoryViewModel<T>.SelectedItems => (IList<T>)SelectedItems;
 
         #region Event Handlers
         private void FilterCategoryViewModel_PropertyChanged(object sender, PropertyChangedEventArgs e)
